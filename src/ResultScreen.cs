@@ -1,0 +1,6 @@
+/// <summary>
+/// Every behaviour comes from ResultScreenBase.
+/// </summary>
+public class ResultScreen : ResultScreenBase
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// クエスト：メインストーリー
+/// </summary>
+public class TownQuestMainStory : TownQuestBase
+{
+}
