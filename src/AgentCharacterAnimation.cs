@@ -1,4 +1,3 @@
-using HERO.Scene.Agent;
 using System;
 using System.Collections;
 using UnityEngine;

@@ -4,9 +4,7 @@ using Math = System.Math;
 using System;
 using DG.Tweening;
 using UnityEngine.UI;
-using HERO.Util;
 using LitJson;
-using HERO.Scene;
 
 public static class AppUtil
 {
@@ -94,7 +92,7 @@ public static class AppUtil
 	/// <summary>
 	/// 名前からコンポーネントを探索する(完全一致を優先し、なければ最初の部分一致)
 	/// </summary>
-	public static T FindObjectFromName<T>(GameObject root, string name, bool partialMatch = true) where T : UnityEngine.Component
+	public static T FindObjectFromName<T>(this GameObject root, string name, bool partialMatch = true) where T : UnityEngine.Component
 	{
 		T partial = null;
 
@@ -119,10 +117,16 @@ public static class AppUtil
 		return partial;
 	}
 
+	// 名前なし: 最初に見つかったコンポーネント
+	public static T FindObjectFromName<T>(this GameObject root) where T : UnityEngine.Component
+	{
+		return FindObjectFromName<T>(root, null);
+	}
+
 	/// <summary>
 	/// 指定名のオブジェクト以下から名前でコンポーネントを探索する
 	/// </summary>
-	public static T FindObjectFromName<T>(GameObject parent, string rootname, string name, bool partialMatch = true) where T : UnityEngine.Component
+	public static T FindObjectFromName<T>(this GameObject parent, string rootname, string name, bool partialMatch = true) where T : UnityEngine.Component
 	{
 		Transform rootTransform = FindObjectFromName<Transform>(parent, rootname, true);
 		if (rootTransform == null) {
@@ -134,9 +138,25 @@ public static class AppUtil
 	}
 
 	/// <summary>
+	/// 名前からコンポーネントを探索する(UIBase.GetComponentFromName と同じ)
+	/// </summary>
+	public static T GetComponentFromName<T>(this GameObject root, string name, bool partialMatch = false) where T : UnityEngine.Component
+	{
+		return FindObjectFromName<T>(root, name, partialMatch);
+	}
+
+	/// <summary>
+	/// 階層上で表示中か
+	/// </summary>
+	public static bool GetActive(this GameObject obj)
+	{
+		return obj != null && obj.activeInHierarchy;
+	}
+
+	/// <summary>
 	/// GameObjectからコンポーネントを探索する(親子関係をたどる)
 	/// </summary>
-	public static T FindComponentFromParent<T>(Transform rootTransform) where T : UnityEngine.Component
+	public static T FindComponentFromParent<T>(this Transform rootTransform) where T : UnityEngine.Component
 	{
 		// Starts with the given transform itself, then walks up to the scene root.
 		for(Transform t=rootTransform; t!=null; t=t.parent ) {

@@ -181,7 +181,7 @@ public class AssembleButton : UIBase
         }
     }
 
-    public static List<ResDAcallHelp.AcallHelp> GetHelpList(bool inPeriod, bool filter)
+    public static List<ResDAcallHelp.AcallHelp> GetHelpList(bool inPeriod = true, bool filter = true)
     {
         if (NetworkManager.ResponseCache == null)
         {

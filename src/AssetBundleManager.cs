@@ -525,6 +525,21 @@ public class AssetBundleManager : MonoBehaviour
 		}
 		return SharedInstance.StartCoroutine(SharedInstance.GetAssetAsyncEX(path, didLoad, isCache));
 	}
+	//ゲット（非同期・ローカルなら Resources から）
+	public static Coroutine GetAssetAsync(string path, System.Action<Object, bool> didLoad, bool isLocal, bool isCache = false)
+	{
+		if (isLocal) {
+			Object asset = Resources.Load(path);
+			didLoad(asset, asset == null);
+			return null;
+		}
+		return GetAssetAsync(path, didLoad, isCache);
+	}
+	//ゲット（非同期・型指定）
+	public static Coroutine GetAssetAsync<T>(string path, System.Action<T, bool> didLoad, bool isCache = false) where T : Object
+	{
+		return GetAssetAsync(path, (Object obj, bool err) => didLoad(obj as T, err), isCache);
+	}
 	private IEnumerator GetAssetAsyncEX(string path, System.Action<Object, bool> didLoad, bool isCache)
 	{
 		//リストから対象のアセットバンドル情報を取り出す

@@ -2,12 +2,11 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using HERO;
+using GashaStepData = HERO.GashaStepData;
 using HERO.Net;
-using HERO.Net.HERONetwork;
+using static HERO.Net.HERONetwork;
 using HERO.Net.Master;
 using System;
-using HERO.Cmn;
 
 /// <summary>
 /// ガシャのバナーを管理するクラス

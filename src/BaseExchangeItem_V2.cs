@@ -2,9 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using HERO;
-using HERO.Net.Master.MstLottery;
-using HERO.Net.Master.MstPrice;
-using HERO.Net.Master.MstShop;
+using static HERO.Net.Master.MstPrice;
+using static HERO.Net.Master.MstShop;
 using LitJson;
 using HERO.Net.ServerDefine;
 
@@ -14,7 +13,7 @@ public class BaseExchangeItem_V2 : UIBase
     /// Returns before touching any label when the content master is missing, leaving the prefab
     /// text unformatted.
     /// </summary>
-    public void Init(ShopGoods goodsData, int shopType, int buyNum, bool beforeBuy)
+    public void Init(ShopGoods goodsData, int shopType, int buyNum, bool beforeBuy = false)
     {
         HERO.Net.Master.MstContentBase contentMst = HERO.Net.Master.MstContentBase.GetContentMst(goodsData.content_type, goodsData.content_cn);
         if (contentMst == null)

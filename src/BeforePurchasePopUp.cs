@@ -2,18 +2,12 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Extensions;
 using HERO;
-using HERO.Scene.Raid;
-using HERO.Scene.Album;
 using HERO.UI;
-using HERO.Review;
 using HERO.Net;
-using UnityEngine.UI.Extensions;
 using HERO.Net.Master;
-using HERO.Net.Master.MstLottery;
-using HERO.Net.Master.MstPrice;
-using HERO.Net.Master.MstShop;
+using static HERO.Net.Master.MstPrice;
+using static HERO.Net.Master.MstShop;
 using LitJson;
 
 public class BeforePurchasePopUp : PopupYN

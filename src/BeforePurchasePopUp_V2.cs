@@ -1,12 +1,10 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Extensions;
 using HERO;
 using HERO.Net.Master;
-using HERO.Net.Master.MstLottery;
-using HERO.Net.Master.MstPrice;
-using HERO.Net.Master.MstShop;
+using static HERO.Net.Master.MstPrice;
+using static HERO.Net.Master.MstShop;
 using LitJson;
 using HERO.Net.ServerDefine;
 

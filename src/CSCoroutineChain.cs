@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using BradeRel.Unity;
-using CS.Helper;
 using System;
 
 public class CSCoroutineChain : MonoBehaviour

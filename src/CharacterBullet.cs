@@ -1,5 +1,4 @@
 using UnityEngine;
-using UberUtility;
 
 public class CharacterBullet : MonoBehaviour
 {

@@ -7,9 +7,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using HERO.Net;
-using HERO.Net.Master.MstModel;
-using HERO.Net.Master.MstRarity;
-using HERO.Net.Master.MstPrice;
+using static HERO.Net.Master.MstModel;
+using static HERO.Net.Master.MstPrice;
 using Model = HERO.Net.Master.MstModel.Model;
 
 public class CharacterList : UIBase

@@ -312,7 +312,7 @@ public class CharacterSelectPopup : UIBase
         else if( SortFilterManager.SharedInstance.CurrentModelSortOrder == SortFilterManager.Order.DESC ){
             text += "▼";
         }
-        if( SortFilterManager.SharedInstance.CurrentModelSortAttr == SortFilterManager.ModelSortAttr.DEFAULT ){
+        if( SortFilterManager.SharedInstance.CurrentModelSortAttr == SortFilterManager.Attr.NONE ){
             text += "ソート";
         }else{
             text += SortFilterManager.SharedInstance.characterChangeSortText;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using HERO.Net;
-using HERO.Net.HERONetwork;
+using static HERO.Net.HERONetwork;
 using HERO.Net.Master;
 
 /// <summary>

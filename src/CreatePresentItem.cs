@@ -1,9 +1,7 @@
 using DG.Tweening;
 using HERO;
 using HERO.Net;
-using HERO.Net.Databese;
 using HERO.Net.Master;
-using Stores;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using HERO;
 
 /// <summary>
 /// Result screen for a gacha draw. One result gets a large card or item layout; two to eleven

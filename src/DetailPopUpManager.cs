@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using HERO;
 
 //ガシャの詳細を開く際に開かれるポップアップ.
 public class DetailPopUpManager : UIBase

@@ -4,8 +4,6 @@ using OneP.InfinityScrollView;
 using UnityEngine;
 using UnityEngine.UI;
 using HERO;
-using HERO.EventScene;
-using HERO.Duel;
 using HERO.Net;
 using HERO.Net.Master;
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using OneP.InfinityScrollView;
+using HERO;
 
 /// <summary>
 /// Rファクターセレクトポップアップのアイテムベース

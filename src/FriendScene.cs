@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
 using HERO.Net;
-using HERO.Net.HERONetwork;
+using static HERO.Net.HERONetwork;
 using HERO.Net.Master;
 
 public class FriendScene : UIBase

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using HERO;
 
 /// <summary>
 /// Lists a gacha's bonus rewards. didTapClose is called exactly once, either on close or

@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Playables;
 using System.Linq;
-using HERO.EventFramework;
 using DG.Tweening;
 using HERO.UI;
 public abstract class GashaPageBase : UIBase
@@ -277,7 +276,7 @@ public abstract class GashaPageBase : UIBase
 	{
 
 		BGMManager.Stop(0);
-		BGMManager.Play("5", isLoop: true);
+		BGMManager.Play("5", bLoop: true);
 
 		GameObject ResultBoard = this.InstantiatePrefab(GashaScene.sInstance.GetComponentFromName<RectTransform>("@ResultBoardPosition").gameObject, "@ResultBoard");
 		

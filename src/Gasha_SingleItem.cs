@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using HERO;
 
 public class Gasha_SingleItem : UIBase
 {

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using HERO;
-using HERO.Easing;
 using HERO.Net;
 using System;
 using TMPro;

@@ -1,6 +1,4 @@
 using HERO;
-using HERO.ClassBase;
-using HERO.EventFlow.Extension;
 using HERO.Net;
 using HERO.Net.Master;
 using System;

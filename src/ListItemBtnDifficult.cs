@@ -19,7 +19,7 @@ public class ListItemBtnDifficult : UIBase
 
     public HERO.CharacterData BossCharacterData { get { return m_bossCharacterData; } }
 
-    public void Init(ResRQuestList.QuestEx questData, System.Action<ListItemBtnDifficult> onTapThis,
+    public void Init(ResRQuestList.QuestEx questData, System.Action<ListItemBtnDifficult> onTapThis = null,
 						bool multiGuest = false, string normalRewardName = null, string specialRewardName = null)
     {
         // Null data leaves the entry untouched, with no buttons wired.

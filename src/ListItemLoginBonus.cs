@@ -2,6 +2,7 @@ using HERO.Net.Master;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
+using HERO;
 
 /// <summary>
 /// ログインボーナス用リストアイテム.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using HERO.Net.Master;
 using HERO.Net;
+using static AppUtil;
 
 /// <summary>
 /// Shared base of the login bonus screens: holds the reward list, today's and the next icon, and

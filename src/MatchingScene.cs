@@ -4,8 +4,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using HERO;
 using HERO.Net;
-using HERO.EBD;
-using HERO.Def;
 
 public class MatchingScene : UIBase
 {

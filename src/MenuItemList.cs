@@ -1,10 +1,10 @@
 using DG.Tweening;
 using HERO;
-using HERO.Easing;
 using HERO.Net;
 using OneP.InfinityScrollView;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;

@@ -4,6 +4,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using HERO.Net.Master;
+using HERO;
 
 /// <summary>
 /// One mission row: shows progress and reward, and handles claiming, deadlines and overflow.

@@ -1,16 +1,13 @@
 using DG.Tweening;
 using HERO;
 using HERO.Net;
-using HERO.Net.Databese;
 using HERO.Net.Master;
-using Stores;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngineEx;
 
 /// <summary>
 /// Mission screen; Awake reads the mission list from the response cache, Start splits it into tabs,

@@ -9,6 +9,18 @@ using HERO.Net.Master;
 
 public class NotificationManager : MonoBehaviour
 {
+    // 通知アイコンに使う編成
+    private static class State
+    {
+        public const int CommandMain = 1;   // メイン編成(TeamType 1)
+    }
+
+    // 通知アイコンに使う編成内の位置
+    private static class Field
+    {
+        public const int ComPosition = 1;   // リーダー
+    }
+
     public static NotificationManager SharedInstance;
 
     private bool initializeFlag = false;
@@ -174,7 +186,7 @@ public class NotificationManager : MonoBehaviour
         DateTime notPushStartTime = GetACallNotPushNotifyStartTime();
         DateTime notPushEndTime = GetACallNotPushNotifyEndTime();
         Dictionary<string, List<ResDAcallHelp.AcallHelp>> groupBy = new Dictionary<string, List<ResDAcallHelp.AcallHelp>>();
-        List<ResDAcallHelp.AcallHelp> togoActiveAssembleDataLists = AssembleButton.GetHelpList(default_active: false, only_valid: true);
+        List<ResDAcallHelp.AcallHelp> togoActiveAssembleDataLists = AssembleButton.GetHelpList(inPeriod: false, filter: true);
         // Returns with nothing scheduled when there is no valid help entry.
         if (togoActiveAssembleDataLists == null || togoActiveAssembleDataLists.Count == 0)
             return;

@@ -6,6 +6,16 @@ using UnityEngine;
 /// </summary>
 public class OptimizationManager : MonoBehaviour
 {
+    /// <summary>
+    /// Graphics levels, the same numbers as OptionScene's Low/Middle/High ScreenLevel.
+    /// </summary>
+    public enum OPTIMIZATION
+    {
+        VERY_LOW = 1,
+        LOW = 2,
+        NORMAL = 3,
+    }
+
     public static OptimizationManager m_instance = null;
     public Material m_materialToonColor_DoubleShadeWithFeather;
 

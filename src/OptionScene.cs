@@ -1,11 +1,9 @@
 using DG.Tweening;
 using HERO.UI;
-using Stores;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityEngineEx;
 
 /// <summary>
 /// Options screen; every control writes straight to LocalSaveDataManager.ConfigData as it changes.

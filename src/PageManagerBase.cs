@@ -1,6 +1,5 @@
 using UnityEngine;
 using HERO;
-using HERO.ClassBase;
 
 public class PageManagerBase : UIBase
 {

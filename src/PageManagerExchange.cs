@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine.EventSystems;
 using CodeStage.AntiCheat.ObscuredTypes;
 using DG.Tweening;
+using HERO;
 
 public class PageManagerExchange : PageManagerBase
 {

@@ -1,6 +1,5 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using HERO;
-using ModelUtility;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

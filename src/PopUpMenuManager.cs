@@ -1,16 +1,11 @@
 using DG.Tweening;
 using HERO;
-using HERO.Easing;
 using HERO.Net;
 
 using UnityEngine;
 using UnityEngine.UI;
-using HERO.EVENT;
 using Debug = UnityEngine.Debug;
 
-using OneP.XIJO;
-using HERO.GameDataList;
-using OneP.XLPE;
 using UnityEngine.Purchasing;
 
 using UnityEngine.SceneManagement;

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using HERO;
 using HERO.Net;
 using HERO.Net.Master;
-using HERO.Net.Master.MstModel;
+using static HERO.Net.Master.MstModel;
 
 public class PopupAutoSelectTeamResult : UIBase {
 

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 
 using HERO;
 using HERO.Net;
-using HERO.EventScript.Script;
 
 using Random = UnityEngine.Random;
 

@@ -6,6 +6,7 @@ using UnityEngine.UI;
 
 using Random = UnityEngine.Random;
 using HERO.Net;
+using HERO;
 
 /// <summary>
 /// フレンドリスト

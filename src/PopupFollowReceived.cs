@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using HERO;
 using HERO.Net;
-using HERO.EventScript.Script;
 
 using Random = UnityEngine.Random;
 

@@ -110,6 +110,22 @@ public class PopupManager : UIBase
 		return (asset.GetComponent<T>() == null)? asset.AddComponent<T>() : asset.GetComponent<T>();
 	}
 
+	/// <summary>
+	/// 作成(クラス名のポップアップ).
+	/// </summary>
+	public static T Create<T>() where T : Component
+	{
+		return Create<T>(typeof(T).Name);
+	}
+
+	/// <summary>
+	/// ポップアップ名.
+	/// </summary>
+	public static class PopupType
+	{
+		public const string PopupOK = "PopupOK";
+	}
+
 	//＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝
 
 	/// <summary>

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using HERO.Net;
 using HERO.Net.Master;
+using HERO;
 
 public class PopupPresentSend : PopupYN
 {

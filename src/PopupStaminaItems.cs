@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using HERO;
 
 /// <summary>
 /// Popup listing the three stamina recovery items; each row either asks to use the item or, when

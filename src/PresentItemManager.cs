@@ -6,7 +6,6 @@ using HERO;
 using HERO.UI;
 
 using HERO.Net;
-using HERO.Net.Log;
 using HERO.Net.Master;
 
 /// <summary>

@@ -9,7 +9,6 @@ using System.Collections;
 using System.Collections.Generic;
  
 using HERO.Net;
-using HERO.Net.Log;
 
 public class PresentScrollviewManager : UIBase
 {
@@ -303,7 +302,7 @@ public class PresentScrollviewManager : UIBase
                 {
                     // Each overflow entry is subtracted from the first merged entry with the same
                     // content_cn.
-                    foreach(HERO.Net.ResROverflow.OverflowData overflow in NetworkManager.RecentResponseCache.r_overflow.Overflow)
+                    foreach(ResROverflow.OverflowData overflow in NetworkManager.RecentResponseCache.r_overflow.Overflow)
                     {
                         foreach(var sorted in sorted_list)
                         {

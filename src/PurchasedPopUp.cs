@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using HERO.Net.Master;
+using HERO;
 
 /// <summary>
 /// Completion popup for a single-goods purchase; the amount shown is goods num times buyCount, e.g.

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using HERO;
-using UIExtend;
 
 public class RebootScene : UIBase {
     public RebootScene() { }

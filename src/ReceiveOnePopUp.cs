@@ -1,11 +1,9 @@
 using HERO;
-using HERO.EpisodeBattle;
 using HERO.Net;
 using HERO.Net.Master;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using HERO.EventScreen;
 
 
 

@@ -1,6 +1,4 @@
 using HERO;
-using HERO.EpisodeBattle;
-using HERO.EventScreen;
 using HERO.Net;
 using HERO.Net.Master;
 using System;

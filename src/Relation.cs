@@ -2,8 +2,6 @@ using DG.Tweening;
 using HERO;
 using HERO.Net;
 using HERO.Net.Master;
-using HERO.Net.Req.Data;
-using HERO.Net.Res.Data;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,7 @@
 using HERO.Net.Master;
 using UnityEngine;
 using UnityEngine.UI;
+using HERO;
 
 /// <summary>
 /// Lists every model; choosing one passes its ModelCN to the callback and closes the popup.

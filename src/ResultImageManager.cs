@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using HERO.Net.Master;
-using HERO.Net.ResRGasha;
+using static HERO.Net.ResRGasha;
 using HERO.Net;
+using HERO;
 
 public class ResultImageManager : UIBase
 {
@@ -83,7 +84,7 @@ public class ResultImageManager : UIBase
 		}
 	}
 
-	public void Energy_Init1(Gasha result, bool rising, bool rarity4)
+	public void Energy_Init1(Gasha result, bool rising, bool rarity4 = false)
 	{
 		result_data = result;
 		energy_data = MasterDataManager.Master.m_energy.GetDataFromCN(result.content_cn);
@@ -142,7 +143,7 @@ public class ResultImageManager : UIBase
 
 	}
 
-	public void Energy_Init10(Gasha result, bool rising, bool promotionFlg)
+	public void Energy_Init10(Gasha result, bool rising, bool promotionFlg = false)
 	{
 		result_data = result;
 		energy_data = MasterDataManager.Master.m_energy.GetDataFromCN(result.content_cn);
@@ -192,7 +193,7 @@ public class ResultImageManager : UIBase
 		gameObject.GetComponentInChildren<CommonIcon>().enabled = false;
 	}
 
-	public void Item_Init10(Gasha result, int rarity)
+	public void Item_Init10(Gasha result, int rarity = 0)
 	{
 		result_data = result;
 		ButtonName = "CommonIcon";

@@ -7,6 +7,7 @@ using DG.Tweening;
 using HERO;
 using HERO.Net;
 using HERO.Net.Master;
+using static AppUtil;
 
 /// <summary>
 /// Drives the post-quest result screen. Init sets up the widgets, then ResultMain_IE plays each

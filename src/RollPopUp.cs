@@ -2,9 +2,10 @@ using UnityEngine.UI;
 using UnityEngine;
 using System;
 using HERO.Net;
-using HERO.Net.Master.MstGasha;
-using HERO.Net.Master.MstItem;
-using HERO.Net.Master.MstPrice;
+using HERO;
+using static HERO.Net.Master.MstGasha;
+using static HERO.Net.Master.MstItem;
+using static HERO.Net.Master.MstPrice;
 
 /// <summary>
 /// Confirmation popup for spending currency or items on a draw, or for spending on a storage

@@ -4,8 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using HERO.Net;
 using HERO.Net.Master;
-using HERO.Net.Master.MstQuestFree;
-using HERO.Net.Master.MstCard;
+using static HERO.Net.Master.MstQuestFree;
 using HERO;
 
 

@@ -20,6 +20,7 @@ public class Shop_ExchangeScene : UIBase
         None = 0,
         Shop,
         Exchange,
+        Charge = Shop,  // 英雄魂(チャージ)はショップタブ
     }
 
     private List<ShopInfoData> m_shopList;

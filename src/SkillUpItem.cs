@@ -1,6 +1,7 @@
 using HERO.Net.Master;
 using UnityEngine;
 using UnityEngine.UI;
+using HERO;
 
 /// <summary>
 /// Entry for one skill-upgrade item; selecting it makes the parent EnergyPowerUp use the item for a

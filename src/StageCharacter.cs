@@ -406,7 +406,7 @@ public class StageCharacter : MonoBehaviour
         if (m_characterSync.HP > 0)
         {
             // 属性ダメージを入れる
-            if (FieldManager.GetWaveEffectType() == HERO.WaveEffectType.Burning)
+            if ((HERO.WaveEffectType)FieldManager.GetWaveEffectType() == HERO.WaveEffectType.Burning)
             {
                 CharacterSync.FieldEffectTime += Time.deltaTime;
 

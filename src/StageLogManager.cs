@@ -1,4 +1,3 @@
-using CodeStage.AntiCheat.Storage;
 using DG.Tweening;
 using HERO;
 using System.Collections.Generic;

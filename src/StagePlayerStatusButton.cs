@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using ObscuredTypes = CodeStage.AntiCheat.ObscuredTypes;
 
 public class StagePlayerStatusButton : UIBase
 {

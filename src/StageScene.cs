@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using HERO;
 using HERO.Net;
-using HERO.Font;
 using Cinemachine;
 using System.Collections;
 using UnityEngine.AI;

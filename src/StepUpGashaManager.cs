@@ -3,9 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using HERO;
 using HERO.Net;
-using HERO.Net.Master.MstGasha;
-using HERO.Net.Master.MstItem;
-using HERO.Net.Master.MstPrice;
+using static HERO.Net.Master.MstGasha;
+using static HERO.Net.Master.MstItem;
+using static HERO.Net.Master.MstPrice;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 // Adds the Stores namespace in order to access StoreManager
-using Stores;
 using UnityEngine.UI;
 
 /// <summary>

@@ -7,7 +7,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Purchasing;
 using System;
 using HERO.Net;
-using Stores;
 using LitJson;
 
 #region StoreManager

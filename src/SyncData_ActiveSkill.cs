@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using HERO;
-using HERO.EnumDef;
 
 /// <summary>
 /// Synced active skill. Fields are stored under keys "0" to "4", so key order must match on all

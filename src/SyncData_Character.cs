@@ -1185,3 +1185,30 @@ public partial class SyncData_Character
 		Tactics = LocalSaveDataManager.ConfigData.GetStrategy( (int)characterData.Position );
 	}
 }
+
+public partial class SyncData_Character
+{
+	// Mode の値: 1 = 敵 (CreateCharacter_Enemy), 2 = プレイヤー側 (CreateCharacter_Player), 3 = 助っ人(ゲスト)。
+	// ObscuredInt の Mode とそのまま比べるので int 定数
+	public static class BattleMode
+	{
+		public const int Remote = 1;
+		public const int Guest = 3;
+	}
+
+	public static class CharacterMode
+	{
+		public const int Boss = 1;
+	}
+
+	public static class ModeType
+	{
+		public const int Thrown = 1;
+	}
+
+	public static class MODE_TYPE
+	{
+		// どこでも設定されない(控え)
+		public const int Reserve = 5;
+	}
+}

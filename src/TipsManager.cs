@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using HERO.Net.Master;
-using HERO.Net.Master.MstTips;
+using static HERO.Net.Master.MstTips;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -219,7 +219,7 @@ public class TitleScene : UIBase
 		NowLoadingManager.IsEnabled = false;
 
 		// 処理中はフェードアウトしていないと見えているため、必要な処理を終えてからフェードアウトさせる
-		yield return FadeManager.FadeOut(visibleLoading:true);
+		yield return FadeManager.FadeOut(tips:true);
 
 		// 処理(プログレス対象)
 		var postProcesses = new[]
@@ -322,7 +322,7 @@ public class TitleScene : UIBase
 	private IEnumerator IEFadeOut()
 	{
 		// The fade is started but not waited on, and true is yielded at once.
-		FadeManager.FadeOut(visibleLoading:true);
+		FadeManager.FadeOut(tips:true);
 		yield return true;
 	}
 

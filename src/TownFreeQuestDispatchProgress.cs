@@ -57,7 +57,7 @@ public class TownFreeQuestDispatchProgress : UIBase
 		//----------------
 		// 協力キャラ情報
 		//----------------
-		ResRQuestList.ACallData acalldata = questData.ACallAnswer;
+		ResRQuestList.AcallAnswer acalldata = questData.ACallAnswer;
 		if (acalldata != null) {
 			HERO.ModelData helperModel = acalldata.ModelData;
 			if (helperModel != null) {

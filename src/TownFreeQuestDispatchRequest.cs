@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using HERO.Net;
-using HERO.ResourceUtils;
 using HERO.Net.Master;
-using HERO.ErrorLog;
 
 /// <summary>
 /// クエスト派遣画面(遠征調査クエスト)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using HERO.Net;
-using HERO.ResourceUtils;
 using HERO.Net.Master;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using HERO.Net;
-using HERO.ResourceUtils;
 
 /// <summary>
 /// クエスト結果画面(遠征調査クエスト)

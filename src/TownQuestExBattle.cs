@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using HERO;
 using HERO.Net;
-using HERO.Net.ResRQuestList;
+using static HERO.Net.ResRQuestList;
 using UnityEngine;
 using UnityEngine.UI;
 

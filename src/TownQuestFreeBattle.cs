@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using HERO;
 using HERO.Net;
-using HERO.Net.ResRQuestList;
+using static HERO.Net.ResRQuestList;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

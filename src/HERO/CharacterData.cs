@@ -1,6 +1,6 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using HERO.Net.Master.MstEnemy;
-using HERO.Net.ResDAcallAnswer;
+using static HERO.Net.Master.MstEnemy;
+using static HERO.Net.ResDAcallAnswer;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using UnityEngine;
-using Mirabex;
 
 namespace HERO
 {
@@ -563,7 +562,7 @@ public class CommonIcon : HERO.EventBonusViewBase, UnityEngine.EventSystems.IPoi
             this.DidLongTap();
         });
 
-        ButtonEx button_ex = GetComponent<HERO.ButtonEx>();
+        ButtonEx button_ex = GetComponent<ButtonEx>();
 
         if (button_ex)
         {

@@ -1,8 +1,7 @@
 using HERO.Net;
 using HERO.Net.Master;
-using HERO.Net.Master.MstSkill;
+using static HERO.Net.Master.MstSkill;
 using HERO.Net.ServerDefine;
-using HERO.Request;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

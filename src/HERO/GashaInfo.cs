@@ -27,7 +27,7 @@ namespace HERO
 		/// </summary>
 		public void UpdateFrom(Net.ResDGasha res)
 		{
-			for (int i = 0; i < res.GashaList.Count; i++)
+			for (int i = 0; i < res.GashaList.Length; i++)
 			{
 				var temp = GetDataFromID(res.GashaList[i].gasha_id);
 				if (temp != null)

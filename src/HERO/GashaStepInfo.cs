@@ -49,7 +49,7 @@ namespace HERO
 		public void UpdateFrom(Net.ResDGashaStep res)
 		{
 			// Steps missing from the response keep their old state.
-			for (int i = 0; i < res.GashaStepList.Count; i++)
+			for (int i = 0; i < res.GashaStepList.Length; i++)
 			{
 				var temp = GetDataFromCN(res.GashaStepList[i].gasha_cn);
 				if (temp != null)

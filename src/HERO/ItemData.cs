@@ -7,6 +7,23 @@ namespace HERO
 	/// </summary>
 	public class ItemData : HeroContent
 	{
+		// 使用時の処理が決まっているアイテムの CN
+		public enum Kind
+		{
+			AP_Level1 = 6,				// スタミナ回復(小)
+			AP_Level2 = 7,				// スタミナ回復(中)
+			AP_Full = 8,				// スタミナ全回復
+			XCrisisItemLimitOne = 9,	// Xエナジー回復
+			PoliceRadioLimited = 10,	// 警察無線(ヘルプクエスト更新)
+			PoliceRadio = 11,			// 派遣を終了
+		}
+
+		// 効果で呼ぶアイテムの CN
+		public enum ItemEffectType
+		{
+			POLICEWIRELESS = (int)Kind.PoliceRadioLimited,
+		}
+
 		private Net.ResDItem.Item m_resItemData;
 		private Net.Master.MstItem.Item m_mstItemData;
 		private int _count;

@@ -1,10 +1,9 @@
 using System;
 using UnityEngine;
-using Mirabex;
 
 namespace HERO
 {
-public class ItemDetailPopUp : HERO.UIBase
+public class ItemDetailPopUp : UIBase
 {
     /// <summary>
     /// The callback runs before the popup destroys itself.

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
 using HERO.Net;
 using HERO.Net.Master;
-using HERO.Net.Master.MstModel;
-using HERO.Net.Master.MstPrice;
+using static HERO.Net.Master.MstModel;
+using static HERO.Net.Master.MstPrice;
 
 namespace HERO
 {

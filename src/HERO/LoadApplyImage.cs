@@ -1,12 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using Mirabex;
 using System;
 
 namespace HERO
 {
-public class LoadApplyImage : HERO.UIBase
+public class LoadApplyImage : UIBase
 {
 
     /// <summary>

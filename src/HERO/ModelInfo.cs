@@ -1,8 +1,8 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using HERO.Net;
 using HERO.Net.Master;
-using HERO.Net.Master.MstChar;
-using HERO.Net.Master.MstModel;
+using static HERO.Net.Master.MstChar;
+using static HERO.Net.Master.MstModel;
 using System.Collections.Generic;
 
 namespace HERO

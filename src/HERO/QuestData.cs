@@ -8,6 +8,16 @@ namespace HERO
 {
 	public static class QuestData
 	{
+		// クエスト種別(quest_type)
+		public enum QuestType
+		{
+			QUEST_MAIN_STORY = (int)Net.NetworkDefine.ContentID.MAIN_QUEST,
+			QUEST_PVP = (int)Net.NetworkDefine.ContentID.FREE_BATTLE,
+			QUEST_FREE_AGENT = (int)Net.NetworkDefine.ContentID.FREE_AGENT,
+			QUEST_SPECTRUM_PRO = (int)Net.NetworkDefine.ContentID.EX_GET,
+			QUEST_RANDOM_PRO = (int)Net.NetworkDefine.ContentID.EX_COIN,
+		}
+
 		/// <summary>
 		/// クエストタイプ、グループIDからクエストデータを取得する.
 		/// </summary>

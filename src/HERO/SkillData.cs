@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using HERO.Net.Master.MstSkill;
+using static HERO.Net.Master.MstSkill;
 
 namespace HERO
 {
@@ -9,6 +9,19 @@ namespace HERO
     /// </summary>
     public class SkillData
     {
+        // Kind の値(int のまま比べる): 3 は必殺技(SP 全消費)、2 は SP 半分の技
+        public static class KindEnum
+        {
+            public const int SPHALF = 2;
+            public const int SPMAX = 3;
+        }
+
+        // ActivateType の値(int のまま比べる): 0 は条件なしのパッシブ
+        public static class ActivateTypeEnum
+        {
+            public const int Passive = 0;
+        }
+
         // 保持変数
         public float EffectValue = 0;
         /// <summary>

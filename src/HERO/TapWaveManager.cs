@@ -1,10 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Mirabex;
 
 namespace HERO
 {
-public class TapWaveManager : HERO.UIBase
+public class TapWaveManager : UIBase
 {
     private void Awake()
     {

@@ -1,6 +1,6 @@
 using System;
 using HERO.Net;
-using HERO.Net.Master.MstUser;
+using static HERO.Net.Master.MstUser;
 using UnityEngine;
 
 namespace HERO

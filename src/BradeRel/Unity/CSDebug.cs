@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Diagnostics;
-using CS.Helper;
 
 namespace BradeRel.Unity
 {

@@ -1,4 +1,3 @@
-using CS.Common;
 using UnityEngine;
 using BradeRel.Unity;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using BradeRel.Unity;
-using CS.Helper;
 
 
 namespace BradeRel.Unity

@@ -22,6 +22,22 @@ namespace HERO.Net
         public static readonly int PlatformID = 2; //1:iOS	2:Android
         public static readonly string DeviceType = "Android";
 
+        /// <summary>コンテンツID(クエストの quest_type)</summary>
+        public enum ContentID
+        {
+            MAIN_QUEST       = 10,  // メインクエスト
+            FREE_BATTLE      = 20,  // おつかい
+            FREE_AGENT       = 21,  // 伝言
+            WEEKLY_RECOMMEND = 30,  // 週替りALL
+            WEEKLY_SP        = 31,  // 週替り冒険の書
+            WEEKLY_EQUIP     = 32,  // 週替り道具袋
+            WEEKLY_PHANTOM   = 33,  // 週替り幻の種
+            EX_GET           = 40,  // EX クリスタルのかけら
+            EX_COIN          = 41,  // EX ゴールドコイン
+            EVENT_QUEST      = 50,  // イベント
+            RAID             = 100, // レイド
+        }
+
         public const float REQUEST_TIME_OUT_SECONDES = 60.0f;
 	    /// <summary>
 	    /// Number of retries allowed after the first attempt; at least 1.

@@ -9,6 +9,12 @@ namespace HERO.Net.Master {
 		public MstChar() {
 		}
 
+		// 陣営 (Char.position)
+		public static class Position {
+			public const int HEROS = 1;		// ヒーロー
+			public const int VILLAIN = 2;	// ヴィラン
+		}
+
 		/// <summary>
 		/// char_cn is an ObscuredInt, so it is cast to int before comparing; returns null when no
 		/// row matches.

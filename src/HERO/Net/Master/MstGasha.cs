@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using NetworkUtil;
+using static HERO.Net.NetworkUtil;
 
 namespace HERO.Net.Master {
 	public class MstGasha : MasterDataMember {

@@ -11,7 +11,9 @@ namespace HERO.Net.ServerDefine
             None = 0,
             Shop = 1,
             Exchange = 2,
-            Limited = 3
+            Limited = 3,
+            SHOP = Shop,
+            EXCHANGE = Exchange,
         }
 
         /// <summary>

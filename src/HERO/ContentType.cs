@@ -1,0 +1,12 @@
+namespace HERO
+{
+	// コンテンツ種別(content_type)。HeroContent / MstContentBase の ContentType と同じ値
+	public enum ContentType
+	{
+		HeroSoul = 10,
+		Pay = HeroSoul,	// 英雄魂(PayMoney)での支払い
+		Item = 30,
+		Model = 40,
+		Energy = 50,
+	}
+}

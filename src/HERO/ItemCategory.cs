@@ -1,0 +1,8 @@
+namespace HERO
+{
+	// 種類ごとに決まったアイテムの CN
+	public enum ItemCategory
+	{
+		AssemblePoint = 3,		// 組織ポイント
+	}
+}

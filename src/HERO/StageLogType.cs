@@ -1,0 +1,10 @@
+namespace HERO
+{
+	// バトルログの種類
+	public enum StageLogType
+	{
+		LogAttack,
+		LogActiveSkill,
+		LogCharacterSkill,
+	}
+}

@@ -1,0 +1,29 @@
+/// <summary>
+/// マスタデータの値に付けた名前 (int のまま比較・引数に使う)
+/// </summary>
+public static class MasterDataDefineLabel
+{
+	// アイテム CN
+	public static class ItemCN
+	{
+		public const int KEYCODE = 2;		// 鍵
+	}
+
+	// 通貨 (報酬の content_cn)
+	public static class CoinType
+	{
+		public const int App = 1;			// ヒーローコイン
+	}
+
+	// キャンペーン種別 (MstCampaign.Campaign.type)
+	public static class CampaignType
+	{
+		public const int EXP = (int)HERO.CampaignType.RankExp;
+	}
+
+	// クエスト種別 (quest_type)
+	public static class QuestType
+	{
+		public const int FREE = (int)HERO.Net.NetworkDefine.ContentID.FREE_AGENT;	// 自主クエスト(派遣)
+	}
+}

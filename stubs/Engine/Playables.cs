@@ -1,0 +1,277 @@
+// Stand-in for Unity's engine: Playables (director, playables, behaviours); no graph is evaluated.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Playables
+{
+    public enum PlayState
+    {
+        Paused,
+        Playing,
+        Delayed
+    }
+
+    public enum DirectorWrapMode
+    {
+        Hold,
+        Loop,
+        None
+    }
+
+    public enum DirectorUpdateMode
+    {
+        DSPClock,
+        GameTime,
+        UnscaledGameTime,
+        Manual
+    }
+
+    public struct FrameData
+    {
+        public float deltaTime { get; internal set; }
+    }
+
+    public abstract class PlayableBehaviour
+    {
+        public virtual void OnGraphStart(Playable playable) { }
+        public virtual void OnGraphStop(Playable playable) { }
+        public virtual void OnPlayableCreate(Playable playable) { }
+        public virtual void OnPlayableDestroy(Playable playable) { }
+        public virtual void OnBehaviourPlay(Playable playable, FrameData info) { }
+        public virtual void OnBehaviourPause(Playable playable, FrameData info) { }
+        public virtual void PrepareFrame(Playable playable, FrameData info) { }
+        public virtual void ProcessFrame(Playable playable, FrameData info, object playerData) { }
+
+        internal PlayableBehaviour Clone()
+        {
+            return (PlayableBehaviour)MemberwiseClone();
+        }
+    }
+
+    internal class PlayableNode
+    {
+        public PlayableBehaviour behaviour;
+        public Playable[] inputs;
+        public float[] weights;
+        public double time;
+        public double duration = double.MaxValue;
+    }
+
+    public struct PlayableHandle
+    {
+        internal PlayableNode node;
+    }
+
+    public interface IPlayable
+    {
+        PlayableHandle GetHandle();
+    }
+
+    public struct Playable : IPlayable
+    {
+        private PlayableHandle m_handle;
+
+        internal Playable(PlayableHandle handle)
+        {
+            m_handle = handle;
+        }
+
+        public static Playable Null { get { return new Playable(); } }
+
+        public PlayableHandle GetHandle()
+        {
+            return m_handle;
+        }
+    }
+
+    public struct ScriptPlayable<T> : IPlayable where T : PlayableBehaviour, new()
+    {
+        private PlayableHandle m_handle;
+
+        public static ScriptPlayable<T> Create(PlayableGraph graph, int inputCount = 0)
+        {
+            return Create(graph, new T(), inputCount, false);
+        }
+
+        public static ScriptPlayable<T> Create(PlayableGraph graph, T template, int inputCount = 0)
+        {
+            return Create(graph, template ?? new T(), inputCount, template != null);
+        }
+
+        private static ScriptPlayable<T> Create(PlayableGraph graph, T behaviour, int inputCount, bool clone)
+        {
+            var node = new PlayableNode();
+            node.behaviour = clone ? behaviour.Clone() : behaviour;
+            node.inputs = new Playable[inputCount];
+            node.weights = new float[inputCount];
+            var playable = new ScriptPlayable<T>();
+            playable.m_handle.node = node;
+            node.behaviour.OnPlayableCreate(playable);
+            return playable;
+        }
+
+        public PlayableHandle GetHandle()
+        {
+            return m_handle;
+        }
+
+        public T GetBehaviour()
+        {
+            return m_handle.node == null ? null : (T)m_handle.node.behaviour;
+        }
+
+        public static implicit operator Playable(ScriptPlayable<T> playable)
+        {
+            return new Playable(playable.m_handle);
+        }
+
+        public static explicit operator ScriptPlayable<T>(Playable playable)
+        {
+            PlayableNode node = playable.GetHandle().node;
+            if (node != null && !(node.behaviour is T))
+            {
+                throw new InvalidCastException("The playable does not hold a " + typeof(T).Name);
+            }
+            var result = new ScriptPlayable<T>();
+            result.m_handle.node = node;
+            return result;
+        }
+    }
+
+    public static class PlayableExtensions
+    {
+        public static int GetInputCount<U>(this U playable) where U : struct, IPlayable
+        {
+            PlayableNode node = playable.GetHandle().node;
+            return node == null ? 0 : node.inputs.Length;
+        }
+
+        public static Playable GetInput<U>(this U playable, int inputPort) where U : struct, IPlayable
+        {
+            return playable.GetHandle().node.inputs[inputPort];
+        }
+
+        public static float GetInputWeight<U>(this U playable, int inputIndex) where U : struct, IPlayable
+        {
+            return playable.GetHandle().node.weights[inputIndex];
+        }
+
+        public static double GetTime<U>(this U playable) where U : struct, IPlayable
+        {
+            PlayableNode node = playable.GetHandle().node;
+            return node == null ? 0 : node.time;
+        }
+
+        public static double GetDuration<U>(this U playable) where U : struct, IPlayable
+        {
+            PlayableNode node = playable.GetHandle().node;
+            return node == null ? 0 : node.duration;
+        }
+    }
+
+    public struct PlayableGraph
+    {
+        private IExposedPropertyTable m_resolver;
+
+        internal PlayableGraph(IExposedPropertyTable resolver)
+        {
+            m_resolver = resolver;
+        }
+
+        public IExposedPropertyTable GetResolver()
+        {
+            return m_resolver;
+        }
+    }
+
+    public struct PlayableBinding
+    {
+        public string streamName { get; set; }
+        public Object sourceObject { get; set; }
+        public Type sourceBindingType { get; set; }
+    }
+
+    public abstract class PlayableAsset : ScriptableObject
+    {
+        public abstract Playable CreatePlayable(PlayableGraph graph, GameObject owner);
+
+        public virtual double duration { get { return double.PositiveInfinity; } }
+
+        public virtual IEnumerable<PlayableBinding> outputs { get { return new PlayableBinding[0]; } }
+    }
+
+    public class PlayableDirector : Behaviour, IExposedPropertyTable
+    {
+        private Dictionary<Object, Object> m_bindings = new Dictionary<Object, Object>();
+        private Dictionary<PropertyName, Object> m_references = new Dictionary<PropertyName, Object>();
+
+        public PlayableAsset playableAsset { get; set; }
+        public DirectorWrapMode extrapolationMode { get; set; }
+        public DirectorUpdateMode timeUpdateMode { get; set; }
+        public double time { get; set; }
+        public PlayState state { get; private set; }
+
+        public double duration
+        {
+            get { return playableAsset == null ? 0 : playableAsset.duration; }
+        }
+
+        public void Play()
+        {
+            if (playableAsset != null)
+            {
+                state = PlayState.Playing;
+            }
+        }
+
+        public void Stop()
+        {
+            state = PlayState.Paused;
+            time = 0;
+        }
+
+        public void SetGenericBinding(Object key, Object value)
+        {
+            m_bindings[key] = value;
+        }
+
+        public void SetReferenceValue(PropertyName id, Object value)
+        {
+            m_references[id] = value;
+        }
+
+        public Object GetReferenceValue(PropertyName id, out bool idValid)
+        {
+            Object value;
+            idValid = m_references.TryGetValue(id, out value);
+            return value;
+        }
+
+        // Advances the time while playing; at the end it holds, loops or stops per extrapolationMode.
+        private void Update()
+        {
+            if (state != PlayState.Playing)
+            {
+                return;
+            }
+            time += timeUpdateMode == DirectorUpdateMode.UnscaledGameTime ? Time.unscaledDeltaTime : Time.deltaTime;
+            double end = duration;
+            if (time < end)
+            {
+                return;
+            }
+            if (extrapolationMode == DirectorWrapMode.Hold)
+            {
+                time = end;
+            }
+            else if (extrapolationMode == DirectorWrapMode.Loop)
+            {
+                time = end > 0 ? time % end : 0;
+            }
+            else
+            {
+                Stop();
+            }
+        }
+    }
+}
