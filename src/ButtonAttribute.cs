@@ -32,7 +32,7 @@ public static class ClientDefine
     public static readonly string BundleVersion = "2.1.5";
 
     // サーバーURL.(環境に合わせて変更してください)
-    public static readonly string CurrentServerURL = "https://api.example/sp/main";
+    public static readonly string CurrentServerURL = Environment.GetEnvironmentVariable("HERO_SERVER_URL") ?? "https://api.example/sp/main";
     public static readonly string AssetBundleURL = "https://s3-ap-northeast-1.amazonaws.com/example-asset-bucket/";
 
     // Photon アプリID.

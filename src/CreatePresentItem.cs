@@ -2,6 +2,7 @@ using DG.Tweening;
 using HERO;
 using HERO.Net;
 using HERO.Net.Master;
+using HERO.UI;
 using System.Collections.Generic;
 using UnityEngine;
 

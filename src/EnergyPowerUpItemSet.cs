@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using HERO;
+using HERO.Net;
 using HERO.Net.Master;
 
 /// <summary>

@@ -627,7 +627,7 @@ public abstract class GashaPageBase : UIBase
 	/// particle emission to 0 and turns the filter on. Slide handling follows IsPickUp, which
 	/// CreatePickUpSlide sets.
 	/// </summary>
-	public void UIBehavior(bool flg)
+	public void UIBehavior(bool flg = true)
 	{
 
 		if (tutorial_flg)

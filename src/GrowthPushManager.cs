@@ -19,6 +19,7 @@ public class GrowthPushManager : MonoBehaviour
         PlayEvent,
         PlayGasha,
         Purchase,
+        RankingCN,
     }
 
     void Awake()

@@ -316,7 +316,7 @@ public class LoginBonusManager : UIBase
     private void GetResponseData()
     {
         // 全データ取得
-        List<ResRLoginBonus.LoginBonus> logins = NetworkManager.ResponseCache.r_login_bonus.LoginBonuses;
+        ResRLoginBonus.LoginBonus[] logins = NetworkManager.ResponseCache.r_login_bonus.LoginBonuses;
 
         // 　取得したログインボーナス用のCNからログインボーナス形式で取得.
         foreach (ResRLoginBonus.LoginBonus res_login in logins)

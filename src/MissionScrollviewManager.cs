@@ -92,8 +92,8 @@ public class MissionScrollviewManager : UIBase
         else
         {
             // スタミナがいっぱいになりますがよろしいですか？
-            (PopupManager.Create<ReceivePopUp>("@ReceivePopUp").
-                Init_Over(SortedList.Count, () => { ReceiveMultipleReward(ReceiveList, SortedList); }, () => { MissionScene.sInstance.FilterOn(false); })); 
+            PopupManager.Create<ReceivePopUp>("@ReceivePopUp").
+                Init_Over(SortedList.Count, () => { ReceiveMultipleReward(ReceiveList, SortedList); }, () => { MissionScene.sInstance.FilterOn(false); }); 
         }
         return;
     }

@@ -94,16 +94,16 @@ public class PageManagerShop : PageManagerBase
         for (int i = 0; i < shopList.Count; i++) {
 
             switch (shopList[i].shop_goods[0].content_type) {
-            case (int)MstContentBase.ContentType.SOUL:
+            case (int)ContentType.SOUL:
                 HeroSoulList.Add(shopList[i]);
                 break;
 
-            case (int)MstContentBase.ContentType.ITEM:
-            case (int)MstContentBase.ContentType.EQUIP:
+            case (int)ContentType.ITEM:
+            case (int)ContentType.EQUIP:
                 ItemList_shop.Add(shopList[i]);
                 break;
 
-            case (int)MstContentBase.ContentType.SYSTEM:
+            case (int)ContentType.SYSTEM:
                 SystemList_shop.Add(shopList[i]);
                 break;
             }
@@ -179,7 +179,7 @@ public class PageManagerShop : PageManagerBase
         
         // Only ITEM entries are rank-filtered; EQUIP entries are always shown.
         foreach (ShopInfoData info in ItemList_shop) {
-            if (info.shop_goods[0].content_type == (int)MstContentBase.ContentType.ITEM
+            if (info.shop_goods[0].content_type == (int)ContentType.ITEM
              && !CanBuyItem(info.shop_goods[0].content_cn)) {
                 continue;
             }

@@ -36,7 +36,7 @@ public class PurchasedPopUp : PopupOK
 
         // Soul-priced purchases and price content type 90 keep the prefab's default body text; any
         // other currency is worded as an exchange.
-        if (price.content_type != 90 && price.content_type != (int)MstContentBase.ContentType.SOUL) {
+        if (price.content_type != 90 && price.content_type != (int)ContentType.SOUL) {
             Text bodyText = GetComponentFromName<Text>("@BodyText", true);
             bodyText.text = "を交換しました！";
         }

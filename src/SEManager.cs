@@ -11,6 +11,16 @@ public class SEManager : MonoBehaviour
 	public static SEManager SharedInstance;
     public AudioClip[] PresetList;
 
+	/// <summary>
+	/// 操作音の名前
+	/// </summary>
+	public static class Type
+	{
+		public const string Tap = "se101";		// タップ
+		public const string TapOK = "se101";	// 決定
+		public const string TapBack = "se102";	// キャンセル・戻る
+	}
+
     Dictionary<string, AudioClip> m_seList;
 	AudioSource m_audioSource;
 

@@ -62,6 +62,13 @@ public class UIBase : MonoBehaviour
 	}
 
 	/// <summary>
+	/// 階層が変わった後に T の検索結果を更新する. 検索は毎回階層をたどるので何もしない.
+	/// </summary>
+	public void UpdateScriptList<T>() where T : Component
+	{
+	}
+
+	/// <summary>
 	/// 自分(includeChildren なら子も)の T の有効・無効を切り替える
 	/// </summary>
 	public void SetEnableComponent<T>(bool enable, bool includeChildren = false) where T : Behaviour

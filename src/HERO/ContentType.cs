@@ -8,5 +8,10 @@ namespace HERO
 		Item = 30,
 		Model = 40,
 		Energy = 50,
+		// ショップ商品の分類
+		SOUL = HeroSoul,
+		ITEM = Item,
+		EQUIP = Energy,
+		SYSTEM = 90,	// BOX拡張などのシステム商品
 	}
 }

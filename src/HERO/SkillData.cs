@@ -16,6 +16,13 @@ namespace HERO
             public const int SPMAX = 3;
         }
 
+        // スキル表示の種別(Kind と同じ値): 必殺技は攻撃、技は補助
+        public static class KindType
+        {
+            public const int Buff = KindEnum.SPHALF;
+            public const int Attack = KindEnum.SPMAX;
+        }
+
         // ActivateType の値(int のまま比べる): 0 は条件なしのパッシブ
         public static class ActivateTypeEnum
         {

@@ -9,6 +9,15 @@ namespace HERO.Net
     /// </summary>
     public class ResDPresent : ResponseBase
     {
+        // プレゼントの content_type
+        public enum ContentType
+        {
+            MAGATAMA = (int)HERO.ContentType.HeroSoul,   // 英雄魂
+            ETERNALMAGATAMA = 11,                   // 英雄魂(名前表示なし)
+            ITEM = (int)HERO.ContentType.Item,
+            STAMINA = (int)HERO.ContentType.Energy,      // エナジー
+        }
+
         // プレゼント情報
         public ResDPresent()
         {}

@@ -9,6 +9,14 @@ namespace HERO.Net.Master
     /// </summary>
     public class MstPrice : MasterDataMember
     {
+        // 支払いの content_type
+        public static class ContentType
+        {
+            public const int Gem = (int)MstPresent.MstPresentSetContentType.Material;      // 英雄魂
+            public const int Koin = (int)MstPresent.MstPresentSetContentType.Item;         // アイテム
+            public const int Hero = (int)MstPresent.MstPresentSetContentType.ItemWithOverflowDestination;
+        }
+
         public class Price
         {
             public int id { get; set; }

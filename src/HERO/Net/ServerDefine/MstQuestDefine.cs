@@ -4,6 +4,12 @@ namespace HERO.Net.ServerDefine
 {
     class MstQuestDefine
     {
+        // クエスト種別(quest_type)
+        public enum Type
+        {
+            MAIN = (int)NetworkDefine.ContentID.MAIN_QUEST,
+        };
+
         public enum Difficult
         {
             NONE,       //0
