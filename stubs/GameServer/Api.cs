@@ -1,0 +1,978 @@
+// Stand-in for the game's server: the API handlers and the in-memory players they change.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LitJson;
+
+namespace HeroServer
+{
+    public partial class GameServer
+    {
+        private static readonly HashSet<string> s_noSession = new HashSet<string>
+        {
+            "Server/info", "Title/info", "System/cacheClear", "Debug", "User/preCreate", "User/create", "User/login",
+            "User/transfer", "takeover/GetTakeoverTargetID", "takeover/StartTakeover",
+        };
+
+        private readonly Dictionary<string, Action<Call>> m_apis = new Dictionary<string, Action<Call>>();
+        private readonly List<User> m_users = new List<User>();
+        private readonly Dictionary<string, User> m_sessions = new Dictionary<string, User>();
+        private readonly Dictionary<string, string> m_createCodes = new Dictionary<string, string>();
+        private readonly Random m_random = new Random(1);
+
+        private void RegisterApis()
+        {
+            Action<Call> plain = c => { };
+            foreach (string name in new[] { "Title/info", "System/cacheClear", "Debug", "Shop/history" })
+            {
+                m_apis[name] = plain;
+            }
+            m_apis["Server/info"] = c => c.Add("m_client", J.Obj("client_version", J.Int(c.P, "client_version"), "api_url", BaseUrl,
+                "takeover_url", BaseUrl, "assets_url", AssetsUrl, "photon_app_id", "", "photon_server_address", ""));
+            m_apis["Master/info"] = c => MasterInfo(c, false);
+            m_apis["Master/infoS3"] = c => MasterInfo(c, true);
+            m_apis["User/preCreate"] = PreCreate;
+            m_apis["User/create"] = Create;
+            m_apis["User/login"] = Login;
+            m_apis["User/name"] = c => { c.U.Name = J.Str(c.P, "name") ?? string.Empty; c.Add("d_user", c.U.DUser()); };
+            m_apis["User/birthday"] = c => { c.U.Birthday = J.Str(c.P, "birthday"); c.Add("d_user", c.U.DUser()); };
+            m_apis["User/passwd"] = c => c.U.TransferPass = J.Str(c.P, "user_passwd");
+            m_apis["User/transfer"] = Transfer;
+            m_apis["takeover/GetTakeoverTargetID"] = c => { throw new Warning("war_tak_003", "引継ぎ対象が見つかりません。"); };
+            m_apis["takeover/StartTakeover"] = c => c.Add("r_takeover", J.Obj("result", -1));
+            m_apis["Tutorial/info"] = c => c.Add("d_tutorial", c.U.DTutorial());
+            m_apis["Tutorial/save"] = TutorialSave;
+            m_apis["Home/Info"] = Home;
+            m_apis["Assets/info"] = AssetsInfo;
+            m_apis["Acall/info"] = c => c.Add("d_acall_help", J.Obj("generate_time", User.Time(DateTime.Now), "help_info", J.Arr()));
+            m_apis["Acall/answer"] = c => c.Add("d_item", c.U.DItem());
+            m_apis["Team/info"] = c => c.Add("d_team", c.U.DTeam());
+            m_apis["Team/build"] = TeamBuild;
+            m_apis["Team/main"] = TeamMain;
+            m_apis["Model/into"] = c => Sections(c, "d_model", "d_char");
+            m_apis["Model/unlock"] = ModelUnlock;
+            m_apis["Model/rarityUp"] = ModelRarityUp;
+            m_apis["Energy/powerUp"] = EnergyPowerUp;
+            m_apis["Energy/rankUp"] = EnergyRankUp;
+            m_apis["Energy/limitUp"] = c => { TakeMaterials(c, new[] { J.Int(c.P, "material_energy_id") }, J.Int(c.P, "base_energy_id")); Sections(c, "d_energy"); };
+            m_apis["Energy/skillUp"] = EnergySkillUp;
+            m_apis["Energy/protect"] = EnergyProtect;
+            m_apis["Assets/sell"] = AssetsSell;
+            m_apis["Item/consume"] = ItemConsume;
+            m_apis["Gasha/info"] = c => { c.Add("d_gasha", c.U.DGasha(m_data)); c.Add("d_gasha_step", J.Arr()); };
+            m_apis["Gasha/draw"] = GashaDraw;
+            m_apis["Shop/info"] = c => c.Add("r_shop_list", ShopList(c.U));
+            m_apis["Shop/buy"] = ShopBuy;
+            m_apis["Shop/purchaseCheck"] = c => c.Add("r_purchase_check", J.Obj("birthday_regist", c.U.Birthday == null ? 0 : 1,
+                "buy_enable", 1, "purchase_enable", 1, "adult", 1, "hold_enable", c.U.Paid < 9999 ? 1 : 0));
+            // The receipt comes encrypted with the client's key, so nothing is granted from it.
+            m_apis["Shop/purchaseAndroid"] = c => Sections(c, "d_vmoney");
+            m_apis["Shop/purchaseIOS"] = c => Sections(c, "d_vmoney");
+            m_apis["Present/info"] = c => c.Add("d_present", c.U.DPresent());
+            m_apis["Present/receive"] = PresentReceive;
+            m_apis["Mission/info"] = c => c.Add("r_mission_list", MissionList(c.U));
+            m_apis["Mission/receive"] = MissionReceive;
+            m_apis["Quest/info"] = c => c.Add("r_quest_list", QuestList(c.U));
+            foreach (string name in new[] { "Quest/battleStart", "ExBattle/start", "FRaid/start", "Quest/agentStart" })
+            {
+                m_apis[name] = QuestStart;
+            }
+            foreach (string name in new[] { "Quest/battleRetry", "ExBattle/retry" })
+            {
+                m_apis[name] = QuestRetry;
+            }
+            foreach (string name in new[] { "Quest/battleEnd", "ExBattle/end", "FRaid/end" })
+            {
+                m_apis[name] = QuestEnd;
+            }
+            m_apis["Quest/agentEnd"] = c => { c.Add("r_quest_result", J.Arr()); Sections(c, "d_user"); };
+            m_apis["Follow/info"] = c => c.Add("r_follow_list", FollowList(c.U));
+            m_apis["Follow/search"] = FollowSearch;
+            m_apis["Follow/follow"] = c => Follow(c, true);
+            m_apis["Follow/unfollow"] = c => Follow(c, false);
+            foreach (string name in new[] { "Ranking/realtime", "Ranking/fixed", "Ranking/history" })
+            {
+                m_apis[name] = Ranking;
+            }
+        }
+
+        // Adds the named player sections in the order given.
+        private void Sections(Call c, params string[] names)
+        {
+            foreach (string name in names)
+            {
+                switch (name)
+                {
+                    case "d_user": c.Add(name, c.U.DUser()); break;
+                    case "d_vmoney": c.Add(name, c.U.DVmoney()); break;
+                    case "d_item": c.Add(name, c.U.DItem()); break;
+                    case "d_char": c.Add(name, c.U.DChar()); break;
+                    case "d_model": c.Add(name, c.U.DModel()); break;
+                    case "d_energy": c.Add(name, c.U.DEnergy()); break;
+                    case "d_team": c.Add(name, c.U.DTeam()); break;
+                    case "d_tutorial": c.Add(name, c.U.DTutorial()); break;
+                    case "d_gasha": c.Add(name, c.U.DGasha(m_data)); break;
+                    case "d_present": c.Add(name, c.U.DPresent()); break;
+                }
+            }
+        }
+
+        private static string NewCode()
+        {
+            return Guid.NewGuid().ToString("N");
+        }
+
+        private static Warning Short(string what)
+        {
+            return new Warning("wrn_com_001", what + "が足りません。");
+        }
+
+        #region account
+
+        private void MasterInfo(Call c, bool changedOnly)
+        {
+            List<JsonData> changed = new List<JsonData>();
+            foreach (JsonData t in J.Items(J.Get(c.P, "target")))
+            {
+                string name = "m_" + J.Str(t, "name");
+                if (!m_data.TableNames.Contains(name) || J.Str(t, "ver") == m_data.Ver(name))
+                {
+                    continue;
+                }
+                if (changedOnly)
+                {
+                    changed.Add(J.Obj("name", name));
+                }
+                else
+                {
+                    c.Raw(name, System.Text.Encoding.UTF8.GetString(m_data.Raw(name)));
+                }
+            }
+            if (changedOnly)
+            {
+                c.Add("r_master_changed", J.Arr(changed));
+            }
+        }
+
+        private void PreCreate(Call c)
+        {
+            string code = NewCode();
+            m_createCodes[code] = J.Str(c.P, "endemic_code");
+            c.Add("r_pre_create", J.Obj("create_code", code));
+        }
+
+        private void Create(Call c)
+        {
+            string code = J.Str(c.P, "create_code");
+            if (code == null || !m_createCodes.Remove(code))
+            {
+                throw new Warning("wrn_usr_003", "アカウントを作成できませんでした。");
+            }
+            c.U = NewUser(null, null);
+            c.Add("r_login", J.Obj("login_id", c.U.LoginId, "login_passwd", c.U.Password));
+            Sections(c, "d_user", "d_vmoney");
+        }
+
+        // A login id this server has not issued (the state is in memory) gets a fresh player.
+        private void Login(Call c)
+        {
+            string id = J.Str(c.P, "login_id");
+            string pass = J.Str(c.P, "login_passwd");
+            if (string.IsNullOrEmpty(id) || string.IsNullOrEmpty(pass))
+            {
+                throw new Warning("wrn_usr_001", "ログインできませんでした。");
+            }
+            User u = m_users.FirstOrDefault(x => x.LoginId == id);
+            if (u == null)
+            {
+                u = NewUser(id, pass);
+            }
+            else if (u.Password != pass)
+            {
+                throw new Warning("wrn_usr_001", "ログインできませんでした。");
+            }
+            c.U = u;
+            DateTime now = DateTime.Now;
+            List<JsonData> bonuses = new List<JsonData>();
+            if (u.LastLogin.Date != now.Date)
+            {
+                u.LoginDays++;
+                u.AddCount(1);
+                bonuses = LoginBonus(c, now);
+            }
+            u.LastLogin = now;
+            string session = NewCode();
+            m_sessions[session] = u;
+            c.Add("d_session", J.Obj("session_id", session));
+            c.Add("r_login", J.Obj("login_id", u.LoginId, "login_passwd", u.Password));
+            Sections(c, "d_user", "d_vmoney");
+            if (bonuses.Count > 0)
+            {
+                c.Add("r_login_bonus", J.Arr(bonuses));
+            }
+        }
+
+        // Each running login bonus gives the reward of the day in its cycle as a present.
+        private List<JsonData> LoginBonus(Call c, DateTime now)
+        {
+            List<JsonData> list = new List<JsonData>();
+            foreach (JsonData b in m_data.Rows("m_login_bonus", "login_bonus"))
+            {
+                DateTime t;
+                if ((J.Str(b, "start_time") != null && DateTime.TryParse(J.Str(b, "start_time"), out t) && t > now) ||
+                    (J.Str(b, "end_time") != null && DateTime.TryParse(J.Str(b, "end_time"), out t) && t < now))
+                {
+                    continue;
+                }
+                int cn = J.Int(b, "login_bonus_cn");
+                List<JsonData> rewards = m_data.Rows("m_login_bonus", "login_bonus_reward").Where(r => J.Int(r, "login_bonus_cn") == cn && J.Int(r, "pattern") == 1).ToList();
+                if (rewards.Count == 0)
+                {
+                    continue;
+                }
+                int no = (c.U.LoginDays - 1) % rewards.Max(r => J.Int(r, "no")) + 1;
+                foreach (JsonData r in rewards.Where(r => J.Int(r, "no") == no))
+                {
+                    AddPresent(c.U, J.Int(r, "content_type"), J.Int(r, "content_cn"), J.Int(r, "num"), J.Str(b, "title") + " " + no + "日目", "ログインボーナス");
+                }
+                list.Add(J.Obj("login_bonus_cn", cn, "login_time", User.Time(now), "pattern", 1, "no", no));
+            }
+            return list;
+        }
+
+        private void Transfer(Call c)
+        {
+            string id = J.Str(c.P, "user_id");
+            string pass = J.Str(c.P, "user_passwd");
+            User u = m_users.FirstOrDefault(x => x.UserId == id && x.TransferPass != null && x.TransferPass == pass);
+            if (u == null)
+            {
+                throw new Warning("wrn_usr_002", "ユーザーIDまたは引継ぎコードが違います。");
+            }
+            u.TransferPass = null;
+            c.Add("r_login", J.Obj("login_id", u.LoginId, "login_passwd", u.Password));
+        }
+
+        private User NewUser(string loginId, string password)
+        {
+            JsonData start = m_data.Settings["start"];
+            User u = new User();
+            u.Number = 100001 + m_users.Count;
+            u.UserId = u.Number.ToString();
+            u.LoginId = loginId ?? "hero_" + u.Number + "-" + NewCode();
+            u.Password = password ?? NewCode();
+            u.Free = J.Int(start, "free");
+            u.Paid = J.Int(start, "purchased");
+            u.BoxMax = J.Int(start, "boxmax_energy", 100);
+            u.ExBattle = J.Int(start, "exbattle");
+            u.RaidNow = J.Int(start, "raid");
+            u.SetStamina(J.Int(m_data.Find("m_user", null, "rank", 1), "stamina_max", 50));
+            u.LastLogin = DateTime.MinValue;
+            foreach (JsonData i in J.Items(start["items"]))
+            {
+                u.Items[J.Int(i, "item_cn")] = J.Int(i, "num");
+            }
+            foreach (JsonData m in J.Items(start["models"]))
+            {
+                AddModel(u, (int)m);
+            }
+            foreach (JsonData e in J.Items(start["energies"]))
+            {
+                AddEnergy(u, (int)e, 1, 1);
+            }
+            for (int type = 1; type <= J.Int(start, "teams", 2); type++)
+            {
+                for (int no = 1; no <= J.Int(start, "team_count", 5); no++)
+                {
+                    Team t = new Team { Id = u.NextId(), Type = type, No = no, Name = "チーム" + no, Main = no == 1 ? 1 : 0, Equip = J.Arr() };
+                    for (int pos = 1; pos <= 3; pos++)
+                    {
+                        t.Equip.Add(Equip(pos, no == 1 && pos <= u.Models.Count ? u.Models[pos - 1].Id : 0, null));
+                    }
+                    u.Teams.Add(t);
+                }
+            }
+            m_users.Add(u);
+            return u;
+        }
+
+        private static JsonData Equip(int position, int modelId, JsonData from)
+        {
+            JsonData e = J.Obj("position", position, "model_id", modelId, "attr", J.Int(from, "attr"));
+            foreach (string key in new[] { "skill_energy_id1", "skill_energy_id2", "skill_energy_id3", "equip_energy_id1", "equip_energy_id2",
+                "equip_energy_id3", "equip_energy_id4", "equip_energy_id5", "equip_energy_id6", "equip_energy_id7" })
+            {
+                e[key] = J.Int(from, key);
+            }
+            return e;
+        }
+
+        private void TutorialSave(Call c)
+        {
+            int no = J.Int(c.P, "tutorial_no");
+            if (c.U.Tutorials.Add(no))
+            {
+                JsonData t = m_data.Find("m_tutorial", null, "tutorial_no", no);
+                if (J.Int(t, "num") > 0)
+                {
+                    AddPresent(c.U, J.Int(t, "content_type"), J.Int(t, "content_cn"), J.Int(t, "num"), J.Str(t, "mail_text"), "チュートリアル報酬");
+                }
+            }
+            c.Add("d_tutorial", c.U.DTutorial());
+        }
+
+        // Sent before the master data is loaded too, so only sections that need no master data.
+        private void Home(Call c)
+        {
+            User u = c.U;
+            c.Add("r_home", J.Obj("v_money", u.Free + u.Paid, "g_money", u.ItemCount(1), "present_num", u.Presents.Count(p => p.Type != 100),
+                "mission_clear_num", J.Items(MissionList(u)).Count(m => J.Int(m, "status") == 1),
+                "quest_free", J.Obj("sending", 0, "finished", 0), "ticker", m_data.Settings["ticker"]));
+            c.Add("r_banner", J.Arr());
+            Sections(c, "d_user", "d_vmoney");
+        }
+
+        private void AssetsInfo(Call c)
+        {
+            foreach (JsonData t in J.Items(J.Get(c.P, "target")))
+            {
+                Sections(c, "d_" + J.Str(t, "name"));
+            }
+        }
+
+        #endregion
+
+        #region goods
+
+        // Pays a price row times n: hero souls (free ones first unless content_cn 2 asks for paid ones) or items.
+        private void Pay(User u, JsonData price, int n = 1)
+        {
+            if (price == null)
+            {
+                return;
+            }
+            int type = J.Int(price, "content_type");
+            int cn = J.Int(price, "content_cn");
+            int num = J.Int(price, "num") * n;
+            if (type == 10)
+            {
+                int free = cn == 2 ? 0 : Math.Min(u.Free, num);
+                if (free + u.Paid < num)
+                {
+                    throw Short("英雄魂");
+                }
+                u.Free -= free;
+                u.Paid -= num - free;
+            }
+            else if (type == 30)
+            {
+                if (u.ItemCount(cn) < num)
+                {
+                    throw Short(J.Str(m_data.Item(cn), "name") ?? "アイテム");
+                }
+                u.Items[cn] = u.ItemCount(cn) - num;
+            }
+        }
+
+        // Gives content to the player; what does not fit (limits, owned characters, a full box) goes to r_overflow.
+        private void Grant(Call c, int type, int cn, int num, int? level = null, int? skillLv = null)
+        {
+            User u = c.U;
+            int over = 0;
+            switch (type)
+            {
+                case 1:
+                    AddExp(u, num);
+                    break;
+                case 10:
+                    int souls = Math.Min(num, Math.Max(0, 9999 - u.Free));
+                    u.Free += souls;
+                    over = num - souls;
+                    break;
+                case 30:
+                    int limit = J.Int(m_data.Item(cn), "limit_num");
+                    int items = limit > 0 ? Math.Min(num, Math.Max(0, limit - u.ItemCount(cn))) : num;
+                    u.Items[cn] = u.ItemCount(cn) + items;
+                    over = num - items;
+                    break;
+                case 40:
+                    over = num;
+                    if (u.Models.All(m => m.Cn != cn) && m_data.Model(cn) != null)
+                    {
+                        AddModel(u, cn);
+                        over--;
+                    }
+                    break;
+                case 50:
+                    for (int i = 0; i < num; i++)
+                    {
+                        if (u.Energies.Count >= u.BoxMax)
+                        {
+                            over = num - i;
+                            break;
+                        }
+                        AddEnergy(u, cn, level ?? 1, skillLv ?? 1);
+                    }
+                    break;
+            }
+            if (over > 0)
+            {
+                c.Overflow.Add(J.Obj("content_type", type, "content_cn", cn, "num", over, "status", 1, "level", level, "skill_lv", skillLv));
+            }
+        }
+
+        private void AddModel(User u, int cn)
+        {
+            u.Models.Add(new Model { Id = u.NextId(), Cn = cn, Obtained = User.Time(DateTime.Now) });
+            int charCn = J.Int(m_data.Model(cn), "char_cn");
+            if (charCn != 0 && u.Chars.All(x => x.Cn != charCn))
+            {
+                u.Chars.Add(new Char { Id = u.NextId(), Cn = charCn });
+            }
+        }
+
+        private static void AddEnergy(User u, int cn, int level, int skillLv)
+        {
+            u.Energies.Add(new Energy { Id = u.NextId(), Cn = cn, Level = level, SkillLv = skillLv, Obtained = User.Time(DateTime.Now) });
+        }
+
+        private void AddExp(User u, int exp)
+        {
+            u.Exp += exp;
+            JsonData next;
+            while ((next = m_data.Find("m_user", null, "rank", u.Rank + 1)) != null && u.Exp >= J.Int(next, "need_exp"))
+            {
+                u.Rank++;
+                u.SetStamina(Math.Max(u.StaminaNow(m_data), J.Int(next, "stamina_max")));
+            }
+        }
+
+        private static void AddPresent(User u, int type, int cn, int num, string message, string reason)
+        {
+            u.Presents.Add(new Present { Id = u.NextId(), Type = type, Cn = cn, Num = num, Message = message ?? string.Empty,
+                Reason = reason, Time = User.Time(DateTime.Now), Level = type == 50 ? (int?)1 : null, SkillLv = type == 50 ? (int?)1 : null });
+        }
+
+        private void GrantSections(Call c)
+        {
+            Sections(c, "d_user", "d_vmoney", "d_item", "d_char", "d_model", "d_energy");
+        }
+
+        private void PresentReceive(Call c)
+        {
+            List<JsonData> results = new List<JsonData>();
+            foreach (JsonData r in J.Items(J.Get(c.P, "present_list")))
+            {
+                int id = J.Int(r, "present_id");
+                Present p = c.U.Presents.FirstOrDefault(x => x.Id == id);
+                if (p == null)
+                {
+                    results.Add(J.Obj("present_id", id, "status", 1));
+                    continue;
+                }
+                c.U.Presents.Remove(p);
+                Grant(c, p.Type, p.Cn, p.Num, p.Level, p.SkillLv);
+                results.Add(J.Obj("present_id", id, "status", 3));
+            }
+            c.Add("r_present_receive", J.Arr(results));
+            GrantSections(c);
+            Sections(c, "d_present");
+        }
+
+        private void GashaDraw(Call c)
+        {
+            User u = c.U;
+            int id = J.Int(c.P, "gasha_id");
+            JsonData g = m_data.Find("m_gasha", "gasha", "id", id);
+            if (g == null)
+            {
+                throw new Warning("wrn_gsh_002", "ガシャが見つかりません。");
+            }
+            int drawn;
+            u.GashaDraws.TryGetValue(id, out drawn);
+            if (J.Has(g, "limit_draw") && drawn >= J.Int(g, "limit_draw"))
+            {
+                throw new Warning("wrn_gsh_002", "このガシャはもう引けません。");
+            }
+            Pay(u, m_data.Price(J.Int(g, "price_cn")));
+            int draws = Math.Max(1, J.Int(g, "draw"));
+            int vouch = J.Int(g, "vouch_draw");
+            List<JsonData> results = new List<JsonData>();
+            for (int i = 0; i < draws; i++)
+            {
+                int lotCn = vouch > 0 && i >= draws - vouch ? J.Int(g, "vouch_lot_cn") : J.Int(g, "lot_cn");
+                List<JsonData> lots = m_data.Rows("m_gasha", "gasha_lot").Where(l => J.Int(l, "lot_cn") == lotCn).ToList();
+                if (lots.Count == 0)
+                {
+                    continue;
+                }
+                JsonData lot = lots[m_random.Next(lots.Count)];
+                int type = J.Int(lot, "content_type");
+                int cn = J.Int(lot, "content_cn");
+                bool isNew = type == 50 ? u.Energies.All(e => e.Cn != cn) : type == 40 && u.Models.All(m => m.Cn != cn);
+                int? level = type == 50 ? (int?)1 : null;
+                Grant(c, type, cn, J.Int(lot, "num"), level, level);
+                results.Add(J.Obj("level", level, "skill_lv", level, "is_new", isNew ? 1 : 0, "content_type", type, "content_cn", cn, "num", J.Int(lot, "num")));
+            }
+            u.GashaDraws[id] = drawn + 1;
+            u.GashaTimes[id] = User.Time(DateTime.Now);
+            u.AddCount(3);
+            c.Add("r_gasha", J.Arr(results));
+            GrantSections(c);
+            Sections(c, "d_gasha");
+        }
+
+        private JsonData ShopList(User u)
+        {
+            return J.Arr(m_data.Rows("m_shop", "shop").Select(s =>
+            {
+                int n;
+                u.ShopBuys.TryGetValue(J.Int(s, "shop_cn"), out n);
+                return J.Obj("shop_cn", J.Int(s, "shop_cn"), "buy_count", n);
+            }));
+        }
+
+        private void ShopBuy(Call c)
+        {
+            User u = c.U;
+            int cn = J.Int(c.P, "shop_cn");
+            int count = Math.Max(1, J.Int(c.P, "change_cnt", 1));
+            JsonData shop = m_data.Find("m_shop", "shop", "shop_cn", cn);
+            if (shop == null)
+            {
+                throw new Warning("wrn_com_001", "商品が見つかりません。");
+            }
+            int bought;
+            u.ShopBuys.TryGetValue(cn, out bought);
+            if (J.Int(shop, "limit_buy") > 0 && bought + count > J.Int(shop, "limit_buy"))
+            {
+                throw new Warning("wrn_com_001", "購入回数の上限に達しています。");
+            }
+            Pay(u, m_data.Price(J.Int(shop, "price_cn")), count);
+            foreach (JsonData goods in m_data.Rows("m_shop", "shop_goods").Where(x => J.Int(x, "shop_cn") == cn))
+            {
+                Grant(c, J.Int(goods, "content_type"), J.Int(goods, "content_cn"), J.Int(goods, "num") * count);
+            }
+            u.ShopBuys[cn] = bought + count;
+            c.Add("r_shop_list", ShopList(u));
+            GrantSections(c);
+        }
+
+        private void ItemConsume(Call c)
+        {
+            User u = c.U;
+            int cn = J.Int(c.P, "item_cn");
+            int num = Math.Max(1, J.Int(J.Get(c.P, "item_params"), "num", 1));
+            JsonData item = m_data.Item(cn);
+            if (item == null || u.ItemCount(cn) < num)
+            {
+                throw Short(J.Str(item, "name") ?? "アイテム");
+            }
+            u.Items[cn] = u.ItemCount(cn) - num;
+            int value = J.Int(item, "effect_val") * num;
+            switch (J.Int(item, "effect_type"))
+            {
+                case 1:
+                    u.SetStamina(u.StaminaNow(m_data) + value);
+                    break;
+                case 2:
+                    u.RaidNow += value;
+                    break;
+            }
+            Sections(c, "d_user", "d_item");
+        }
+
+        #endregion
+
+        #region team, models, energies
+
+        private Team FindTeam(Call c)
+        {
+            int type = J.Int(c.P, "type", 1);
+            int no = J.Int(c.P, "team_no");
+            Team t = c.U.Teams.FirstOrDefault(x => x.Type == type && x.No == no);
+            if (t == null)
+            {
+                throw new Warning("wrn_inp_001", "チームが見つかりません。");
+            }
+            return t;
+        }
+
+        private void TeamBuild(Call c)
+        {
+            Team t = FindTeam(c);
+            if (J.Has(c.P, "name"))
+            {
+                t.Name = J.Str(c.P, "name");
+            }
+            if (J.Has(c.P, "equip"))
+            {
+                t.Equip = J.Arr(J.Items(J.Get(c.P, "equip")).Select(e =>
+                {
+                    int model = J.Int(e, "model_id");
+                    return Equip(J.Int(e, "position"), c.U.Models.Any(m => m.Id == model) ? model : 0, e);
+                }));
+            }
+            c.Add("d_team", c.U.DTeam());
+        }
+
+        private void TeamMain(Call c)
+        {
+            Team main = FindTeam(c);
+            foreach (Team t in c.U.Teams.Where(x => x.Type == main.Type))
+            {
+                t.Main = t == main ? 1 : 0;
+            }
+            c.Add("d_team", c.U.DTeam());
+        }
+
+        private void ModelUnlock(Call c)
+        {
+            int cn = J.Int(c.P, "model_cn");
+            JsonData model = m_data.Model(cn);
+            if (model == null || c.U.Models.Any(m => m.Cn == cn))
+            {
+                throw new Warning("wrn_com_001", "このキャラクターは入手できません。");
+            }
+            Pay(c.U, m_data.Price(J.Int(model, "unlock_price_cn")));
+            AddModel(c.U, cn);
+            Sections(c, "d_vmoney", "d_item", "d_char", "d_model");
+        }
+
+        private void ModelRarityUp(Call c)
+        {
+            int id = J.Int(c.P, "model_id");
+            Model m = c.U.Models.FirstOrDefault(x => x.Id == id);
+            if (m == null || m_data.ModelRarity(m.Cn, m.Rarity + 1) == null)
+            {
+                throw new Warning("wrn_com_001", "これ以上進化できません。");
+            }
+            Pay(c.U, m_data.Price(J.Int(m_data.ModelRarity(m.Cn, m.Rarity), "rar_price_cn")));
+            m.Rarity++;
+            Sections(c, "d_vmoney", "d_item", "d_model");
+        }
+
+        private Energy FindEnergy(User u, int id)
+        {
+            Energy e = u.Energies.FirstOrDefault(x => x.Id == id);
+            if (e == null)
+            {
+                throw new Warning("wrn_inp_001", "カードが見つかりません。");
+            }
+            return e;
+        }
+
+        // Removes material energies (never the base one) and returns them.
+        private List<Energy> TakeMaterials(Call c, IEnumerable<int> ids, int baseId)
+        {
+            List<Energy> taken = ids.Where(id => id != 0 && id != baseId).Distinct().Select(id => FindEnergy(c.U, id)).ToList();
+            foreach (Energy e in taken)
+            {
+                c.U.Energies.Remove(e);
+            }
+            return taken;
+        }
+
+        private void EnergyPowerUp(Call c)
+        {
+            User u = c.U;
+            Energy target = FindEnergy(u, J.Int(c.P, "base_energy_id"));
+            int rarity = m_data.EnergyRarity(target.Cn);
+            List<int> ids = J.Items(J.Get(c.P, "material_energy_list")).Select(x => J.Int(x, "energy_id")).ToList();
+            List<JsonData> items = J.Items(J.Get(c.P, "material_item_list")).ToList();
+            ids.Where(id => id != 0).ToList().ForEach(id => FindEnergy(u, id));
+            foreach (JsonData i in items)
+            {
+                if (u.ItemCount(J.Int(i, "item_cn")) < J.Int(i, "num"))
+                {
+                    throw Short(J.Str(m_data.Item(J.Int(i, "item_cn")), "name") ?? "アイテム");
+                }
+            }
+            Pay(u, m_data.Price(J.Int(m_data.EnergyLevel(rarity, target.Level), "pow_price_cn")), Math.Max(1, ids.Count + items.Count));
+            int exp = 0;
+            foreach (Energy e in TakeMaterials(c, ids, target.Id))
+            {
+                exp += J.Int(m_data.EnergyLevel(m_data.EnergyRarity(e.Cn), e.Level), "material_exp");
+                target.SkillLv += e.Cn == target.Cn ? 1 : 0;
+            }
+            foreach (JsonData i in items)
+            {
+                int cn = J.Int(i, "item_cn");
+                u.Items[cn] = u.ItemCount(cn) - J.Int(i, "num");
+                exp += J.Int(m_data.Item(cn), "effect_val") * J.Int(i, "num");
+            }
+            target.Exp += exp;
+            JsonData next;
+            while ((next = m_data.EnergyLevel(rarity, target.Level + 1)) != null && target.Exp >= J.Int(next, "need_exp"))
+            {
+                target.Level++;
+            }
+            if (J.Int(c.P, "skill_up_item") != 0)
+            {
+                target.SkillLv++;
+            }
+            u.AddCount(4);
+            Sections(c, "d_item", "d_energy");
+        }
+
+        private void EnergyRankUp(Call c)
+        {
+            Energy target = FindEnergy(c.U, J.Int(c.P, "base_energy_id"));
+            JsonData mst = m_data.Energy(target.Cn);
+            if (J.Int(mst, "evo_energy_cn") == 0)
+            {
+                throw new Warning("wrn_com_001", "このカードは進化できません。");
+            }
+            Pay(c.U, m_data.Price(J.Int(mst, "evo_price_cn")));
+            target.Cn = J.Int(mst, "evo_energy_cn");
+            target.Level = 1;
+            target.Exp = 0;
+            Sections(c, "d_item", "d_energy");
+        }
+
+        private void EnergySkillUp(Call c)
+        {
+            Energy target = FindEnergy(c.U, J.Int(c.P, "energy_id"));
+            target.SkillLv += TakeMaterials(c, J.Items(J.Get(c.P, "material_energy_list")).Select(x => J.Int(x, "energy_id")), target.Id).Count;
+            Sections(c, "d_energy");
+        }
+
+        private void EnergyProtect(Call c)
+        {
+            foreach (JsonData x in J.Items(J.Get(c.P, "energy_list")))
+            {
+                FindEnergy(c.U, J.Int(x, "energy_id")).Protect = J.Int(x, "protect");
+            }
+            Sections(c, "d_energy");
+        }
+
+        private void AssetsSell(Call c)
+        {
+            List<int> ids = J.Items(J.Get(c.P, "energy_list")).Select(x => J.Int(x, "energy_id")).ToList();
+            if (ids.Select(id => FindEnergy(c.U, id)).Any(e => e.Protect == 1))
+            {
+                throw new Warning("wrn_com_001", "ロック中のカードは売却できません。");
+            }
+            foreach (Energy e in TakeMaterials(c, ids, 0))
+            {
+                int sales = J.Int(m_data.EnergyLevel(m_data.EnergyRarity(e.Cn), e.Level), "sales_cn");
+                foreach (JsonData s in m_data.Rows("m_sales").Where(r => J.Int(r, "sales_cn") == sales))
+                {
+                    Grant(c, J.Int(s, "content_type"), J.Int(s, "content_cn"), J.Int(s, "num"));
+                }
+            }
+            Sections(c, "d_vmoney", "d_item");
+        }
+
+        #endregion
+
+        #region quests and missions
+
+        private JsonData QuestList(User u)
+        {
+            return J.Arr(m_data.Quests().Select(q =>
+            {
+                int type = J.Int(q, "quest_type");
+                int cn = J.Int(q, "quest_cn");
+                int[] state = u.Quest(type, cn);
+                return J.Obj("quest_type", type, "quest_cn", cn, "quest_no", J.Int(q, "quest_no"), "is_unlock", IsUnlocked(u, q) ? 1 : 0,
+                    "execute_cnt", state[0], "clear_cnt", state[1], "quest_free_info", null);
+            }));
+        }
+
+        private static bool IsUnlocked(User u, JsonData q)
+        {
+            int need = J.Int(q, "unlock_quest_cn");
+            return need == 0 || u.Quests.Any(kv => kv.Key.EndsWith(":" + need, StringComparison.Ordinal) && kv.Value[1] > 0);
+        }
+
+        private JsonData Quest(Call c)
+        {
+            JsonData q = m_data.Quest(J.Int(c.P, "quest_type"), J.Int(c.P, "quest_cn"));
+            if (q == null || !IsUnlocked(c.U, q))
+            {
+                throw new Warning("wrn_qst_007", "クエストが見つかりません。");
+            }
+            return q;
+        }
+
+        // Pays the quest's price: items, raid points for raids, else stamina.
+        private void QuestStart(Call c)
+        {
+            User u = c.U;
+            JsonData q = Quest(c);
+            int type = J.Int(q, "quest_type");
+            JsonData price = m_data.Price(J.Int(q, "price_cn"));
+            int num = J.Int(price, "num");
+            if (J.Int(price, "content_type") == 30)
+            {
+                Pay(u, price);
+            }
+            else if (type == 100)
+            {
+                if (u.RaidNow < num)
+                {
+                    throw Short("ポイント");
+                }
+                u.RaidNow -= num;
+            }
+            else
+            {
+                int stamina = u.StaminaNow(m_data);
+                if (stamina < num)
+                {
+                    throw Short("スタミナ");
+                }
+                u.SetStamina(stamina - num);
+            }
+            u.Quest(type, J.Int(q, "quest_cn"))[0]++;
+            u.BattleType = type;
+            u.BattleCn = J.Int(q, "quest_cn");
+            u.BattleRetry = 0;
+            c.Add("r_retry", J.Obj("now_count", 0, "rest_count", J.Int(q, "retry_cnt", -1)));
+            Sections(c, "d_user", "d_item");
+        }
+
+        private void QuestRetry(Call c)
+        {
+            JsonData q = m_data.Quest(c.U.BattleType, c.U.BattleCn);
+            if (J.Has(q, "retry_cnt") && c.U.BattleRetry >= J.Int(q, "retry_cnt"))
+            {
+                throw new Warning("wrn_com_001", "これ以上コンティニューできません。");
+            }
+            Pay(c.U, J.Obj("content_type", 10, "content_cn", 1, "num", 1));
+            c.U.BattleRetry++;
+            c.Add("r_retry", J.Obj("now_count", c.U.BattleRetry, "rest_count", J.Has(q, "retry_cnt") ? J.Int(q, "retry_cnt") - c.U.BattleRetry : -1));
+            Sections(c, "d_vmoney");
+        }
+
+        // A cleared quest gives its exp, coins and one draw from each of its reward lots.
+        private void QuestEnd(Call c)
+        {
+            User u = c.U;
+            JsonData q = Quest(c);
+            int type = J.Int(q, "quest_type");
+            int cn = J.Int(q, "quest_cn");
+            int clear = J.Int(c.P, "clear") != 0 ? 1 : 0;
+            List<JsonData> rewards = new List<JsonData>();
+            if (clear == 1)
+            {
+                u.Quest(type, cn)[1]++;
+                u.AddCount(2);
+                AddExp(u, J.Int(q, "exp_user"));
+                if (J.Int(q, "reward_coin") > 0)
+                {
+                    Grant(c, 30, 1, J.Int(q, "reward_coin"));
+                    rewards.Add(J.Obj("reward_type", "reward_coin", "content_type", 30, "content_cn", 1, "num", J.Int(q, "reward_coin"), "campaign_rate", 0));
+                }
+                for (int i = 1; i <= 3; i++)
+                {
+                    JsonData lot = m_data.DrawLot(J.Int(q, "reward_lot_cn" + i), m_random);
+                    if (lot != null)
+                    {
+                        Grant(c, J.Int(lot, "content_type"), J.Int(lot, "content_cn"), J.Int(lot, "num"));
+                        rewards.Add(J.Obj("reward_type", "reward_lot_cn" + i, "content_type", J.Int(lot, "content_type"),
+                            "content_cn", J.Int(lot, "content_cn"), "num", J.Int(lot, "num"), "campaign_rate", 0));
+                    }
+                }
+            }
+            u.BattleType = 0;
+            u.BattleCn = 0;
+            c.Add("r_quest_result", J.Arr(new[] { J.Obj("quest_type", type, "quest_cn", cn, "result", clear, "quest_reward", J.Arr(rewards),
+                "ex_battle_ranking", null, "acall_answer", null) }));
+            c.Add("r_quest_list", QuestList(u));
+            GrantSections(c);
+        }
+
+        // Status 0: not achieved, 1: achieved, 2: received. Progress comes from the player's counters.
+        private JsonData MissionList(User u)
+        {
+            return J.Arr(m_data.Rows("m_mission").Select(m =>
+            {
+                int cn = J.Int(m, "mission_cn");
+                int need = Math.Max(1, J.Int(m, "need_cnt"));
+                int progress = Math.Min(need, u.Count(J.Int(m, "need_cnd")));
+                int status = u.MissionsDone.Contains(cn) ? 2 : progress >= need ? 1 : 0;
+                return J.Obj("mission_cn", cn, "status", status, "progress", progress, "limit_time", J.Str(m, "end_time") ?? "0000-00-00");
+            }));
+        }
+
+        private void MissionReceive(Call c)
+        {
+            int cn = J.Int(c.P, "mission_cn");
+            JsonData state = J.Items(MissionList(c.U)).FirstOrDefault(x => J.Int(x, "mission_cn") == cn);
+            if (J.Int(state, "status") != 1)
+            {
+                throw new Warning("wrn_com_001", "このミッションの報酬は受け取れません。");
+            }
+            JsonData m = m_data.Find("m_mission", null, "mission_cn", cn);
+            c.U.MissionsDone.Add(cn);
+            Grant(c, J.Int(m, "content_type"), J.Int(m, "content_cn"), J.Int(m, "num"));
+            c.Add("r_mission_list", MissionList(c.U));
+            GrantSections(c);
+        }
+
+        #endregion
+
+        #region other players
+
+        private JsonData FollowList(User u)
+        {
+            return J.Arr(m_users.Where(o => o != u && (u.Follows.ContainsKey(o.UserId) || o.Follows.ContainsKey(u.UserId))).Select(o => o.FollowEntry(u)));
+        }
+
+        // An unknown id answers one entry without login_time, which the client shows as an invalid user.
+        private void FollowSearch(Call c)
+        {
+            string id = J.Str(c.P, "user_id");
+            User o = m_users.FirstOrDefault(x => x.UserId == id && x != c.U);
+            JsonData entry = o != null ? o.FollowEntry(c.U) : J.Obj("follow_id", null, "status", null, "user_id", id ?? string.Empty,
+                "name", string.Empty, "rank", 0, "login_time", null, "status_time", null, "model_cn", 0);
+            c.Add("r_follow_list", J.Arr(new[] { entry }));
+        }
+
+        private void Follow(Call c, bool follow)
+        {
+            User u = c.U;
+            string id = J.Str(c.P, "user_id");
+            User o = m_users.FirstOrDefault(x => x.UserId == id && x != u);
+            if (o == null)
+            {
+                throw new Warning("wrn_flw_001", "ユーザーが見つかりません。");
+            }
+            if (!follow)
+            {
+                u.Follows.Remove(id);
+            }
+            else if (!u.Follows.ContainsKey(id))
+            {
+                if (u.Follows.Count >= J.Int(m_data.Find("m_user", null, "rank", u.Rank), "follow_max", 20))
+                {
+                    throw new Warning("wrn_flw_002", "これ以上フォローできません。");
+                }
+                u.Follows[id] = User.Time(DateTime.Now);
+            }
+            c.Add("r_follow_list", FollowList(u));
+        }
+
+        // Every player on this server, ordered by rank and exp.
+        private void Ranking(Call c)
+        {
+            List<User> order = m_users.OrderByDescending(x => x.Rank).ThenByDescending(x => x.Exp).ThenBy(x => x.Number).ToList();
+            Func<User, JsonData> entry = x =>
+            {
+                int rank = order.IndexOf(x) + 1;
+                Model leader = x.LeaderModel();
+                int status = J.Int(x.FollowEntry(c.U), "status");
+                return J.Obj("ranking", rank, "ranking_rate", rank * 10000 / order.Count, "name", x.Name, "user_id", x.UserId,
+                    "follow_status", x == c.U ? 0 : status, "ranking_pt", (long)x.Exp, "model_cn", leader == null ? 0 : leader.Cn);
+            };
+            int self = order.IndexOf(c.U);
+            c.Add("r_ranking", J.Obj("ranking_count", order.Count, "ranking_self", entry(c.U), "ranking_up_class", entry(order[Math.Max(0, self - 1)]),
+                "ranking_around", J.Arr(order.Skip(Math.Max(0, self - 5)).Take(11).Select(entry)),
+                "ranking_top", J.Arr(order.Take(10).Select(entry))));
+        }
+
+        #endregion
+    }
+}
