@@ -53,6 +53,12 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            // What was alive before compares equal to null afterwards, as after a reload.
+            foreach (GameObject go in s_objects)
+            {
+                go.m_destroyed = true;
+                go.m_components.ForEach(c => c.m_destroyed = true);
+            }
             s_objects.Clear();
             s_behaviours.Clear();
             s_invokes.Clear();
