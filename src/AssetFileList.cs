@@ -11,8 +11,7 @@ using MiniJSON;
 public class AssetFileList
 {
     /// <summary>
-    /// Stays null when the list was loaded, so Hash only carries a value when Load reported
-    /// failure.
+    /// The MD5 of the list bytes once they have loaded; stays null when Load reported failure.
     /// </summary>
     private string m_hash = null;
 
@@ -25,7 +24,7 @@ public class AssetFileList
     {
         m_dataList = new Dictionary<string, AssetFileData>();
 
-        // Load returns true on failure, so a successful parse returns here and skips hashing.
+        // Load returns true on failure, so a failed parse returns here and skips hashing.
         if (Load(bytes))
         {
             return;

@@ -131,10 +131,9 @@ public class CreateResultImage : UIBase
                     iconComp.Init(new HERO.EnergyData(Result[i].content_cn, Result[i].Level, Result[i].SkillLv),null);
                     iconComp.longPressIntervalSeconds = 0;
                     imageManager.SetViewLevelTemporarily(1, false);
-                    // This looks the group up by group CN, while the rarity check below looks it
-                    // up by energy CN. The first rarity-5 energy clears rising, so that energy and
-                    // every later one in the loop are initialised without it.
-                    if (rising && 5 == HERO.Net.Master.MasterDataManager.Master.m_energy.GetGroupDataFromGroupCN(Result[i].content_cn).rarity)
+                    // The first rarity-5 energy clears rising, so that energy and every later one
+                    // in the loop are initialised without it.
+                    if (rising && 5 == HERO.Net.Master.MasterDataManager.Master.m_energy.GetGroupDataFromEnergyCN(Result[i].content_cn).rarity)
                     {
                         rising = false;
                     }

@@ -371,9 +371,6 @@ public class EnergyPowerUp : UIBase
         levelList = SortFilterManager.SharedInstance.EnergyBaseSort(levelList, SortFilterManager.Order.DESC);
         list.AddRange(skillList);
         list.AddRange(levelList);
-        // Both groups are sorted descending and then the whole list is reversed, so the final
-        // order is ascending with level materials first; this differs from the comment above.
-        list.Reverse();
 
         return list;
     }

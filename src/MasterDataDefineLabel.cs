@@ -6,7 +6,8 @@ public static class MasterDataDefineLabel
 	// アイテム CN
 	public static class ItemCN
 	{
-		public const int KEYCODE = 2;		// 鍵
+		// ResultScene hands this count to ResultScreenBase, which shows it as the assemble points (ItemCategory.AssemblePoint).
+		public const int KEYCODE = (int)HERO.ItemCategory.AssemblePoint;		// 鍵
 	}
 
 	// 通貨 (報酬の content_cn)

@@ -321,13 +321,14 @@ public class PopupCharacterCopy : UIBase
 	{
 		int max = 4;
 
+		// Multi (edit type 2) has only slot 1.
 		if (m_editType == 2)
 		{
-			max = 1;
+			max = 2;
 		}
 
-		// The loop bound is exclusive, so a max of 4 covers slots 1 to 3 and a max of 1 covers
-		// none.
+		// The loop bound is exclusive, so a max of 4 covers slots 1 to 3 and a max of 2 covers
+		// slot 1.
 		for (int i = 1; i < max; i++)
 		{
 			var go = GetComponentFromName<RectTransform>("listitem_CharaCopy0" + i).gameObject;

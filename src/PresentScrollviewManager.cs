@@ -154,11 +154,12 @@ public class PresentScrollviewManager : UIBase
         int tNum = 0;
         for (int i = 0; i < ReceiveList.Count; i++)
         {
-            if (checkArray.Contains(ReceiveList[i].content_cn))
+            // Merged by content type and content_cn, since types share cns (e.g. hero souls and
+            // hero coins are both cn 1).
+            var same = SortedList.Find(a => a.content_type == ReceiveList[i].content_type && a.content_cn == ReceiveList[i].content_cn);
+            if (same != null)
             {
-                // Merging is by content_cn only, so different content types sharing a cn are
-                // summed together.
-                SortedList.Find(a => a.content_cn == ReceiveList[i].content_cn).num += ReceiveList[i].num;
+                same.num += ReceiveList[i].num;
             }
             else
             {
@@ -300,13 +301,13 @@ public class PresentScrollviewManager : UIBase
                 //オーバーフローしたプレゼントの計算
                 if(DisposalList != null)
                 {
-                    // Each overflow entry is subtracted from the first merged entry with the same
-                    // content_cn.
+                    // Each overflow entry is subtracted from the merged entry with the same
+                    // content type and content_cn.
                     foreach(ResROverflow.OverflowData overflow in NetworkManager.RecentResponseCache.r_overflow.Overflow)
                     {
                         foreach(var sorted in sorted_list)
                         {
-                            if ( sorted.content_cn == overflow.content_cn)
+                            if ( sorted.content_type == overflow.content_type && sorted.content_cn == overflow.content_cn)
                             {
                                 sorted.num = sorted.num - overflow.num;
                                 break;

@@ -153,7 +153,9 @@ public class SoulPurchaseListItem : UIBase
 
                 yield break;            
             }
-            else if(Check_data.purchase_enable != 0)
+            // Only a minor's spending limit is left to the consent step below; any other failed
+            // check stops the purchase here.
+            else if(Check_data.purchase_enable != 0 || Check_data.adult != 0)
             {
                 PopupManager.Create<PopupOK>("PopupOK")
                 .Init(

@@ -320,7 +320,7 @@ namespace HERO
 
     /// <summary>
     /// Replaces every server-side field and then re-derives all master-based values. Protect is
-    /// true for any nonzero flag.
+    /// true only for flag 1 (1: locked, 2: unlocked, as ResDEnergy documents).
     /// </summary>
     public void UpdateFrom(Net.ResDEnergy.Energy res)
     {
@@ -330,7 +330,7 @@ namespace HERO
       EnergyCN = m_resEnergyData.energy_cn;
       Level = m_resEnergyData.level;
       Exp = m_resEnergyData.exp;
-      Protect = Convert.ToBoolean(m_resEnergyData.protect);
+      Protect = m_resEnergyData.protect == 1;
       GetTime = m_resEnergyData.obtain_time;
       SkillLevel = m_resEnergyData.skill_lv;
       Init();

@@ -189,7 +189,7 @@ namespace HERO
 			listMainQuest.Sort((a, b) =>
 			{
 				if (a.quest_no != b.quest_no)
-					return (b.quest_cn - a.quest_cn);
+					return (b.quest_no - a.quest_no);
 				return (a.Difficulty - b.Difficulty);
 			});
 			HERO.Net.ResRQuestList.QuestEx nextMainQuest = null;

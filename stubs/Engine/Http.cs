@@ -83,9 +83,10 @@ namespace UnityEngine
         public long received { get; private set; }
         public long expected { get; private set; }
 
+        // Its own thread: blocking transfers on pool threads starve the pool (and the loopback server's accepts).
         public void Start()
         {
-            ThreadPool.QueueUserWorkItem(_ => Run());
+            new Thread(Run) { IsBackground = true, Name = "HttpJob" }.Start();
         }
 
         public void Abort()

@@ -44,8 +44,8 @@ namespace HeroServer
             m_apis["Tutorial/save"] = TutorialSave;
             m_apis["Home/Info"] = Home;
             m_apis["Assets/info"] = AssetsInfo;
-            m_apis["Acall/info"] = c => c.Add("d_acall_help", J.Obj("generate_time", User.Time(DateTime.Now), "help_info", J.Arr()));
-            m_apis["Acall/answer"] = c => c.Add("d_item", c.U.DItem());
+            m_apis["Acall/info"] = AcallInfo;
+            m_apis["Acall/answer"] = AcallAnswer;
             m_apis["Team/info"] = c => c.Add("d_team", c.U.DTeam());
             m_apis["Team/build"] = TeamBuild;
             m_apis["Team/main"] = TeamMain;
@@ -59,7 +59,7 @@ namespace HeroServer
             m_apis["Energy/protect"] = EnergyProtect;
             m_apis["Assets/sell"] = AssetsSell;
             m_apis["Item/consume"] = ItemConsume;
-            m_apis["Gasha/info"] = c => { c.Add("d_gasha", c.U.DGasha(m_data)); c.Add("d_gasha_step", J.Arr()); };
+            m_apis["Gasha/info"] = c => Sections(c, "d_gasha", "d_gasha_step");
             m_apis["Gasha/draw"] = GashaDraw;
             m_apis["Shop/info"] = c => c.Add("r_shop_list", ShopList(c.U));
             m_apis["Shop/buy"] = ShopBuy;
@@ -73,7 +73,7 @@ namespace HeroServer
             m_apis["Mission/info"] = c => c.Add("r_mission_list", MissionList(c.U));
             m_apis["Mission/receive"] = MissionReceive;
             m_apis["Quest/info"] = c => c.Add("r_quest_list", QuestList(c.U));
-            foreach (string name in new[] { "Quest/battleStart", "ExBattle/start", "FRaid/start", "Quest/agentStart" })
+            foreach (string name in new[] { "Quest/battleStart", "ExBattle/start", "FRaid/start" })
             {
                 m_apis[name] = QuestStart;
             }
@@ -85,7 +85,8 @@ namespace HeroServer
             {
                 m_apis[name] = QuestEnd;
             }
-            m_apis["Quest/agentEnd"] = c => { c.Add("r_quest_result", J.Arr()); Sections(c, "d_user"); };
+            m_apis["Quest/agentStart"] = AgentStart;
+            m_apis["Quest/agentEnd"] = AgentEnd;
             m_apis["Follow/info"] = c => c.Add("r_follow_list", FollowList(c.U));
             m_apis["Follow/search"] = FollowSearch;
             m_apis["Follow/follow"] = c => Follow(c, true);
@@ -112,6 +113,7 @@ namespace HeroServer
                     case "d_team": c.Add(name, c.U.DTeam()); break;
                     case "d_tutorial": c.Add(name, c.U.DTutorial()); break;
                     case "d_gasha": c.Add(name, c.U.DGasha(m_data)); break;
+                    case "d_gasha_step": c.Add(name, c.U.DGashaStep(m_data)); break;
                     case "d_present": c.Add(name, c.U.DPresent()); break;
                 }
             }
@@ -344,7 +346,7 @@ namespace HeroServer
 
         #region goods
 
-        // Pays a price row times n: hero souls (free ones first unless content_cn 2 asks for paid ones) or items.
+        // Pays a price row times n: hero souls (content_cn 0: free ones first, 1: paid ones only, as the client reads it) or items.
         private void Pay(User u, JsonData price, int n = 1)
         {
             if (price == null)
@@ -356,7 +358,7 @@ namespace HeroServer
             int num = J.Int(price, "num") * n;
             if (type == 10)
             {
-                int free = cn == 2 ? 0 : Math.Min(u.Free, num);
+                int free = cn == 1 ? 0 : Math.Min(u.Free, num);
                 if (free + u.Paid < num)
                 {
                     throw Short("英雄魂");
@@ -494,6 +496,14 @@ namespace HeroServer
             {
                 throw new Warning("wrn_gsh_002", "このガシャはもう引けません。");
             }
+            // A step-up gasha (category != 0) draws only its next step: the one after the last drawn,
+            // past the last step step 1 again for step_type 2 (loop), none for step_type 1.
+            int cn = J.Int(g, "gasha_cn");
+            int step = J.Int(g, "step_no");
+            if (J.Int(g, "category") != 0 && step != m_data.NextGashaStep(cn, u.GashaStep(cn)))
+            {
+                throw new Warning("wrn_gsh_002", "ガシャステップがリセットされました。");
+            }
             Pay(u, m_data.Price(J.Int(g, "price_cn")));
             int draws = Math.Max(1, J.Int(g, "draw"));
             int vouch = J.Int(g, "vouch_draw");
@@ -508,18 +518,22 @@ namespace HeroServer
                 }
                 JsonData lot = lots[m_random.Next(lots.Count)];
                 int type = J.Int(lot, "content_type");
-                int cn = J.Int(lot, "content_cn");
-                bool isNew = type == 50 ? u.Energies.All(e => e.Cn != cn) : type == 40 && u.Models.All(m => m.Cn != cn);
+                int content = J.Int(lot, "content_cn");
+                bool isNew = type == 50 ? u.Energies.All(e => e.Cn != content) : type == 40 && u.Models.All(m => m.Cn != content);
                 int? level = type == 50 ? (int?)1 : null;
-                Grant(c, type, cn, J.Int(lot, "num"), level, level);
-                results.Add(J.Obj("level", level, "skill_lv", level, "is_new", isNew ? 1 : 0, "content_type", type, "content_cn", cn, "num", J.Int(lot, "num")));
+                Grant(c, type, content, J.Int(lot, "num"), level, level);
+                results.Add(J.Obj("level", level, "skill_lv", level, "is_new", isNew ? 1 : 0, "content_type", type, "content_cn", content, "num", J.Int(lot, "num")));
+            }
+            if (J.Int(g, "category") != 0)
+            {
+                u.GashaSteps[cn] = step;
             }
             u.GashaDraws[id] = drawn + 1;
             u.GashaTimes[id] = User.Time(DateTime.Now);
             u.AddCount(3);
             c.Add("r_gasha", J.Arr(results));
             GrantSections(c);
-            Sections(c, "d_gasha");
+            Sections(c, "d_gasha", "d_gasha_step");
         }
 
         private JsonData ShopList(User u)
@@ -662,7 +676,7 @@ namespace HeroServer
             return e;
         }
 
-        // Removes material energies (never the base one) and returns them.
+        // Removes material energies (never the base one) and returns them; the reply lists them in d_energy_del.
         private List<Energy> TakeMaterials(Call c, IEnumerable<int> ids, int baseId)
         {
             List<Energy> taken = ids.Where(id => id != 0 && id != baseId).Distinct().Select(id => FindEnergy(c.U, id)).ToList();
@@ -670,7 +684,17 @@ namespace HeroServer
             {
                 c.U.Energies.Remove(e);
             }
+            if (taken.Count > 0)
+            {
+                c.Add("d_energy_del", J.Arr(taken.Select(e => J.Obj("energy_id", e.Id, "energy_cn", e.Cn))));
+            }
             return taken;
+        }
+
+        // Material exp as the power-up screen counts it: 1.5 times, rounded up, when the attribute matches the base card's.
+        private static int SameAttrExp(int exp, bool same)
+        {
+            return same ? (int)Math.Ceiling(exp * 1.5) : exp;
         }
 
         private void EnergyPowerUp(Call c)
@@ -688,18 +712,22 @@ namespace HeroServer
                     throw Short(J.Str(m_data.Item(J.Int(i, "item_cn")), "name") ?? "アイテム");
                 }
             }
-            Pay(u, m_data.Price(J.Int(m_data.EnergyLevel(rarity, target.Level), "pow_price_cn")), Math.Max(1, ids.Count + items.Count));
+            // One price per material: each card and each item piece.
+            Pay(u, m_data.Price(J.Int(m_data.EnergyLevel(rarity, target.Level), "pow_price_cn")), Math.Max(1, ids.Count + items.Sum(i => J.Int(i, "num"))));
+            JsonData mst = m_data.Energy(target.Cn);
             int exp = 0;
             foreach (Energy e in TakeMaterials(c, ids, target.Id))
             {
-                exp += J.Int(m_data.EnergyLevel(m_data.EnergyRarity(e.Cn), e.Level), "material_exp");
-                target.SkillLv += e.Cn == target.Cn ? 1 : 0;
+                JsonData m = m_data.Energy(e.Cn);
+                exp += SameAttrExp(J.Int(m_data.EnergyLevel(m_data.EnergyRarity(e.Cn), e.Level), "material_exp"), J.Int(m, "attr") == J.Int(mst, "attr"));
+                target.SkillLv += J.Int(m, "energy_init_cn") == J.Int(mst, "energy_init_cn") ? 1 : 0;
             }
             foreach (JsonData i in items)
             {
                 int cn = J.Int(i, "item_cn");
                 u.Items[cn] = u.ItemCount(cn) - J.Int(i, "num");
-                exp += J.Int(m_data.Item(cn), "effect_val") * J.Int(i, "num");
+                JsonData item = m_data.Item(cn);
+                exp += J.Int(item, "type") != 1 ? 0 : SameAttrExp(J.Int(item, "effect_val") * J.Int(i, "num"), J.Int(item, "effect_cn") == J.Int(mst, "attr"));
             }
             target.Exp += exp;
             JsonData next;
@@ -753,12 +781,17 @@ namespace HeroServer
             {
                 throw new Warning("wrn_com_001", "ロック中のカードは売却できません。");
             }
+            // A card sells for the sales rows of its group and of its level row, as the sell screen adds them up.
             foreach (Energy e in TakeMaterials(c, ids, 0))
             {
-                int sales = J.Int(m_data.EnergyLevel(m_data.EnergyRarity(e.Cn), e.Level), "sales_cn");
-                foreach (JsonData s in m_data.Rows("m_sales").Where(r => J.Int(r, "sales_cn") == sales))
+                int group = J.Int(m_data.Find("m_energy", "energy_group", "energy_group_cn", J.Int(m_data.Energy(e.Cn), "energy_group_cn")), "sales_cn");
+                int level = J.Int(m_data.EnergyLevel(m_data.EnergyRarity(e.Cn), e.Level), "sales_cn");
+                foreach (int sales in new[] { group, level })
                 {
-                    Grant(c, J.Int(s, "content_type"), J.Int(s, "content_cn"), J.Int(s, "num"));
+                    foreach (JsonData s in m_data.Rows("m_sales").Where(r => J.Int(r, "sales_cn") == sales))
+                    {
+                        Grant(c, J.Int(s, "content_type"), J.Int(s, "content_cn"), J.Int(s, "num"));
+                    }
                 }
             }
             Sections(c, "d_vmoney", "d_item");
@@ -777,7 +810,7 @@ namespace HeroServer
                 int[] state = u.Quest(type, cn);
                 return J.Obj("quest_type", type, "quest_cn", cn, "quest_no", J.Int(q, "quest_no"), "is_unlock", IsUnlocked(u, q) ? 1 : 0,
                     "execute_cnt", state[0], "clear_cnt", state[1], "quest_free_info", null);
-            }));
+            }).Concat(AgentQuests(u)));
         }
 
         private static bool IsUnlocked(User u, JsonData q)
@@ -840,13 +873,14 @@ namespace HeroServer
             {
                 throw new Warning("wrn_com_001", "これ以上コンティニューできません。");
             }
-            Pay(c.U, J.Obj("content_type", 10, "content_cn", 1, "num", 1));
+            Pay(c.U, J.Obj("content_type", 10, "content_cn", 0, "num", 1));
             c.U.BattleRetry++;
             c.Add("r_retry", J.Obj("now_count", c.U.BattleRetry, "rest_count", J.Has(q, "retry_cnt") ? J.Int(q, "retry_cnt") - c.U.BattleRetry : -1));
             Sections(c, "d_vmoney");
         }
 
         // A cleared quest gives its exp, coins and one draw from each of its reward lots.
+        // campaign_rate multiplies num on the client: 1 when no campaign runs.
         private void QuestEnd(Call c)
         {
             User u = c.U;
@@ -863,7 +897,7 @@ namespace HeroServer
                 if (J.Int(q, "reward_coin") > 0)
                 {
                     Grant(c, 30, 1, J.Int(q, "reward_coin"));
-                    rewards.Add(J.Obj("reward_type", "reward_coin", "content_type", 30, "content_cn", 1, "num", J.Int(q, "reward_coin"), "campaign_rate", 0));
+                    rewards.Add(J.Obj("reward_type", "reward_coin", "content_type", 30, "content_cn", 1, "num", J.Int(q, "reward_coin"), "campaign_rate", 1));
                 }
                 for (int i = 1; i <= 3; i++)
                 {
@@ -872,7 +906,7 @@ namespace HeroServer
                     {
                         Grant(c, J.Int(lot, "content_type"), J.Int(lot, "content_cn"), J.Int(lot, "num"));
                         rewards.Add(J.Obj("reward_type", "reward_lot_cn" + i, "content_type", J.Int(lot, "content_type"),
-                            "content_cn", J.Int(lot, "content_cn"), "num", J.Int(lot, "num"), "campaign_rate", 0));
+                            "content_cn", J.Int(lot, "content_cn"), "num", J.Int(lot, "num"), "campaign_rate", 1));
                     }
                 }
             }
@@ -955,7 +989,7 @@ namespace HeroServer
             c.Add("r_follow_list", FollowList(u));
         }
 
-        // Every player on this server, ordered by rank and exp.
+        // Every player on this server, ordered by rank and exp. ranking_rate is the top percentage times 10000.
         private void Ranking(Call c)
         {
             List<User> order = m_users.OrderByDescending(x => x.Rank).ThenByDescending(x => x.Exp).ThenBy(x => x.Number).ToList();
@@ -964,7 +998,7 @@ namespace HeroServer
                 int rank = order.IndexOf(x) + 1;
                 Model leader = x.LeaderModel();
                 int status = J.Int(x.FollowEntry(c.U), "status");
-                return J.Obj("ranking", rank, "ranking_rate", rank * 10000 / order.Count, "name", x.Name, "user_id", x.UserId,
+                return J.Obj("ranking", rank, "ranking_rate", (int)(rank * 1000000L / order.Count), "name", x.Name, "user_id", x.UserId,
                     "follow_status", x == c.U ? 0 : status, "ranking_pt", (long)x.Exp, "model_cn", leader == null ? 0 : leader.Cn);
             };
             int self = order.IndexOf(c.U);

@@ -111,6 +111,17 @@ namespace HeroServer
             return Rows("m_quest").Concat(Rows("m_ex_battle", "ex_battle")).Concat(Rows("m_raid"));
         }
 
+        // The step of a step-up gasha that follows the last one drawn, 0 when there is none.
+        public int NextGashaStep(int gashaCn, int drawn)
+        {
+            List<JsonData> steps = Rows("m_gasha", "gasha").Where(g => J.Int(g, "gasha_cn") == gashaCn).ToList();
+            if (steps.Any(g => J.Int(g, "step_no") == drawn + 1))
+            {
+                return drawn + 1;
+            }
+            return steps.Any(g => J.Int(g, "step_type") == 2) ? 1 : 0;
+        }
+
         // One weighted draw from the reward lot rows of a lot number, or null when it has none.
         public JsonData DrawLot(int lotCn, Random random)
         {

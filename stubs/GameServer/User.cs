@@ -54,6 +54,7 @@ namespace HeroServer
         public readonly SortedSet<int> Tutorials = new SortedSet<int>();
         public readonly SortedDictionary<int, int> GashaDraws = new SortedDictionary<int, int>();
         public readonly Dictionary<int, string> GashaTimes = new Dictionary<int, string>();
+        public readonly Dictionary<int, int> GashaSteps = new Dictionary<int, int>();
         public readonly List<Present> Presents = new List<Present>();
         public readonly Dictionary<string, int[]> Quests = new Dictionary<string, int[]>();
         public readonly Dictionary<int, int> ShopBuys = new Dictionary<int, int>();
@@ -183,9 +184,22 @@ namespace HeroServer
             }));
         }
 
+        // The last step drawn of each step-up gasha (category != 0), 0 before the first draw.
+        public int GashaStep(int gashaCn)
+        {
+            int n;
+            return GashaSteps.TryGetValue(gashaCn, out n) ? n : 0;
+        }
+
+        public JsonData DGashaStep(GameData data)
+        {
+            return J.Arr(data.Rows("m_gasha", "gasha").Where(g => J.Int(g, "category") != 0).Select(g => J.Int(g, "gasha_cn")).Distinct()
+                .Select(cn => J.Obj("gasha_cn", cn, "step_no", GashaStep(cn), "reset_time", null)));
+        }
+
         public JsonData DPresent()
         {
-            return J.Arr(Presents.Select(p => J.Obj("present_id", p.Id, "message", p.Message, "receive_time", p.Time, "limit_time", null,
+            return J.Arr(Presents.Select(p => J.Obj("present_id", p.Id, "message", p.Message, "receive_time", p.Time, "limit_time", "2099-12-31 23:59:59",
                 "content_type", p.Type, "content_cn", p.Cn, "num", p.Num, "reason", p.Reason, "delete_time", null,
                 "level", p.Level, "skill_lv", p.SkillLv)));
         }

@@ -21,21 +21,27 @@ namespace HERO.Player
             "BackkeyManager", "ButtonPressIntervalManager", "SEManager", "BGMManager", "VOManager",
             "AudioMixerManager", "AudioListenerManager", "StoreManager", "AdjustManager",
             "GrowthPushManager", "NotificationManager", "NeverSleepManager", "SortFilterManager",
-            "EffectManager", "CinemaManager", "DebugMenu",
+            "EffectManager", "CinemaManager", "DebugMenu", "TutorialManager",
         };
 
-        // Children of a manager's layout that the boot path looks up by name.
+        // Children of a manager's layout that the boot path looks up by name ("name:Component"; an
+        // empty name puts the component on the manager's own object).
         static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
         {
             { "FadeManager", new[] { "@Fade:Image" } },
+            { "BGMManager", new[] { ":AudioSource" } },
             { "BootScene", new[] { "Text:Text" } },
         };
 
         // Scenes whose root class is named neither <name>Scene nor <name>.
         static readonly Dictionary<string, string> SceneTable = new Dictionary<string, string>
         {
+            { "LoginBonus", "LoginBonusManager" },
+            { "Ranking", "RankingManager" },
+            { "RankingReward", "RankingRewardManager" },
             { "RankingTable", "RankingTableManager" },
             { "UnityIAP", "Store" },
+            { "Present", "HERO.UI.PresentScene" },
             { "UserNameEdit", "UserNameEditPush" },
         };
 
@@ -79,7 +85,7 @@ namespace HERO.Player
         }
 
         // A manager's layout holds the objects its serialized fields point at: each empty one gets
-        // a child of the field's name holding that component.
+        // a child of the field's name holding that component, or a blank asset (e.g. an AudioMixer).
         static void Wire(Component manager)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -88,9 +94,14 @@ namespace HERO.Player
                 foreach (FieldInfo field in t.GetFields(flags | BindingFlags.DeclaredOnly))
                 {
                     bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
-                    bool isObject = field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType);
+                    bool isObject = typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType);
                     if (!serialized || !isObject || field.FieldType.IsAbstract || (field.GetValue(manager) as UnityEngine.Object) != null)
                     {
+                        continue;
+                    }
+                    if (field.FieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(field.FieldType))
+                    {
+                        field.SetValue(manager, Activator.CreateInstance(field.FieldType, true));
                         continue;
                     }
                     GameObject child = new GameObject(field.Name);
@@ -108,9 +119,14 @@ namespace HERO.Player
                 foreach (string child in children)
                 {
                     string[] part = child.Split(':');
-                    GameObject c = new GameObject(part[0]);
-                    c.transform.SetParent(go.transform, false);
-                    c.AddComponent(typeof(Text).Assembly.GetType("UnityEngine.UI." + part[1]));
+                    GameObject c = go;
+                    if (part[0].Length > 0)
+                    {
+                        c = new GameObject(part[0]);
+                        c.transform.SetParent(go.transform, false);
+                    }
+                    Assembly engine = typeof(Text).Assembly;
+                    c.AddComponent(engine.GetType("UnityEngine.UI." + part[1]) ?? engine.GetType("UnityEngine." + part[1]));
                 }
             }
             return go.AddComponent(type);
@@ -155,8 +171,9 @@ namespace HERO.Player
                 {
                     return true;
                 }
-                // Lets the loopback server and the parser threads answer within the game's timeouts.
-                System.Threading.Thread.Sleep(2);
+                // Keeps the game clock within a few times the wall clock, so the loopback server and the
+                // parser threads answer within the game's timeouts.
+                System.Threading.Thread.Sleep(5);
             }
             return until == null;
         }
@@ -208,6 +225,9 @@ namespace HERO.Player
                 if (args[i] == "--seconds") { seconds = float.Parse(args[i + 1], System.Globalization.CultureInfo.InvariantCulture); }
                 if (args[i] == "--data") { dataPath = args[i + 1]; }
             }
+            // The engine's downloads and the server share the thread pool; its slow growth on few
+            // cores would stall requests.
+            System.Threading.ThreadPool.SetMinThreads(64, 64);
             var server = new HeroServer.GameServer(0);
             server.Served += path => Host.Note("server answered " + path);
             server.Start();

@@ -100,7 +100,7 @@ namespace HERO.Net
 
                 switch (m_errorCode)
                 {
-                    // Maintenance code; it is also excluded from IsError, IsPopup and IsReboot.
+                    // Maintenance code; it is also excluded from IsError and IsPopup (IsReboot still holds).
                     case "wrn_api_002":
                         return true;
                     default:

@@ -23,7 +23,7 @@ namespace HERO.Net
 		public static ReqUserLogin CreateLoginRequestAPI() {
 			ReqUserLogin req = new ReqUserLogin();
 			
-			req.login_passwd = HERONetwork.UserAccount.GUID;
+			req.login_id = HERONetwork.UserAccount.GUID;
 			req.login_passwd = HERONetwork.UserAccount.PassWord;
 			req.client_version = ClientDefine.ClientVersion;
 			req.platform_user_id = HERONetwork.UserAccount.GUID;

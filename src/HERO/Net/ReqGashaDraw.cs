@@ -32,6 +32,7 @@ namespace HERO.Net
         public override IEnumerator OnPreApplyResponseDataToLocal(NetworkResponse res)
         {
             ResRGasha response = res.GetData("r_gasha") as ResRGasha;
+            ResDEnergy energies = res.GetData("d_energy") as ResDEnergy;
 
 
             // ガシャ抽選NEW！
@@ -39,15 +40,21 @@ namespace HERO.Net
             foreach (var gasha in response.GashaResult)
             {
                 // Only content type 50 is an energy; other draw results are not marked new.
-                if (gasha.content_type == 50)
+                if (gasha.content_type == 50 && energies != null)
                 {
-                    // エネルギーの場合は、内容から取得。
-                    idList.Add(MasterDataManager.Master.m_energy.GetDataFromCN(gasha.content_cn).id);
+                    // エネルギーの場合は、内容から取得。NEW is read per owned energy_id
+                    // (EnergyData.IsNew), so the ids of this content not yet held locally are flagged.
+                    foreach (var energy in energies.GetDEnergys(gasha.content_cn))
+                    {
+                        if (HERONetwork.EnergyInfo.GetDataFromID(energy.energy_id) == null && !idList.Contains(energy.energy_id))
+                        {
+                            idList.Add(energy.energy_id);
+                        }
+                    }
                 }
             }
 
-            // Ids are collected first and flagged after, so one failed master lookup marks
-            // nothing.
+            // Ids are collected first and flagged after.
             foreach (var id in idList)
             {
                 LocalSaveDataManager.NewData.SetNew(id, true);

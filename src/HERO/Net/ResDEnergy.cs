@@ -61,8 +61,31 @@ namespace HERO.Net
         
         public override void ApplyToLocal()
         {
+			// The d_energy_del reply (just stored under that name by ResponseData.Apply) lists cards
+			// that are gone: they leave EnergyInfo rather than being added to it.
+			if (NetworkManager.RecentResponseCache != null && NetworkManager.RecentResponseCache.d_energy_del == this)
+			{
+				foreach (var e in EnergyList)
+				{
+					HERONetwork.EnergyInfo.RemoveEnergyFromID(e.energy_id);
+				}
+				return;
+			}
 			HERONetwork.UpdateFrom(this);
         }
+
+		/// <summary>
+		/// Takes the rows of a d_energy_del reply (matched by energy_id) out of this list.
+		/// </summary>
+		public override ResponseBase Remove(ResponseBase external)
+		{
+			ResDEnergy del = external as ResDEnergy;
+			if (EnergyList != null && del != null && del.EnergyList != null)
+			{
+				EnergyList = System.Array.FindAll(EnergyList, e => System.Array.FindIndex(del.EnergyList, d => d.energy_id == e.energy_id) < 0);
+			}
+			return this;
+		}
 
 		public override ResponseBase Parse(JsonReader json)
         {

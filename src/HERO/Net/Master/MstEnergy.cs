@@ -45,17 +45,17 @@ namespace HERO.Net.Master {
 		/// <summary>
 		/// Returns a fractional level for exp, assuming the rarity's rows are in ascending
 		/// need_exp. Example: level 3 needs 100 and level 4 needs 200; exp 150 gives 0.5 + 3 = 3.5.
-		/// Returns 0 when exp fits the first row or the rarity has no rows.
+		/// Exp 0 gives level 1.0; returns 0 when exp is below the first row or the rarity has no rows.
 		/// </summary>
 		public float GetExpRateFromExp( int exp, int rarity ) {
 			MstEnergy.EnergyLevel before = null;
 			MstEnergy.EnergyLevel next = null;
 
-			// next ends on the first row with need_exp at or above exp; if none is, both before
-			// and next end on the last row.
+			// next ends on the first row with need_exp above exp (as MstUser does for ranks); if
+			// none is, both before and next end on the last row.
 			foreach (MstEnergy.EnergyLevel current in this.GetAllLevelDataFromRarity( rarity )) {
 				next = current;
-				if (exp <= current.need_exp) {
+				if (exp < current.need_exp) {
 					break;
 				}
 

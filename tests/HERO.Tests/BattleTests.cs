@@ -1,0 +1,174 @@
+using HERO.Net;
+using HERO.Net.Master;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace HERO.Tests
+{
+    public class BattleTests
+    {
+        static int s_syncID = 100;
+
+        /// <summary>Master data loaded, and a local Photon room with the views the stage layout holds.</summary>
+        static void Battlefield()
+        {
+            TestHost.BootAndLogin();
+            if (PhotonNetwork.connected)
+            {
+                PhotonNetwork.Disconnect();
+            }
+            PhotonNetwork.offlineMode = true;
+            PhotonNetwork.JoinRandomRoom();
+            var views = new GameObject("PhotonViews");
+            views.AddComponent<PhotonView>();
+            views.AddComponent<PhotonView_Player>();
+            views.AddComponent<PhotonView_Character>();
+            views.AddComponent<PhotonView_Room>();
+            PhotonView_Player.PlayerID = 1;
+        }
+
+        /// <summary>A character on the field, built as the stage builds one from its data (stats from enemy row 1).</summary>
+        static StageCharacter Spawn(int team, int attr, int atk = 100, int def = 100, int hit = 1, int luk = 1)
+        {
+            var sync = new SyncData_Character(++s_syncID, new CharacterData(1, 1));
+            sync.Team = team;
+            sync.Mode = team == 1 ? 2 : 1;
+            sync.Attr = attr;
+            sync.atk = atk;
+            sync.def = def;
+            sync.hit = hit;
+            sync.avo = 1;
+            sync.luk = luk;
+            sync.hp = 100000;
+            sync.HP = sync.HPMax;
+            PhotonView_Character.CharacterList[sync.SyncID] = sync;
+            var model = new GameObject("Character" + sync.SyncID);
+            new GameObject("LookAt").transform.SetParent(model.transform, false);
+            sync.UpdateCharacterCtrl(model.AddComponent<CharacterController>());
+            return sync.StageCharacter;
+        }
+
+        /// <summary>A player-side attacker swinging its first combo (skill 101: normal attack, power 110).</summary>
+        static StageCharacter Attacker(int attr, int matched = 0)
+        {
+            // Hit and luck against the defender's leave no chance to avoid, guard or crit.
+            var attacker = Spawn(1, attr, hit: 1000000);
+            var skill = new SkillData(101, 1);
+            skill.UpdateAttr(attr);
+            attacker.CharacterSync.SetComboSkillData(1, skill);
+            attacker.CharacterSync.SetAttrMatchedCount(attr, matched);
+            attacker.AttackSkillSync = attacker.CharacterSync.GetComboSkillSync(1);
+            return attacker;
+        }
+
+        [Fact]
+        public void QuestStartSendsBattleStartAndOpensTheStageInALocalRoom()
+        {
+            TestHost.BootAndLogin();
+            Assert.True(TestHost.Send(new ReqQuestInfo()));
+            lock (TestHost.Served) { TestHost.Served.Clear(); }
+
+            SceneLoader_Stage.Load(10, 10000101, 1);
+
+            Assert.True(HERO.Player.Host.Run(30f, () => SceneManager.GetSceneByName("Stage").isLoaded));
+            lock (TestHost.Served) { Assert.Contains("/Quest/battleStart", TestHost.Served); }
+            Assert.True(PhotonNetwork.offlineMode);
+            Assert.True(PhotonNetwork.inRoom);
+            Assert.Equal(HERONetwork.UserData.UserId, PhotonNetwork.player.NickName);
+            var loader = SceneLoader.GetLoader<SceneLoader_Stage>();
+            Assert.Equal("Main_0001", loader.GetString("StageText"));
+            Assert.Equal(1001, loader.GetInt("EnemyTeam"));
+        }
+
+        // Defender attr 1: weak to attr 3, strong against attr 2, neutral to attr 4.
+        // Base: 1.1 * (100*100)^2 / (100*100 + 100*100) = 5500, with +-1% random power.
+        [Theory]
+        [InlineData(4, 1, 5500)]    // neutral
+        [InlineData(3, 1, 6050)]    // weak: +10% per matched attribute of the attacker
+        [InlineData(2, 1, 4675)]    // strong: -15%
+        public void HitTakesHPByTheDamageFormulaAndAttributeRelation(int skillAttr, int matched, int expected)
+        {
+            Battlefield();
+            var attacker = Attacker(skillAttr, matched);
+            var defender = Spawn(30000, 1, luk: 1000000);
+
+            defender.Damage(attacker);
+
+            int lost = 100000 - (int)defender.CharacterSync.HP;
+            Assert.InRange(lost, expected * 99 / 100, expected * 101 / 100);
+            Assert.Equal(0.1f, attacker.CharacterSync.PlusUltra, 3);
+        }
+
+        [Theory]
+        [InlineData("dead")]
+        [InlineData("team")]
+        [InlineData("invincible")]
+        public void HitIsIgnoredOnTheDeadOnTeammatesAndWhileInvincible(string state)
+        {
+            Battlefield();
+            var attacker = Attacker(4);
+            var defender = Spawn(state == "team" ? 1 : 30000, 1, luk: 1000000);
+            if (state == "dead")
+            {
+                defender.CharacterSync.HP = 0;
+            }
+            if (state == "invincible")
+            {
+                defender.IsInvincible = true;
+            }
+            int before = defender.CharacterSync.HP;
+
+            defender.Damage(attacker);
+
+            Assert.Equal(before, (int)defender.CharacterSync.HP);
+            // A landed hit also fills the attacker's plus ultra gauge.
+            Assert.Equal(0f, attacker.CharacterSync.PlusUltra);
+        }
+
+        [Theory]
+        [InlineData(0, true)]
+        [InlineData(100, false)]
+        public void AilmentLandsUnlessTheTargetResistsIt(int resistance, bool lands)
+        {
+            Battlefield();
+            var attacker = Attacker(4);
+            var defender = Spawn(30000, 1);
+            // Resistance to floating (2101) is effect type 6101.
+            defender.CharacterSync.AddPassiveSkillData(new SyncData_PassiveSkill(6101, resistance));
+            // Floating on hit, 100% chance, for 3 seconds.
+            var floating = new SyncData_PassiveSkill((int)SkillEffectType.Floating, 0f, 3f);
+            floating.TargetType = 3;
+            floating.ActivateType = 20;
+            floating.ActivateValue = 100f;
+
+            StageSkillManager.Activate(floating, StageSkillManager.GetTargetList(floating.TargetType, attacker.CharacterSync, defender.CharacterSync));
+
+            Assert.Equal(lands, defender.CharacterSync.IsPassiveSkill((int)EffectType.StopFly));
+            Assert.Equal(!lands, defender.IsAvailableAvoid);
+        }
+
+        // Skill 202: special move (kind 2) costing 50 SP. Effect 8101 cuts SP costs by a percentage.
+        [Theory]
+        [InlineData(60, 0, true, 10)]
+        [InlineData(40, 0, false, 40)]
+        [InlineData(40, 50, true, 15)]
+        public void SpecialMoveFiresOnlyWithEnoughSPAndSpendsIt(int sp, int costCut, bool fires, int spLeft)
+        {
+            Battlefield();
+            var chara = Spawn(1, 4);
+            chara.CharacterSync.sp = 100;
+            chara.CharacterSync.SP = sp;
+            if (costCut > 0)
+            {
+                chara.CharacterSync.AddPassiveSkillData(new SyncData_PassiveSkill(8101, costCut));
+            }
+            chara.CharacterSync.SetSpecialMoveSkillData(1, new SkillData(202, 1));
+
+            Assert.Equal(fires, chara.AttackSpecialMove(1));
+
+            Assert.Equal(spLeft, (int)chara.CharacterSync.SP);
+            Assert.Equal(fires, chara.AttackSkillSync == chara.CharacterSync.GetSpecialMoveSkillSync(1));
+        }
+    }
+}

@@ -1,0 +1,109 @@
+using System.Linq;
+using HERO.Net;
+using Xunit;
+
+namespace HERO.Tests
+{
+    public class EnergyTests
+    {
+        const int Coin = 1;
+
+        static EnergyData Card(int cn, int skip = 0)
+        {
+            return HERONetwork.EnergyInfo.EnergyList.Where(e => e.EnergyCN == cn).Skip(skip).First();
+        }
+
+        [Fact]
+        public void PowerUpConsumesMaterialsAndRaisesLevelExpAndSkill()
+        {
+            TestHost.BootAndLogin();
+            TestHost.LoadAssets();
+            EnergyData card = Card(1001), same = Card(1001, 1), other = Card(2001);
+            int coins = HERONetwork.ItemInfo.GetCountFromCN(Coin);
+
+            // As EnergyPowerUp sends it: the same card (attr 1: 5 exp x 1.5 = 8, and skill +1) and another one (15 exp).
+            Assert.True(TestHost.Send(new ReqEnergyPowerUp
+            {
+                base_energy_id = card.EnergyID,
+                material_energy_list = new[] { same, other }.Select(e => new ReqEnergyPowerUp.MaterialEnergyList { energy_id = e.EnergyID }).ToArray(),
+                material_item_list = new ReqEnergyPowerUp.MaterialItemList[0],
+            }));
+
+            Assert.Equal(new[] { card }, HERONetwork.EnergyInfo.EnergyList);
+            Assert.Equal(23, (int)card.Exp);
+            Assert.Equal(2, (int)card.Level);
+            Assert.Equal(2, (int)card.SkillLevel);
+            Assert.Equal(30, (int)card.HP); // (50 - 10) * (1/4)^0.5 + 10 on the tank curve
+            Assert.Equal(coins - 2 * 100, HERONetwork.ItemInfo.GetCountFromCN(Coin));
+
+            // PopupPowerUpEvent's gauge runs between these fractional levels: from 1.0 to 2 + (23 - 10) / (30 - 10).
+            HERO.Net.Master.MstEnergy mst = HERO.Net.Master.MasterDataManager.Master.m_energy;
+            Assert.Equal(1f, mst.GetExpRateFromExp(0, card.Rarity));
+            Assert.Equal(2.65f, mst.GetExpRateFromExp(card.Exp, card.Rarity), 3);
+        }
+
+        [Fact]
+        public void EvolutionTurnsTheCardIntoItsNextFormAtLevelOneAndALastFormIsRefused()
+        {
+            TestHost.BootAndLogin();
+            TestHost.LoadAssets();
+            EnergyData card = Card(1001);
+            int coins = HERONetwork.ItemInfo.GetCountFromCN(Coin);
+            Assert.Equal(2, (int)card.RarityMax);
+
+            Assert.True(TestHost.Send(new ReqEnergyRankUp { base_energy_id = card.EnergyID }));
+            Assert.Equal(1002, card.EnergyCN);
+            Assert.Equal(2, (int)card.Rarity);
+            Assert.Equal(1, (int)card.Level);
+            Assert.Equal(20, (int)card.HP);
+            Assert.Equal(coins - 500, HERONetwork.ItemInfo.GetCountFromCN(Coin));
+
+            var again = new ReqEnergyRankUp { base_energy_id = card.EnergyID };
+            Assert.False(TestHost.SendTappingOk(again));
+            Assert.Equal("wrn_com_001", again.GetResultData().ErrorCode);
+            Assert.Equal(1002, card.EnergyCN);
+            Assert.Equal(coins - 500, HERONetwork.ItemInfo.GetCountFromCN(Coin));
+        }
+
+        [Fact]
+        public void ProtectedCardsCannotBeSoldAndAnUnlockedOneSellsForItsSalesRows()
+        {
+            TestHost.BootAndLogin();
+            TestHost.LoadAssets();
+            EnergyData card = Card(2001);
+            int coins = HERONetwork.ItemInfo.GetCountFromCN(Coin);
+            Assert.False(card.Protect);
+
+            Assert.True(TestHost.Send(new ReqEnergyProtect { energy_list = new[] { new ReqEnergyProtect.EnergyList { energy_id = card.EnergyID, protect = 1 } } }));
+            Assert.True(card.Protect);
+            var sell = new ReqAssetsSell { energy_list = new[] { new ReqAssetsSell.SellEnergyList { energy_id = card.EnergyID } } };
+            Assert.False(TestHost.SendTappingOk(sell));
+            Assert.Same(card, HERONetwork.EnergyInfo.GetDataFromID(card.EnergyID));
+
+            // As PopupEnergyDetail sends the unlock (0).
+            Assert.True(TestHost.Send(new ReqEnergyProtect { energy_list = new[] { new ReqEnergyProtect.EnergyList { energy_id = card.EnergyID, protect = 0 } } }));
+            Assert.False(card.Protect);
+            // The coins EnergySell adds up for the card before selling.
+            int price = card.SalesList.Where(s => s.content_type == 30 && s.content_cn == Coin).Sum(s => s.num);
+            Assert.True(TestHost.Send(new ReqAssetsSell { energy_list = new[] { new ReqAssetsSell.SellEnergyList { energy_id = card.EnergyID } } }));
+            Assert.Null(HERONetwork.EnergyInfo.GetDataFromID(card.EnergyID));
+            Assert.Equal(coins + price, HERONetwork.ItemInfo.GetCountFromCN(Coin));
+            Assert.Equal(600, price);
+        }
+
+        [Fact]
+        public void SkillUpAndLimitUpUseUpTheirMaterialCard()
+        {
+            TestHost.BootAndLogin();
+            TestHost.LoadAssets();
+            EnergyData card = Card(1001), same = Card(1001, 1), other = Card(2001);
+
+            Assert.True(TestHost.Send(new ReqEnergySkillUp { energy_id = card.EnergyID, material_energy_list = new[] { new ReqEnergySkillUp.MaterialEnergyList { energy_id = same.EnergyID } } }));
+            Assert.Equal(2, (int)card.SkillLevel);
+            Assert.Null(HERONetwork.EnergyInfo.GetDataFromID(same.EnergyID));
+
+            Assert.True(TestHost.Send(new ReqEnergyLimitUp { base_energy_id = card.EnergyID, material_energy_id = other.EnergyID }));
+            Assert.Equal(new[] { card }, HERONetwork.EnergyInfo.EnergyList);
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using System.Linq;
+using HERO.Net;
+using HERO.Player;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace HERO.Tests
+{
+    public class HomeTests
+    {
+        static bool AtHome()
+        {
+            return SceneManager.GetActiveScene().name == "Home";
+        }
+
+        [Fact]
+        public void HomeLoaderFetchesHomeInfoWithTickersThenLoadsHome()
+        {
+            TestHost.BootAndLogin();
+
+            SceneLoader_Home.Load();
+            Assert.True(Host.Run(60f, AtHome));
+
+            ResRHome home = NetworkManager.ResponseCache.r_home;
+            Assert.Equal(new[] { 1, 20 }, home.ticker.Select(t => t.priority).ToArray());
+            Assert.All(home.ticker, t => Assert.False(string.IsNullOrEmpty(t.message)));
+            Assert.True(home.present_num > 0);
+            Assert.Equal(HERONetwork.UserData.PayMoney, home.v_money);
+            Assert.NotNull(NetworkManager.ResponseCache.r_banner.banner);
+        }
+
+        [Theory]
+        [InlineData(-1, true)]
+        [InlineData(0, false)]
+        public void HomeLoaderLogsInAgainOnlyOnANewServerDay(int days, bool login)
+        {
+            TestHost.BootAndLogin();
+            HERONetwork.UserData.LastLoginTime = NetworkManager.ServerTime.AddDays(days);
+            lock (TestHost.Served) { TestHost.Served.Clear(); }
+
+            SceneLoader_Home.Load();
+            Assert.True(Host.Run(60f, AtHome));
+
+            lock (TestHost.Served)
+            {
+                Assert.Equal(login, TestHost.Served.Contains("/User/login"));
+                Assert.Contains("/Home/Info", TestHost.Served);
+            }
+        }
+
+        [Fact]
+        public void FirstLoginOfTheDayBringsTheBonusTheManagerShowsAndItsPresent()
+        {
+            TestHost.BootAndLogin();
+            ResRLoginBonus.LoginBonus bonus = NetworkManager.ResponseCache.r_login_bonus.LoginBonuses.Single();
+            Assert.Equal(1, bonus.no);
+
+            // The login bonus screen's manager, without its layout.
+            LoginBonusManager manager = new GameObject("LoginBonus").AddComponent<LoginBonusManager>();
+            Host.Run(0.1f);
+
+            Assert.Equal(bonus.login_bonus_cn, manager.GetLoginBonus().login_bonus_cn);
+            var reward = manager.GetLoginBonusReward()[manager.GetResLoginBonus().no - 1];
+            Assert.True(TestHost.Send(new ReqPresentInfo()));
+            Assert.Contains(NetworkManager.ResponseCache.d_present.Presents,
+                p => p.content_type == reward.content_type && p.content_cn == reward.content_cn && p.num == reward.num);
+
+            // A second login on the same day brings no bonus.
+            Assert.True(TestHost.Send(NetworkUtil.CreateLoginRequestAPI()));
+            Assert.Null(NetworkManager.RecentResponseCache.r_login_bonus);
+        }
+    }
+}
