@@ -171,10 +171,9 @@ public class PopupManager : UIBase
 	/// </summary>
 	private void Awake()
 	{
-		// When a second manager appears, the one already there is destroyed and instance keeps
-		// pointing at it.
+		// A second manager destroys itself; the first stays as instance.
 		if (instance != null) {
-			Destroy(instance.gameObject);
+			Destroy(gameObject);
 			return;
 		}
 		instance = this;

@@ -254,7 +254,7 @@ public class SceneLoader : MonoBehaviour
             // Bundled scenes take precedence over scenes built into the player.
             if (AssetBundleManager.IsAssetExists(assetPath + ".unity"))
             {
-                yield return AssetBundleManager.LoadLevelAsync(assetPath);
+                yield return AssetBundleManager.LoadLevelAsync(assetPath, false);
             }
             else
             {

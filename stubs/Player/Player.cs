@@ -21,16 +21,17 @@ namespace HERO.Player
             "BackkeyManager", "ButtonPressIntervalManager", "SEManager", "BGMManager", "VOManager",
             "AudioMixerManager", "AudioListenerManager", "StoreManager", "AdjustManager",
             "GrowthPushManager", "NotificationManager", "NeverSleepManager", "SortFilterManager",
-            "EffectManager", "CinemaManager", "DebugMenu", "TutorialManager",
+            "EffectManager", "CinemaManager", "DebugMenu", "TutorialManager", "WebViewManager",
         };
 
         // Children of a manager's layout that the boot path looks up by name ("name:Component"; an
         // empty name puts the component on the manager's own object).
         static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
         {
-            { "FadeManager", new[] { "@Fade:Image" } },
-            { "BGMManager", new[] { ":AudioSource" } },
-            { "BootScene", new[] { "Text:Text" } },
+            { "FadeManager", new[] { "@Fade:UnityEngine.UI.Image" } },
+            { "BGMManager", new[] { ":UnityEngine.AudioSource" } },
+            { "AdjustManager", new[] { "Adjust:com.adjust.sdk.Adjust" } },
+            { "BootScene", new[] { "Text:UnityEngine.UI.Text" } },
         };
 
         // Scenes whose root class is named neither <name>Scene nor <name>.
@@ -125,8 +126,7 @@ namespace HERO.Player
                         c = new GameObject(part[0]);
                         c.transform.SetParent(go.transform, false);
                     }
-                    Assembly engine = typeof(Text).Assembly;
-                    c.AddComponent(engine.GetType("UnityEngine.UI." + part[1]) ?? engine.GetType("UnityEngine." + part[1]));
+                    c.AddComponent(typeof(Text).Assembly.GetType(part[1]) ?? typeof(com.adjust.sdk.Adjust).Assembly.GetType(part[1]));
                 }
             }
             return go.AddComponent(type);
