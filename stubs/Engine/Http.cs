@@ -83,6 +83,21 @@ namespace UnityEngine
         public long received { get; private set; }
         public long expected { get; private set; }
 
+        // null while running or on success; the transport failure, or the status line after
+        // `statusPrefix` for a status of 400 and up.
+        public string Error(string statusPrefix)
+        {
+            if (!m_done)
+            {
+                return null;
+            }
+            if (networkError != null)
+            {
+                return networkError;
+            }
+            return responseCode >= 400 ? statusPrefix + responseCode + " " + statusText : null;
+        }
+
         // Its own thread: blocking transfers on pool threads starve the pool (and the loopback server's accepts).
         public void Start()
         {

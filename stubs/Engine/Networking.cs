@@ -54,21 +54,7 @@ namespace UnityEngine.Networking
         }
 
         // Transport failure, or "HTTP/1.1 <code> <reason>" for a status of 400 and up; null otherwise.
-        public string error
-        {
-            get
-            {
-                if (!isDone)
-                {
-                    return null;
-                }
-                if (m_job.networkError != null)
-                {
-                    return m_job.networkError;
-                }
-                return m_job.responseCode >= 400 ? "HTTP/1.1 " + m_job.responseCode + " " + m_job.statusText : null;
-            }
-        }
+        public string error { get { return isDone ? m_job.Error("HTTP/1.1 ") : null; } }
 
         public void Dispose()
         {

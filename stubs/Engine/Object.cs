@@ -191,21 +191,28 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
+            return FindAll(type, go => go.InWorld && go.activeInHierarchy);
+        }
+
+        // The live GameObjects that pass `keep`, and their components, of the given type.
+        internal static Object[] FindAll(Type type, Predicate<GameObject> keep)
+        {
             var list = new List<Object>();
             foreach (GameObject go in EngineLoop.s_objects.ToArray())
             {
-                if (!go.m_destroyed && go.InWorld && go.activeInHierarchy)
+                if (go.m_destroyed || !keep(go))
                 {
-                    if (type.IsInstanceOfType(go))
+                    continue;
+                }
+                if (type.IsInstanceOfType(go))
+                {
+                    list.Add(go);
+                }
+                foreach (Component c in go.m_components)
+                {
+                    if (type.IsInstanceOfType(c))
                     {
-                        list.Add(go);
-                    }
-                    foreach (Component c in go.m_components)
-                    {
-                        if (type.IsInstanceOfType(c))
-                        {
-                            list.Add(c);
-                        }
+                        list.Add(c);
                     }
                 }
             }

@@ -77,26 +77,7 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
-            var list = new List<Object>();
-            foreach (GameObject go in EngineLoop.s_objects.ToArray())
-            {
-                if (go.m_destroyed)
-                {
-                    continue;
-                }
-                if (type.IsInstanceOfType(go))
-                {
-                    list.Add(go);
-                }
-                foreach (Component c in go.m_components)
-                {
-                    if (type.IsInstanceOfType(c))
-                    {
-                        list.Add(c);
-                    }
-                }
-            }
-            return list.ToArray();
+            return Object.FindAll(type, go => true);
         }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object

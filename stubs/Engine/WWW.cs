@@ -33,21 +33,7 @@ namespace UnityEngine
         }
 
         // Transport failure or "<code> <reason>" for an HTTP status of 400 and up; null while running or on success.
-        public string error
-        {
-            get
-            {
-                if (!isDone)
-                {
-                    return null;
-                }
-                if (m_job.networkError != null)
-                {
-                    return m_job.networkError;
-                }
-                return m_job.responseCode >= 400 ? m_job.responseCode + " " + m_job.statusText : null;
-            }
-        }
+        public string error { get { return m_job.Error(string.Empty); } }
 
         public void Dispose()
         {
