@@ -14,15 +14,17 @@ namespace UnityEngine
             s_cache.Clear();
         }
 
+        internal static Object Provided(string path, Type type)
+        {
+            return EngineLoop.AssetProvider != null ? EngineLoop.AssetProvider(path, type) : null;
+        }
+
         internal static Object Placeholder(string path, Type type)
         {
-            if (EngineLoop.AssetProvider != null)
+            Object a = Provided(path, type);
+            if (a != null)
             {
-                Object a = EngineLoop.AssetProvider(path, type);
-                if (a != null)
-                {
-                    return a;
-                }
+                return a;
             }
             string n = path.Substring(path.LastIndexOf('/') + 1);
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
@@ -89,11 +91,13 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         internal static List<AssetBundle> s_loaded = new List<AssetBundle>();
+        string m_path;
 
         public static AssetBundle LoadFromFile(string path)
         {
             var b = new AssetBundle();
             b.m_name = Path.GetFileName(path);
+            b.m_path = path;
             s_loaded.Add(b);
             return b;
         }
@@ -132,6 +136,11 @@ namespace UnityEngine
 
         public Object LoadAsset(string name, Type type)
         {
+            // A text file's bundle (a ".txt" entry of the file list) holds that file's text as the server served it.
+            if (m_name.EndsWith(".txt.unity3d", StringComparison.Ordinal) && type.IsAssignableFrom(typeof(TextAsset)))
+            {
+                return Resources.Provided(name, type) ?? new TextAsset(File.ReadAllText(m_path)) { m_name = m_name };
+            }
             return Resources.Placeholder(name, type);
         }
 

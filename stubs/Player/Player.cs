@@ -29,6 +29,7 @@ namespace HERO.Player
         static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
         {
             { "FadeManager", new[] { "@Fade:UnityEngine.UI.Image" } },
+            { "TipsManager", new[] { "@Text:UnityEngine.UI.Text", "@Title:UnityEngine.UI.Text" } },
             { "BGMManager", new[] { ":UnityEngine.AudioSource" } },
             { "AdjustManager", new[] { "Adjust:com.adjust.sdk.Adjust" } },
             { "BootScene", new[] { "Text:UnityEngine.UI.Text" } },
@@ -37,6 +38,7 @@ namespace HERO.Player
         // Scenes whose root class is named neither <name>Scene nor <name>.
         static readonly Dictionary<string, string> SceneTable = new Dictionary<string, string>
         {
+            { "ItemList", "MenuItemList" },
             { "LoginBonus", "LoginBonusManager" },
             { "Ranking", "RankingManager" },
             { "RankingReward", "RankingRewardManager" },
@@ -81,11 +83,11 @@ namespace HERO.Player
             GameObject root = new GameObject(name);
             if (type != null && typeof(Component).IsAssignableFrom(type))
             {
-                AddWithChildren(root, type);
+                Wire(AddWithChildren(root, type));
             }
         }
 
-        // A manager's layout holds the objects its serialized fields point at: each empty one gets
+        // A manager's or scene root's layout holds the objects its serialized fields point at: each empty one gets
         // a child of the field's name holding that component, or a blank asset (e.g. an AudioMixer).
         static void Wire(Component manager)
         {
