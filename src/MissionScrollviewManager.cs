@@ -2,6 +2,7 @@ using DG.Tweening;
 using HERO;
 using HERO.Net;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -63,8 +64,8 @@ public class MissionScrollviewManager : UIBase
             // 重複している場合、リストに加算
             if (NotDuplicationList.Contains(ReceiveList[i].m_mission.content_cn))
             {
-                // Adds the count into the shared m_mission of the first entry, so the master
-                // record itself changes; with rewards A:2, A:3, that record becomes 5.
+                // Adds the count into the first entry's copy of the reward; with rewards A:2, A:3
+                // it shows A:5.
                 SortedList.Find(align => align.m_mission.content_cn == ReceiveList[i].m_mission.content_cn).m_mission.num += ReceiveList[i].m_mission.num;
             }
             else
@@ -75,7 +76,7 @@ public class MissionScrollviewManager : UIBase
                 // 実際にdataを格納するリスト
                 var data = new MissionData
                 {
-                    m_mission = ReceiveList[i].m_mission,
+                    m_mission = ReceiveList[i].m_mission.Clone(),
                     r_mission = ReceiveList[i].r_mission,
                 };
                 SortedList.Add(data);
@@ -100,5 +101,41 @@ public class MissionScrollviewManager : UIBase
 
     private void ReceiveMultipleReward(List<MissionData> receive_list, List<MissionData> sorted_list)
     {
+        StartCoroutine(ReceiveMultipleAPI(receive_list, sorted_list));
+    }
+
+    /// <summary>
+    /// The mission API takes one mission at a time, so each is sent in turn; an error stops the
+    /// rest. Then the screen is rebuilt and the merged rewards are shown.
+    /// </summary>
+    private IEnumerator ReceiveMultipleAPI(List<MissionData> receive_list, List<MissionData> sorted_list)
+    {
+        //賞品受取通信
+        SEManager.Play("se104");
+
+        foreach (var data in receive_list)
+        {
+            bool? isError = null;
+            ReqMissionReceive api = new ReqMissionReceive();
+            api.mission_cn = data.m_mission.mission_cn;
+            api.OnFinishEvent += (bError) => isError = bError;
+            NetworkManager.ConnectBy(api);
+            while (isError == null)
+            {
+                yield return null;
+            }
+            if (isError == true)
+            {
+                MissionScene.sInstance.FilterOn(false);
+                yield break;
+            }
+        }
+
+        //更新
+        yield return MissionScene.sInstance.StartCoroutine(MissionScene.sInstance.ReStart());
+        MissionScene.sInstance.FilterOn(false);
+
+        // Receivedポップアップ表示
+        PopupManager.Create<ReceivePopUp>("@ReceivedPopUp").Mission_Init_Complete(sorted_list);
     }
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using HERO.Net;
 using HERO.Net.Master;
 using HERO.Player;
+using UnityEngine;
 using Xunit;
 
 namespace HERO.Tests
@@ -35,6 +36,39 @@ namespace HERO.Tests
 
             Assert.False(TestHost.SendTappingOk(new ReqMissionReceive { mission_cn = 1 }));
             Assert.Equal(had + login.m_mission.num, HERONetwork.ItemInfo.GetCountFromCN(login.m_mission.content_cn));
+        }
+
+        // Missions 1 and 4 both pay item 1: the receive-all popup shows them merged, the master rows stay as they are.
+        [Fact]
+        public void ReceiveAllReceivesEachAchievedMissionAndLeavesTheMasterRows()
+        {
+            TestHost.BootAndLogin();
+            TestHost.LoadAssets();
+            LoadMissionScreen();
+            MissionData daily = Shown(1), weekly = Shown(4);
+            int had = HERONetwork.ItemInfo.GetCountFromCN(1), dailyNum = daily.m_mission.num, weeklyNum = weekly.m_mission.num;
+
+            // The screen's layout: its filter, and the list holding the two rows.
+            var scene = MissionScene.sInstance.transform;
+            new GameObject("@MissionFilter", typeof(RectTransform)).transform.SetParent(scene, false);
+            var lists = new GameObject("@MissionLists", typeof(RectTransform)).AddComponent<MissionScrollviewManager>();
+            lists.transform.SetParent(scene, false);
+            var content = new GameObject("@MissionContent", typeof(RectTransform)).transform;
+            content.SetParent(lists.transform, false);
+            foreach (MissionData data in new[] { daily, weekly })
+            {
+                var row = new GameObject("row", typeof(RectTransform)).AddComponent<MissionItemManager>();
+                row.transform.SetParent(content, false);
+                typeof(MissionItemManager).GetProperty("data").SetValue(row, data);
+            }
+
+            lists.CollectivelyButton_OnClick();
+            Assert.True(Host.Run(30f, () => NetworkManager.ResponseCache.r_mission_list.MissionLists.Count(m => m.status == MissionItemManager.Received) == 2
+                && !NetworkManager.IsExec));
+
+            Assert.Equal(had + dailyNum + weeklyNum, HERONetwork.ItemInfo.GetCountFromCN(1));
+            Assert.Equal(dailyNum, MasterDataManager.Master.m_mission.GetDataFromCN(1).num);
+            Assert.Equal(weeklyNum, MasterDataManager.Master.m_mission.GetDataFromCN(4).num);
         }
 
         // A received achievement (type 3) leaves the list; other received missions stay on their tab.

@@ -29,6 +29,11 @@ namespace HERO.Net.Master
             public int content_type { get; set; }
             public int content_cn { get; set; }
             public int num { get; set; }
+
+            public Mission Clone()
+            {
+                return (Mission)MemberwiseClone();
+            }
         }
 
         public string ver { get; set; }
