@@ -1,6 +1,7 @@
-// Stand-in for Unity's engine: Playables (director, playables, behaviours); no graph is evaluated.
+// Stand-in for Unity's engine: Playables (director, playables, behaviours); a director plays a timeline's clips.
 using System;
 using System.Collections.Generic;
+using UnityEngine.Timeline;
 
 namespace UnityEngine.Playables
 {
@@ -55,6 +56,9 @@ namespace UnityEngine.Playables
         public float[] weights;
         public double time;
         public double duration = double.MaxValue;
+        public double start;
+        public bool playing;
+        public object playerData;
     }
 
     public struct PlayableHandle
@@ -204,6 +208,8 @@ namespace UnityEngine.Playables
     {
         private Dictionary<Object, Object> m_bindings = new Dictionary<Object, Object>();
         private Dictionary<PropertyName, Object> m_references = new Dictionary<PropertyName, Object>();
+        // The graph while playing: one mixer per track, its inputs the track's clips.
+        private List<Playable> m_mixers;
 
         public PlayableAsset playableAsset { get; set; }
         public DirectorWrapMode extrapolationMode { get; set; }
@@ -218,16 +224,128 @@ namespace UnityEngine.Playables
 
         public void Play()
         {
-            if (playableAsset != null)
+            if (playableAsset == null)
             {
-                state = PlayState.Playing;
+                return;
             }
+            state = PlayState.Playing;
+            if (m_mixers != null)
+            {
+                return;
+            }
+            m_mixers = new List<Playable>();
+            var graph = new PlayableGraph(this);
+            var timeline = playableAsset as TimelineAsset;
+            foreach (TrackAsset track in timeline == null ? new TrackAsset[0] : timeline.GetOutputTracks())
+            {
+                var clips = new List<TimelineClip>(track.GetClips());
+                Playable mixer = track.muted || clips.Count == 0 ? Playable.Null : track.CreateTrackMixer(graph, gameObject, clips.Count);
+                PlayableNode m = mixer.GetHandle().node;
+                if (m == null)
+                {
+                    continue;
+                }
+                Object binding;
+                m_bindings.TryGetValue(track, out binding);
+                m.playerData = binding;
+                for (int i = 0; i < clips.Count; i++)
+                {
+                    m.inputs[i] = ((PlayableAsset)clips[i].asset).CreatePlayable(graph, gameObject);
+                    m.inputs[i].GetHandle().node.start = clips[i].start;
+                    m.inputs[i].GetHandle().node.duration = clips[i].duration;
+                }
+                m_mixers.Add(mixer);
+            }
+            ForEachNode(m_mixers, (p, n) => n.behaviour.OnGraphStart(p));
         }
 
         public void Stop()
         {
+            List<Playable> mixers = m_mixers;
+            m_mixers = null;
             state = PlayState.Paused;
             time = 0;
+            if (mixers != null)
+            {
+                ForEachNode(mixers, (p, n) =>
+                {
+                    SetPlaying(p, false, new FrameData());
+                    n.behaviour.OnGraphStop(p);
+                    n.behaviour.OnPlayableDestroy(p);
+                });
+            }
+        }
+
+        // Calls each mixer and clip; as in the engine, an exception from a behaviour is logged and the rest go on.
+        private static void ForEachNode(List<Playable> mixers, Action<Playable, PlayableNode> action)
+        {
+            foreach (Playable mixer in mixers)
+            {
+                var nodes = new List<Playable>(mixer.GetHandle().node.inputs);
+                nodes.Insert(0, mixer);
+                foreach (Playable p in nodes)
+                {
+                    try
+                    {
+                        action(p, p.GetHandle().node);
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
+                }
+            }
+        }
+
+        // OnBehaviourPlay when a playable starts playing, OnBehaviourPause when it stops.
+        private static void SetPlaying(Playable p, bool playing, FrameData info)
+        {
+            PlayableNode n = p.GetHandle().node;
+            if (n.playing != playing)
+            {
+                n.playing = playing;
+                if (playing)
+                {
+                    n.behaviour.OnBehaviourPlay(p, info);
+                }
+                else
+                {
+                    n.behaviour.OnBehaviourPause(p, info);
+                }
+            }
+        }
+
+        // A clip plays (weight 1) while the time is inside it; mixers get the track's binding as playerData.
+        private void Evaluate(float deltaTime)
+        {
+            var info = new FrameData { deltaTime = deltaTime };
+            List<Playable> mixers = m_mixers;
+            foreach (Playable mixer in mixers.ToArray())
+            {
+                PlayableNode m = mixer.GetHandle().node;
+                m.time = time;
+                SetPlaying(mixer, true, info);
+                m.behaviour.PrepareFrame(mixer, info);
+                for (int i = 0; i < m.inputs.Length && m_mixers == mixers; i++)
+                {
+                    Playable clip = m.inputs[i];
+                    PlayableNode c = clip.GetHandle().node;
+                    bool inside = time >= c.start && time < c.start + c.duration;
+                    m.weights[i] = inside ? 1f : 0f;
+                    c.time = Math.Min(Math.Max(time - c.start, 0), c.duration);
+                    SetPlaying(clip, inside, info);
+                    if (inside && m_mixers == mixers)
+                    {
+                        c.behaviour.PrepareFrame(clip, info);
+                        c.behaviour.ProcessFrame(clip, info, m.playerData);
+                    }
+                }
+                if (m_mixers != mixers)
+                {
+                    return;
+                }
+                m.behaviour.ProcessFrame(mixer, info, m.playerData);
+            }
         }
 
         public void SetGenericBinding(Object key, Object value)
@@ -247,31 +365,30 @@ namespace UnityEngine.Playables
             return value;
         }
 
-        // Advances the time while playing; at the end it holds, loops or stops per extrapolationMode.
+        // Advances the time while playing and evaluates the graph; at the end it holds, loops or stops per extrapolationMode.
         private void Update()
         {
             if (state != PlayState.Playing)
             {
                 return;
             }
-            time += timeUpdateMode == DirectorUpdateMode.UnscaledGameTime ? Time.unscaledDeltaTime : Time.deltaTime;
+            float deltaTime = timeUpdateMode == DirectorUpdateMode.UnscaledGameTime ? Time.unscaledDeltaTime : Time.deltaTime;
+            time += deltaTime;
             double end = duration;
-            if (time < end)
-            {
-                return;
-            }
-            if (extrapolationMode == DirectorWrapMode.Hold)
+            if (time >= end && extrapolationMode == DirectorWrapMode.Hold)
             {
                 time = end;
             }
-            else if (extrapolationMode == DirectorWrapMode.Loop)
+            else if (time >= end && extrapolationMode == DirectorWrapMode.Loop)
             {
                 time = end > 0 ? time % end : 0;
             }
-            else
+            else if (time >= end)
             {
                 Stop();
+                return;
             }
+            Evaluate(deltaTime);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: Timeline assets (tracks and clips are kept, not evaluated).
+// Stand-in for Unity's engine: Timeline assets (tracks and their clips, played by PlayableDirector; lists code can fill).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Playables;
@@ -55,7 +55,7 @@ namespace UnityEngine.Timeline
 
     public abstract class TrackAsset : PlayableAsset
     {
-        internal List<TimelineClip> m_clips = new List<TimelineClip>();
+        public List<TimelineClip> m_clips = new List<TimelineClip>();
         internal List<TrackAsset> m_children = new List<TrackAsset>();
 
         public bool muted { get; set; }
@@ -100,7 +100,7 @@ namespace UnityEngine.Timeline
 
     public class TimelineAsset : PlayableAsset
     {
-        internal List<TrackAsset> m_tracks = new List<TrackAsset>();
+        public List<TrackAsset> m_tracks = new List<TrackAsset>();
 
         public IEnumerable<TrackAsset> GetRootTracks()
         {
