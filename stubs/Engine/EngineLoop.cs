@@ -107,6 +107,7 @@ namespace UnityEngine
             Time.Advance(deltaTime);
             Input.BeginFrame();
             ProcessLoads();
+            Physics.SendTriggers();
             Coroutine.RunPass(Coroutine.Wait.Fixed);
             foreach (Behaviour b in s_behaviours.ToArray())
             {
