@@ -2645,7 +2645,7 @@ public class StageCharacter : MonoBehaviour
         float atk;
         if (atkCharacter.IsEnemy)
         {
-            atk = (int)atkCharacter.CharacterSync.Atk * 0f;
+            atk = (int)atkCharacter.CharacterSync.Atk * 100f;
         }
         else
         {
@@ -2655,7 +2655,7 @@ public class StageCharacter : MonoBehaviour
         float def;
         if (atkCharacter.IsEnemy)
         {
-            def = (int)defCharacter.CharacterSync.Def * 0f;
+            def = (int)defCharacter.CharacterSync.Def * 100f;
         }
         else
         {

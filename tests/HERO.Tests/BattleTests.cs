@@ -1,7 +1,9 @@
 using HERO.Net;
 using HERO.Net.Master;
 using UnityEngine;
+using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
+using UnityEngine.Timeline;
 using Xunit;
 
 namespace HERO.Tests
@@ -60,6 +62,55 @@ namespace HERO.Tests
             attacker.CharacterSync.SetAttrMatchedCount(attr, matched);
             attacker.AttackSkillSync = attacker.CharacterSync.GetComboSkillSync(1);
             return attacker;
+        }
+
+        /// <summary>Plays an attack sequence as the character's layout holds one: one attack clip spawning the hitbox prefab.</summary>
+        static void Swing(StageCharacter chara, GameObject hitbox)
+        {
+            var track = new CharacterAttackTrack();
+            track.m_clips.Add(new TimelineClip { asset = new CharacterAttackClip { attackObject = hitbox }, duration = 0.2 });
+            var timeline = new TimelineAsset();
+            timeline.m_tracks.Add(track);
+            var director = new GameObject("1000").AddComponent<PlayableDirector>();
+            director.transform.SetParent(chara.transform, false);
+            director.playableAsset = timeline;
+            chara.CharacterController.Bind(director);
+            chara.CharacterController.Play(director, CharacterController.PlayableTag.Attack);
+            Assert.True(HERO.Player.Host.Run(2f, () => !chara.CharacterController.IsPlaying()));
+        }
+
+        // Both sides: 1.1 * (100*100)^2 / (100*100 + 100*100) = 5500, with +-1% random power, once per swing.
+        [Fact]
+        public void AttackClipsHitboxTakesHPByTheDamageFormulaFromPlayerAndFromEnemy()
+        {
+            Battlefield();
+            var player = Attacker(4);
+            var enemy = Spawn(30000, 1, luk: 1000000);
+            // Bodies as the model prefabs have them, side by side; the hitbox prefab is an asset (a loaded placeholder).
+            foreach (var chara in new[] { player, enemy })
+            {
+                chara.gameObject.AddComponent<CapsuleCollider>();
+                chara.gameObject.AddComponent<Rigidbody>();
+            }
+            enemy.transform.position = new Vector3(0.8f, 0f, 0f);
+            var hitbox = Resources.Load<GameObject>("Effect/hitbox");
+            hitbox.AddComponent<CharacterAttack>();
+            hitbox.AddComponent<CapsuleCollider>().isTrigger = true;
+
+            Swing(player, hitbox);
+
+            Assert.InRange(100000 - (int)enemy.CharacterSync.HP, 5445, 5555);
+            Assert.Null(Object.FindObjectOfType<CharacterAttack>());
+
+            // The enemy swings back with a normal attack; the player's luck leaves it no critical.
+            enemy.CharacterSync.hit = 1000000;
+            enemy.CharacterSync.SetComboSkillData(1, new SkillData(101, 1));
+            enemy.AttackSkillSync = enemy.CharacterSync.GetComboSkillSync(1);
+            player.CharacterSync.luk = 10000000;
+
+            Swing(enemy, hitbox);
+
+            Assert.InRange(100000 - (int)player.CharacterSync.HP, 5445, 5555);
         }
 
         [Fact]
