@@ -30,14 +30,17 @@ namespace HeroServer
             BaseUrl = "http://127.0.0.1:" + Port;
             // CodeBase is the assembly's own folder even when a test runner shadow-copies it.
             string dir = Path.Combine(Path.GetDirectoryName(new Uri(typeof(GameServer).Assembly.CodeBase).LocalPath), "Data");
-            m_data = new GameData(Directory.Exists(dir) ? dir : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"));
+            dir = Directory.Exists(dir) ? dir : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+            m_data = new GameData(dir);
 
-            // One placeholder bundle per asset path; the list gives each one's file name, size and MD5.
+            // One bundle per asset path: its own file under Data/Assets when there is one (a stage script's text),
+            // else a placeholder; the list gives each one's file name, size and MD5.
             JsonData list = J.Obj();
             foreach (string path in m_data.AssetPaths)
             {
                 string file = path.ToLowerInvariant().Replace('/', '_') + ".unity3d";
-                byte[] bytes = s_utf8.GetBytes("HERO stand-in asset bundle: " + path + "\n");
+                string own = Path.Combine(dir, "Assets", path);
+                byte[] bytes = File.Exists(own) ? File.ReadAllBytes(own) : s_utf8.GetBytes("HERO stand-in asset bundle: " + path + "\n");
                 m_bundles[file] = bytes;
                 list[path] = J.Obj("FileName", file, "FileSize", bytes.Length, "Hash", Md5(bytes));
             }
