@@ -26,7 +26,8 @@ namespace HERO.Tests
             var owned = HERONetwork.EnergyInfo.EnergyList.Select(e => e.EnergyID).ToList();
 
             SceneLoader_Gasha.Load();
-            Assert.True(Host.Run(30f, () => SceneManager.GetActiveScene().name == "Gasha" && GashaScene.sInstance != null));
+            // A new user without the tutorial gasha's ticket gets the Gasha2 tutorial, then the screen goes on to its tabs.
+            Assert.True(Host.Run(30f, () => SceneManager.GetActiveScene().name == "Gasha" && GashaScene.sInstance != null && TutorialManager.IsClear(Tutorial.Gasha2)));
             Assert.Equal(0, HERONetwork.GashaInfo.GetDataFromID(2).DrawCount);
 
             var gasha = MasterDataManager.Master.m_gasha.GetDataFromID(2);
