@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using HERO.Net;
+using UnityEngine;
 using Xunit;
 
 namespace HERO.Tests
@@ -11,6 +14,24 @@ namespace HERO.Tests
         static EnergyData Card(int cn, int skip = 0)
         {
             return HERONetwork.EnergyInfo.EnergyList.Where(e => e.EnergyCN == cn).Skip(skip).First();
+        }
+
+        // A screen without its layout (so its Start does not run), with private fields set as its Init would set them.
+        static T Screen<T>(params object[] fields) where T : Component
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            T screen = go.AddComponent<T>();
+            for (int i = 0; i < fields.Length; i += 2)
+            {
+                typeof(T).GetField((string)fields[i], BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screen, fields[i + 1]);
+            }
+            return screen;
+        }
+
+        static object Call(object screen, string method)
+        {
+            return screen.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(screen, null);
         }
 
         [Fact]
@@ -83,6 +104,9 @@ namespace HERO.Tests
             // As PopupEnergyDetail sends the unlock (0).
             Assert.True(TestHost.Send(new ReqEnergyProtect { energy_list = new[] { new ReqEnergyProtect.EnergyList { energy_id = card.EnergyID, protect = 0 } } }));
             Assert.False(card.Protect);
+            // Pressing Sell: the confirm warns of what would go past an item's limit, e.g. one factor fragment (item 5).
+            var screen = Screen<EnergySell>("m_medal", HERO.Net.Master.MasterDataManager.Master.m_item.GetDataFromCN(5).limit_num + 1);
+            Assert.Contains("ファクターのカケラ：<size=30>1個</size>", (string)Call(screen, "GetLimitAlert"));
             // The coins EnergySell adds up for the card before selling.
             int price = card.SalesList.Where(s => s.content_type == 30 && s.content_cn == Coin).Sum(s => s.num);
             Assert.True(TestHost.Send(new ReqAssetsSell { energy_list = new[] { new ReqAssetsSell.SellEnergyList { energy_id = card.EnergyID } } }));
@@ -98,8 +122,16 @@ namespace HERO.Tests
             TestHost.LoadAssets();
             EnergyData card = Card(1001), same = Card(1001, 1), other = Card(2001);
 
-            Assert.True(TestHost.Send(new ReqEnergySkillUp { energy_id = card.EnergyID, material_energy_list = new[] { new ReqEnergySkillUp.MaterialEnergyList { energy_id = same.EnergyID } } }));
+            // The power-up screen's confirm with the skill-up item chosen adds the skill level's two coin prices, then sends.
+            var screen = Screen<EnergyPowerUp>("m_baseEnergyData", card, "m_coin", new List<int>());
+            screen.IsSkillUp = true;
+            Assert.Equal(200, (int)Call(screen, "GetAllCoin"));
+            Assert.True(TestHost.Send(new ReqEnergyPowerUp { base_energy_id = card.EnergyID, skill_up_item = 1,
+                material_energy_list = new ReqEnergyPowerUp.MaterialEnergyList[0], material_item_list = new ReqEnergyPowerUp.MaterialItemList[0] }));
             Assert.Equal(2, (int)card.SkillLevel);
+
+            Assert.True(TestHost.Send(new ReqEnergySkillUp { energy_id = card.EnergyID, material_energy_list = new[] { new ReqEnergySkillUp.MaterialEnergyList { energy_id = same.EnergyID } } }));
+            Assert.Equal(3, (int)card.SkillLevel);
             Assert.Null(HERONetwork.EnergyInfo.GetDataFromID(same.EnergyID));
 
             Assert.True(TestHost.Send(new ReqEnergyLimitUp { base_energy_id = card.EnergyID, material_energy_id = other.EnergyID }));

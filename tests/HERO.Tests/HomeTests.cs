@@ -3,6 +3,7 @@ using HERO.Net;
 using HERO.Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace HERO.Tests
@@ -69,6 +70,34 @@ namespace HERO.Tests
             // A second login on the same day brings no bonus.
             Assert.True(TestHost.Send(NetworkUtil.CreateLoginRequestAPI()));
             Assert.Null(NetworkManager.RecentResponseCache.r_login_bonus);
+        }
+
+        [Fact]
+        public void ItemListFromTheMenuShowsTheStaminaItemsInTheConsumptionTab()
+        {
+            TestHost.BootAndLogin();
+            TestHost.LoadAssets();
+            // The screen's layout: the objects it looks up by name.
+            var layout = new[]
+            {
+                new GameObject("CommonIcon_In", typeof(RectTransform)), new GameObject("Close", typeof(Button)), new GameObject("@Nothing", typeof(Text)),
+                new GameObject("@ScrollView", typeof(ScrollRect), typeof(OneP.InfinityScrollView.InfinityScrollView)),
+                new GameObject("CharaMedalTab", typeof(Toggle)), new GameObject("ConsumptionItemTab", typeof(Toggle)), new GameObject("MaterialTab", typeof(Toggle)),
+            };
+            var list = new GameObject("ItemList").AddComponent<MenuItemList>();
+            foreach (var go in layout)
+            {
+                go.transform.SetParent(list.transform, false);
+            }
+            Host.Run(0.1f);
+            System.Func<string, int[]> tab = name =>
+            {
+                list.GetComponentFromName<Toggle>(name).isOn = true;
+                return Enumerable.Range(0, 20).Select(list.GetItemDataFromIndex).TakeWhile(i => i != null).Select(i => i.ItemCN).ToArray();
+            };
+
+            Assert.Equal(new[] { 6 }, tab("ConsumptionItemTab"));
+            Assert.DoesNotContain(6, tab("MaterialTab"));
         }
     }
 }
