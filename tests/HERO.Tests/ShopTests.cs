@@ -30,29 +30,30 @@ namespace HERO.Tests
             Assert.Equal(2, NetworkManager.ResponseCache.r_shop_list.ShopLists.Single(s => s.shop_cn == 2).buy_count);
         }
 
-        // Billing answers "not paid" unless the test approves the purchase; only then is it sent to the server.
+        // The UnityIAP scene's Store buys its product: billing answers "not paid" unless the test approves the purchase; only then is it sent to the server.
         [Theory]
-        [InlineData(false, StoreManager.ePurchaseState.PurchaseFailed)]
-        [InlineData(true, StoreManager.ePurchaseState.Succes)]
-        public void SoulPurchaseSucceedsOnlyWhenTheStorePays(bool approve, StoreManager.ePurchaseState expected)
+        [InlineData(false, "エラーが発生しました")]
+        [InlineData(true, "処理完了")]
+        public void SoulPurchaseSucceedsOnlyWhenTheStorePays(bool approve, string expected)
         {
             TestHost.BootAndLogin();
-            StoreManager.Init();
-            string product = MasterDataManager.Master.m_shop.data.shop.First(s => !string.IsNullOrEmpty(s.product_id)).product_id;
+            SceneLoader_UnityIAP.Load();
+            Store store = null;
+            Assert.True(Host.Run(30f, () => (store = UnityEngine.Object.FindObjectOfType<Store>()) != null));
+            Host.Run(0.1f);
             lock (TestHost.Served) { TestHost.Served.Clear(); }
-            StoreManager.ePurchaseState? state = null;
             StandardPurchasingModule.TestOnlyApprovePurchases = approve;
             try
             {
-                StoreManager.Purchase(product, s => state = s);
-                Host.Run(30f, () => state.HasValue && !NetworkManager.IsExec);
+                store.BuyConsumable();
+                Host.Run(30f, () => store.result.text.Length > 0 && !NetworkManager.IsExec);
             }
             finally
             {
                 StandardPurchasingModule.TestOnlyApprovePurchases = false;
             }
 
-            Assert.Equal(expected, state);
+            Assert.Equal(expected, store.result.text);
             lock (TestHost.Served) { Assert.Equal(approve, TestHost.Served.Contains("/Shop/purchaseAndroid")); }
         }
 
