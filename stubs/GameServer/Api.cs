@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the API handlers and the in-memory players they change.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using LitJson;
 
@@ -195,13 +196,13 @@ namespace HeroServer
             }
             c.U = u;
             DateTime now = DateTime.Now;
-            List<JsonData> bonuses = new List<JsonData>();
-            if (u.LastLogin.Date != now.Date)
+            bool daily = u.LastLogin.Date != now.Date;
+            if (daily)
             {
                 u.LoginDays++;
                 u.AddCount(1);
-                bonuses = LoginBonus(c, now);
             }
+            List<JsonData> bonuses = LoginBonus(c, now, daily);
             u.LastLogin = now;
             string session = NewCode();
             m_sessions[session] = u;
@@ -214,14 +215,19 @@ namespace HeroServer
             }
         }
 
-        // Each running login bonus gives the reward of the day in its cycle as a present.
-        private List<JsonData> LoginBonus(Call c, DateTime now)
+        // Each running login bonus gives the reward of the day in its cycle as a present: at the first login of a day,
+        // the birthday bonus (type 3) at the first login on the stored birthday (yyyy-MM-dd) of a year.
+        private List<JsonData> LoginBonus(Call c, DateTime now, bool daily)
         {
             List<JsonData> list = new List<JsonData>();
+            DateTime birth;
+            bool birthday = c.U.BirthdayYear != now.Year && DateTime.TryParseExact(c.U.Birthday, "yyyy-MM-dd", CultureInfo.InvariantCulture,
+                DateTimeStyles.None, out birth) && birth.Month == now.Month && birth.Day == now.Day;
             foreach (JsonData b in m_data.Rows("m_login_bonus", "login_bonus"))
             {
                 DateTime t;
-                if ((J.Str(b, "start_time") != null && DateTime.TryParse(J.Str(b, "start_time"), out t) && t > now) ||
+                if (!(J.Int(b, "type") == 3 ? birthday : daily) ||
+                    (J.Str(b, "start_time") != null && DateTime.TryParse(J.Str(b, "start_time"), out t) && t > now) ||
                     (J.Str(b, "end_time") != null && DateTime.TryParse(J.Str(b, "end_time"), out t) && t < now))
                 {
                     continue;
@@ -238,6 +244,7 @@ namespace HeroServer
                     AddPresent(c.U, J.Int(r, "content_type"), J.Int(r, "content_cn"), J.Int(r, "num"), J.Str(b, "title") + " " + no + "日目", "ログインボーナス");
                 }
                 list.Add(J.Obj("login_bonus_cn", cn, "login_time", User.Time(now), "pattern", 1, "no", no));
+                c.U.BirthdayYear = J.Int(b, "type") == 3 ? now.Year : c.U.BirthdayYear;
             }
             return list;
         }

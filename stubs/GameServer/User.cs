@@ -45,7 +45,7 @@ namespace HeroServer
         public string Name = "";
         public int Rank = 1, Season = 1, Exp, Stamina, ExBattle, RaidNow, BoxMax, Free, Paid;
         public DateTime StaminaUpd, LastLogin;
-        public int LoginDays;
+        public int LoginDays, BirthdayYear;
         public readonly SortedDictionary<int, int> Items = new SortedDictionary<int, int>();
         public readonly List<Energy> Energies = new List<Energy>();
         public readonly List<Model> Models = new List<Model>();

@@ -67,7 +67,14 @@ namespace HERO.Tests
             Assert.Contains(NetworkManager.ResponseCache.d_present.Presents,
                 p => p.content_type == reward.content_type && p.content_cn == reward.content_cn && p.num == reward.num);
 
-            // A second login on the same day brings no bonus.
+            // A second login on the same day brings no bonus; on the stored birthday it brings the birthday bonus, once.
+            Assert.True(TestHost.Send(NetworkUtil.CreateLoginRequestAPI()));
+            Assert.Null(NetworkManager.RecentResponseCache.r_login_bonus);
+            Assert.True(TestHost.Send(new ReqUserBirthday { birthday = System.DateTime.Now.ToString("2000-MM-dd") }));
+            Assert.True(TestHost.Send(NetworkUtil.CreateLoginRequestAPI()));
+            manager = new GameObject("LoginBonus").AddComponent<LoginBonusManager>();
+            Host.Run(0.1f);
+            Assert.Equal(3, manager.GetLoginBonus().type);
             Assert.True(TestHost.Send(NetworkUtil.CreateLoginRequestAPI()));
             Assert.Null(NetworkManager.RecentResponseCache.r_login_bonus);
         }
