@@ -170,7 +170,8 @@ namespace HeroServer
                 return;
             }
             res.StatusCode = 200;
-            res.ContentType = path.EndsWith(".json", StringComparison.Ordinal) || !path.StartsWith("/assets/", StringComparison.Ordinal)
+            res.ContentType = path.EndsWith(".html", StringComparison.Ordinal) ? "text/html; charset=utf-8"
+                : path.EndsWith(".json", StringComparison.Ordinal) || !path.StartsWith("/assets/", StringComparison.Ordinal)
                 ? "application/json; charset=utf-8" : "application/octet-stream";
             res.ContentLength64 = body.Length;
             res.OutputStream.Write(body, 0, body.Length);
@@ -190,9 +191,13 @@ namespace HeroServer
             return null;
         }
 
-        // assets/AssetBundles/<platform>/{filelist,<platform>,<bundle>} and assets/Master/[gz/]m_*.json[.gz]
+        // assets/AssetBundles/<platform>/{filelist,<platform>,<bundle>}, assets/Master/[gz/]m_*.json[.gz] and the notices page
         private byte[] Asset(string rel)
         {
+            if (rel == "Webview/info/index.html")
+            {
+                return s_utf8.GetBytes("<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>お知らせ</title></head><body><p>お知らせはありません。</p></body></html>\n");
+            }
             string[] parts = rel.Split('/');
             if (parts.Length == 3 && parts[0] == "AssetBundles")
             {
