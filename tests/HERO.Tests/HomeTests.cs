@@ -80,7 +80,7 @@ namespace HERO.Tests
         }
 
         [Fact]
-        public void ItemListFromTheMenuShowsTheStaminaItemsInTheConsumptionTab()
+        public void ItemListTabsShowTheStaminaItemsUnderConsumptionNotMaterials()
         {
             TestHost.BootAndLogin();
             TestHost.LoadAssets();
