@@ -19,6 +19,8 @@ namespace HeroServer
         private readonly Dictionary<string, User> m_sessions = new Dictionary<string, User>();
         private readonly Dictionary<string, string> m_createCodes = new Dictionary<string, string>();
         private readonly Random m_random = new Random(1);
+        // A takeover drops the new account, so numbers are not taken from the player count.
+        private int m_lastNumber = 100000;
 
         private void RegisterApis()
         {
@@ -38,8 +40,8 @@ namespace HeroServer
             m_apis["User/birthday"] = c => { c.U.Birthday = J.Str(c.P, "birthday"); c.Add("d_user", c.U.DUser()); };
             m_apis["User/passwd"] = c => c.U.TransferPass = J.Str(c.P, "user_passwd");
             m_apis["User/transfer"] = Transfer;
-            m_apis["takeover/GetTakeoverTargetID"] = c => { throw new Warning("war_tak_003", "引継ぎ対象が見つかりません。"); };
-            m_apis["takeover/StartTakeover"] = c => c.Add("r_takeover", J.Obj("result", -1));
+            m_apis["takeover/GetTakeoverTargetID"] = GetTakeoverTarget;
+            m_apis["takeover/StartTakeover"] = StartTakeover;
             m_apis["Tutorial/info"] = c => c.Add("d_tutorial", c.U.DTutorial());
             m_apis["Tutorial/save"] = TutorialSave;
             m_apis["Home/Info"] = Home;
@@ -246,7 +248,7 @@ namespace HeroServer
         {
             string id = J.Str(c.P, "user_id");
             string pass = J.Str(c.P, "user_passwd");
-            User u = m_users.FirstOrDefault(x => x.UserId == id && x.TransferPass != null && x.TransferPass == pass);
+            User u = TakeoverTarget(id, pass);
             if (u == null)
             {
                 throw new Warning("wrn_usr_002", "ユーザーIDまたは引継ぎコードが違います。");
@@ -255,11 +257,44 @@ namespace HeroServer
             c.Add("r_login", J.Obj("login_id", u.LoginId, "login_passwd", u.Password));
         }
 
+        // The old user by id and transfer code, as User/transfer checks them; the code is the client's encrypted one.
+        private User TakeoverTarget(string id, string pass)
+        {
+            return m_users.FirstOrDefault(x => x.UserId == id && x.TransferPass != null && x.TransferPass == pass);
+        }
+
+        // The code goes back as the client sent it: TitleScene decrypts it and encrypts it again for StartTakeover.
+        private void GetTakeoverTarget(Call c)
+        {
+            User u = TakeoverTarget(J.Str(c.P, "take_over_code"), J.Str(c.P, "take_over_password"));
+            if (u == null)
+            {
+                throw new Warning("war_tak_003", "引継ぎ対象が見つかりません。");
+            }
+            c.Add("r_takeover_target", J.Obj("result", 0, "user_id_old", u.UserId, "login_password_old", u.TransferPass));
+        }
+
+        // Moves the old user onto the new account's login: 1 done, -1 no such old user, -2 no such new account.
+        private void StartTakeover(Call c)
+        {
+            User old = TakeoverTarget(J.Str(c.P, "user_id_old"), J.Str(c.P, "login_password_old"));
+            User target = m_users.FirstOrDefault(x => x.LoginId == J.Str(c.P, "user_id_new") && x.Password == J.Str(c.P, "login_password_new"));
+            int result = old == null ? -1 : target == null ? -2 : 1;
+            if (result == 1 && target != old)
+            {
+                m_users.Remove(target);
+                old.LoginId = target.LoginId;
+                old.Password = target.Password;
+                old.TransferPass = J.Int(c.P, "code_reset") != 0 ? null : old.TransferPass;
+            }
+            c.Add("r_takeover", J.Obj("result", result));
+        }
+
         private User NewUser(string loginId, string password)
         {
             JsonData start = m_data.Settings["start"];
             User u = new User();
-            u.Number = 100001 + m_users.Count;
+            u.Number = ++m_lastNumber;
             u.UserId = u.Number.ToString();
             u.LoginId = loginId ?? "hero_" + u.Number + "-" + NewCode();
             u.Password = password ?? NewCode();

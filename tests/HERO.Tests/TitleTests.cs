@@ -78,9 +78,22 @@ namespace HERO.Tests
             Assert.True(TestHost.Send(NetworkUtil.CreateLoginRequestAPI()));
             Assert.Equal(userId, HERONetwork.UserData.UserId);
 
-            // Takeover requests go to the takeover URL that Server/info gave.
-            Assert.True(TestHost.Send(new ReqStartTakeover { user_id_old = userId, user_id_new = guid }));
+            // Takeover requests go to the takeover URL that Server/info gave. The lookup hands the code back as sent, for the title to decrypt.
+            Assert.True(TestHost.Send(new ReqUserPasswd { user_passwd = "enc-def456" }));
+            Assert.True(TestHost.Send(new ReqGetTakeoverTargetID { take_over_code = userId, take_over_password = "enc-def456" }));
+            Assert.Equal(userId, NetworkManager.RecentResponseCache.r_takeover_target.user_id_old);
+            Assert.Equal("enc-def456", NetworkManager.RecentResponseCache.r_takeover_target.login_password_old);
+
+            // IEStartTakeover on a new device's account moves the old account onto it, once: code_reset drops the code.
+            TestHost.BootAndLogin();
+            account = HERONetwork.UserAccount;
+            var takeover = new ReqStartTakeover { user_id_old = userId, login_password_old = "enc-def456", user_id_new = account.GUID, login_password_new = account.PassWord, code_reset = 1 };
+            Assert.True(TestHost.Send(takeover));
+            Assert.Equal(1, NetworkManager.RecentResponseCache.r_takeover.result);
+            Assert.True(TestHost.Send(takeover));
             Assert.Equal(-1, NetworkManager.RecentResponseCache.r_takeover.result);
+            Assert.True(TestHost.Send(NetworkUtil.CreateLoginRequestAPI()));
+            Assert.Equal(userId, HERONetwork.UserData.UserId);
         }
     }
 }
