@@ -1,4 +1,4 @@
-// Stand-in for the game's server: free agent (dispatch) quests, type 21, built from m_quest_free, and their help calls (Acall).
+// Stand-in for the game's server: free agent (dispatch) quests, type 21, and free battles, type 20, built from m_quest_free, and the help calls (Acall).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,6 +9,7 @@ namespace HeroServer
     public partial class GameServer
     {
         private const int AgentType = 21;
+        private const int FreeType = 20;
 
         // One dispatch per player and quest: status 0 open, 1 sent (2, finished, once End has passed), 3 reported
         // (kept with its model for the result screens, open again the next day).
@@ -46,11 +47,11 @@ namespace HeroServer
         }
 
         // Quest row i of m_quest_free takes its text and place from element_a row i and its numbers from element_b row i.
-        private IEnumerable<JsonData[]> AgentRows()
+        private IEnumerable<JsonData[]> AgentRows(int type = AgentType)
         {
             List<JsonData> a = m_data.Rows("m_quest_free", "quest_free_element_a").ToList();
             List<JsonData> b = m_data.Rows("m_quest_free", "quest_free_element_b").ToList();
-            foreach (JsonData q in m_data.Rows("m_quest_free", "quest_free"))
+            foreach (JsonData q in m_data.Rows("m_quest_free", "quest_free").Where(x => J.Int(x, "quest_type") == type))
             {
                 int id = J.Int(q, "id");
                 JsonData ea = a.FirstOrDefault(x => J.Int(x, "id") == id);
@@ -62,15 +63,15 @@ namespace HeroServer
             }
         }
 
-        // The quest list entries of the agent quests, with quest_free_info as the client reads it.
-        private IEnumerable<JsonData> AgentQuests(User u)
+        // The quest list entries of the agent quests or free battles (never sent, so always open), with quest_free_info as the client reads it.
+        private IEnumerable<JsonData> AgentQuests(User u, int type)
         {
             DateTime today = DateTime.Today;
-            foreach (JsonData[] r in AgentRows())
+            foreach (JsonData[] r in AgentRows(type))
             {
                 int cn = J.Int(r[0], "quest_cn");
                 Agent a = AgentOf(u, cn);
-                int[] state = u.Quest(AgentType, cn);
+                int[] state = u.Quest(type, cn);
                 if (a.Status == 3 && a.End.Date < today)
                 {
                     a.Status = 0;
@@ -80,13 +81,13 @@ namespace HeroServer
                     "generate_time", J.Str(r[0], "generate_time"), "limit_time", J.Str(r[0], "limit_time"),
                     "start_time", User.Time(open ? today : a.Start), "end_time", User.Time(open ? today.AddDays(1).AddSeconds(-1) : a.End),
                     "status", a.Status == 1 && DateTime.Now >= a.End ? 2 : a.Status, "only", J.Int(r[2], "only"), "acall", J.Int(r[2], "acall"), "prologue", 0,
-                    "location_cn", J.Int(r[1], "value", 1), "who", 0, "what", 0, "group_cn", 1, "action", 0, "epilogue", 0, "team_cn", 0,
-                    "rarity", J.Int(r[2], "rarity"), "time_limit", null, "retry_cnt", null, "exp_user", J.Int(r[2], "exp_user"),
+                    "location_cn", J.Int(r[1], "value", 1), "who", 0, "what", 0, "group_cn", 1, "action", 0, "epilogue", 0, "team_cn", J.Int(r[2], "team_cn"),
+                    "rarity", J.Int(r[2], "rarity"), "time_limit", null, "retry_cnt", J.Get(r[2], "retry_cnt"), "exp_user", J.Int(r[2], "exp_user"),
                     "reward_coin", J.Int(r[2], "reward_coin"), "reward_lot_cn1", J.Int(r[2], "reward_lot_cn1"), "reward_lot_cn2", J.Int(r[2], "reward_lot_cn2"),
                     "reward_lot_cn3", J.Int(r[2], "reward_lot_cn3"), "special_reward_lot_cn", J.Int(r[2], "special_reward_lot_cn"),
                     "send_time", J.Int(r[2], "send_time"), "price_cn", J.Int(r[2], "price_cn"), "send_model_id", open ? (int?)null : a.ModelId,
                     "gsuccess_rate", 0, "acall_answer", open ? null : HelperEntry(a.Helper));
-                yield return J.Obj("quest_type", AgentType, "quest_cn", cn, "quest_no", J.Int(r[0], "id"), "is_unlock", 1,
+                yield return J.Obj("quest_type", type, "quest_cn", cn, "quest_no", J.Int(r[0], "id"), "is_unlock", 1,
                     "execute_cnt", state[0], "clear_cnt", state[1], "quest_free_info", info);
             }
         }

@@ -845,7 +845,7 @@ namespace HeroServer
                 int[] state = u.Quest(type, cn);
                 return J.Obj("quest_type", type, "quest_cn", cn, "quest_no", J.Int(q, "quest_no"), "is_unlock", IsUnlocked(u, q) ? 1 : 0,
                     "execute_cnt", state[0], "clear_cnt", state[1], "quest_free_info", null);
-            }).Concat(AgentQuests(u)));
+            }).Concat(AgentQuests(u, AgentType)).Concat(AgentQuests(u, FreeType)));
         }
 
         private static bool IsUnlocked(User u, JsonData q)

@@ -92,9 +92,18 @@ namespace HeroServer
             return Rows("m_energy", "energy_level").FirstOrDefault(r => J.Int(r, "rarity") == rarity && J.Int(r, "level") == level);
         }
 
-        // The quest row of any quest type: main and weekly quests, EX battles and raids.
+        // The quest row of any quest type: main and weekly quests, EX battles and raids; a free battle (type 20) takes
+        // its numbers from the element_b row of its m_quest_free row.
         public JsonData Quest(int type, int cn)
         {
+            JsonData free = type != 20 ? null : Rows("m_quest_free", "quest_free").FirstOrDefault(r => J.Int(r, "quest_type") == type && J.Int(r, "quest_cn") == cn);
+            JsonData numbers = free == null ? null : Rows("m_quest_free", "quest_free_element_b").FirstOrDefault(r => J.Int(r, "id") == J.Int(free, "id"));
+            if (numbers != null)
+            {
+                JsonData q = JsonMapper.ToObject(numbers.ToJson());
+                q["quest_cn"] = cn;
+                return q;
+            }
             foreach (string[] t in new[] { new[] { "m_quest", null }, new[] { "m_ex_battle", "ex_battle" }, new[] { "m_raid", null } })
             {
                 JsonData q = Rows(t[0], t[1]).FirstOrDefault(r => J.Int(r, "quest_type") == type && J.Int(r, "quest_cn") == cn);

@@ -27,6 +27,7 @@ namespace HERO.Tests
             Assert.Same(first, QuestData.GetQuestDataNextMainStory());
             Assert.Null(QuestData.GetQuestDataFromQuestTypeAndQuestCN(10, 10000102, null, true));
             Assert.Equal(2, QuestData.GetUnexecutedFreeAgentQuestDataList().Count);
+            Assert.Equal(new[] { 30, 31 }, QuestData.GetWeekQuestDataList().ConvertAll(q => q.quest_type));
             // Rank 1: story quests are open, HELP battles need rank 3.
             Assert.False(QuestData.IsLimitationQuestByRank(MstQuestRank.Type.MainBattle));
             Assert.True(QuestData.IsLimitationQuestByRank(new List<MstQuestRank.Type> { MstQuestRank.Type.MainBattle, MstQuestRank.Type.FreeBattle }));
@@ -47,6 +48,12 @@ namespace HERO.Tests
             Assert.True(TestHost.Send(new ReqQuestBattleRetry()));
             Assert.Equal(1, NetworkManager.ResponseCache.r_retry.now_count);
             Assert.Equal(souls - 1, HERONetwork.UserData.PayMoney);
+
+            // A free battle's enemies and price come from its quest_free_info, which SceneLoader_Stage needs to join it.
+            QuestEx free = QuestData.GetQuestDataListFromQuestType(20)[0];
+            Assert.Equal(1002, free.TeamCN);
+            Assert.True(TestHost.Send(new ReqQuestBattleStart { quest_type = 20, quest_cn = free.quest_cn, team_no = 1 }));
+            Assert.Equal(45 - free.PriceNum, HERONetwork.UserData.StaminaNow);
         }
 
         [Fact]
