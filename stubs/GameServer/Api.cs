@@ -362,11 +362,22 @@ namespace HeroServer
         private void Home(Call c)
         {
             User u = c.U;
+            // quest_free counts the dispatches that can be sent (status 0) and the finished ones (status 2).
+            List<int> agents = AgentQuests(u, AgentType).Select(q => J.Int(q["quest_free_info"], "status")).ToList();
             c.Add("r_home", J.Obj("v_money", u.Free + u.Paid, "g_money", u.ItemCount(1), "present_num", u.Presents.Count(p => p.Type != 100),
                 "mission_clear_num", J.Items(MissionList(u)).Count(m => J.Int(m, "status") == 1),
-                "quest_free", J.Obj("sending", 0, "finished", 0), "ticker", m_data.Settings["ticker"]));
-            c.Add("r_banner", J.Arr());
+                "quest_free", J.Obj("sending", agents.Count(s => s == 0), "finished", agents.Count(s => s == 2)), "ticker", m_data.Settings["ticker"]));
+            // The client shows the banners as sent, so only those in their period go; the notice's page lies under the assets.
+            c.Add("r_banner", J.Arr(J.Items(m_data.Settings["banner"]).Where(b => InPeriod(b, DateTime.Now))));
+            JsonData info = m_data.Settings["info"];
+            c.Add("r_info", J.Obj("info_cn", J.Int(info, "info_cn"), "last_modified_time", J.Str(info, "last_modified_time"), "url", AssetsUrl + J.Str(info, "path")));
             Sections(c, "d_user", "d_vmoney");
+        }
+
+        private static bool InPeriod(JsonData row, DateTime now)
+        {
+            DateTime t;
+            return !(DateTime.TryParse(J.Str(row, "start_time"), out t) && t > now) && !(DateTime.TryParse(J.Str(row, "end_time"), out t) && t < now);
         }
 
         private void AssetsInfo(Call c)

@@ -27,7 +27,10 @@ namespace HERO.Tests
             Assert.All(home.ticker, t => Assert.False(string.IsNullOrEmpty(t.message)));
             Assert.True(home.present_num > 0);
             Assert.Equal(HERONetwork.UserData.PayMoney, home.v_money);
-            Assert.NotNull(NetworkManager.ResponseCache.r_banner.banner);
+            // Both dispatches can be sent; the banners in their period; the notice page under the assets.
+            Assert.Equal(2, home.quest_free.sending);
+            Assert.Equal(new[] { 1, 2, 3 }, NetworkManager.ResponseCache.r_banner.banner.Select(b => b.banner_cn).ToArray());
+            Assert.Equal(NetworkManager.CurrentAssetURL + "Webview/info/index.html", NetworkManager.ResponseCache.r_info.url);
         }
 
         [Theory]
