@@ -908,6 +908,7 @@ namespace HeroServer
             u.BattleType = type;
             u.BattleCn = J.Int(q, "quest_cn");
             u.BattleRetry = 0;
+            u.BattleTeam = J.Int(c.P, "team_no");
             c.Add("r_retry", J.Obj("now_count", 0, "rest_count", J.Int(q, "retry_cnt", -1)));
             Sections(c, "d_user", "d_item");
         }
@@ -925,7 +926,7 @@ namespace HeroServer
             Sections(c, "d_vmoney");
         }
 
-        // A cleared quest gives its exp, coins and one draw from each of its reward lots.
+        // A cleared quest gives its exp, coins, one draw from each of its reward lots and relation points in the team used.
         // campaign_rate multiplies num on the client: 1 when no campaign runs.
         private void QuestEnd(Call c)
         {
@@ -935,8 +936,11 @@ namespace HeroServer
             int cn = J.Int(q, "quest_cn");
             int clear = J.Int(c.P, "clear") != 0 ? 1 : 0;
             List<JsonData> rewards = new List<JsonData>();
+            Team team = u.Teams.FirstOrDefault(t => t.Type == 1 && t.No == u.BattleTeam);
+            List<JsonData> equip = team == null ? new List<JsonData>() : J.Items(team.Equip).ToList();
             if (clear == 1)
             {
+                AddRelations(u, equip);
                 u.Quest(type, cn)[1]++;
                 u.AddCount(2);
                 AddExp(u, J.Int(q, "exp_user"));
@@ -962,6 +966,23 @@ namespace HeroServer
                 "ex_battle_ranking", null, "acall_answer", null) }));
             c.Add("r_quest_list", QuestList(u));
             GrantSections(c);
+        }
+
+        // Each two characters of the team add the relation_personal points of their rank to each other, ranked up by m_relation.
+        private void AddRelations(User u, List<JsonData> equip)
+        {
+            List<Char> chars = equip.Select(e => u.Models.FirstOrDefault(m => m.Id == J.Int(e, "model_id"))).Where(m => m != null)
+                .Select(m => u.Chars.FirstOrDefault(x => x.Cn == J.Int(m_data.Model(m.Cn), "char_cn"))).Where(x => x != null).Distinct().ToList();
+            foreach (Char from in chars)
+            {
+                foreach (Char to in chars.Where(x => x != from))
+                {
+                    int[] r = from.Relation(to.Cn);
+                    r[1] += J.Int(m_data.Rows("m_relation", "relation_personal").FirstOrDefault(p => J.Int(p, "from_char_cn") == from.Cn &&
+                        J.Int(p, "to_char_cn") == to.Cn && J.Int(p, "rank") == r[0]), "add_relation_pt");
+                    r[0] = m_data.Rows("m_relation", "relation").Where(x => J.Int(x, "need_relation_pt") <= r[1]).Select(x => J.Int(x, "rank")).DefaultIfEmpty(1).Max();
+                }
+            }
         }
 
         // Status 0: not achieved, 1: achieved, 2: received. Progress comes from the player's counters.

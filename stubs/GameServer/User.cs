@@ -22,6 +22,19 @@ namespace HeroServer
     public class Char
     {
         public int Id, Cn, ActivePt, Level = 1;
+        private readonly Dictionary<int, int[]> m_relations = new Dictionary<int, int[]>();
+
+        // Rank and points of the relation to another character.
+        public int[] Relation(int charCn)
+        {
+            int[] r;
+            if (!m_relations.TryGetValue(charCn, out r))
+            {
+                r = new[] { 1, 0 };
+                m_relations[charCn] = r;
+            }
+            return r;
+        }
     }
 
     public class Team
@@ -61,7 +74,7 @@ namespace HeroServer
         public readonly HashSet<int> MissionsDone = new HashSet<int>();
         public readonly Dictionary<int, int> Counters = new Dictionary<int, int>();
         public readonly Dictionary<string, string> Follows = new Dictionary<string, string>();
-        public int BattleType, BattleCn, BattleRetry;
+        public int BattleType, BattleCn, BattleRetry, BattleTeam;
         private int m_nextId = 1;
 
         public int NextId()
@@ -159,7 +172,7 @@ namespace HeroServer
         public JsonData DChar()
         {
             return J.Arr(Chars.Select(c => J.Obj("char_id", c.Id, "char_cn", c.Cn, "active_pt", c.ActivePt, "level", c.Level,
-                "relation", J.Arr(Chars.Where(o => o != c).Select(o => J.Obj("char_cn", o.Cn, "rank", 1, "relation_pt", 0))))));
+                "relation", J.Arr(Chars.Where(o => o != c).Select(o => J.Obj("char_cn", o.Cn, "rank", c.Relation(o.Cn)[0], "relation_pt", c.Relation(o.Cn)[1]))))));
         }
 
         public JsonData DTeam()

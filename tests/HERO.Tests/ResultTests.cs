@@ -32,6 +32,9 @@ namespace HERO.Tests
             Assert.Equal(HERONetwork.UserData.AppMoney - coins, coin.num * coin.campaign_rate);
             Assert.Equal(10000102, HERO.QuestData.GetQuestDataNextMainStory().quest_cn);
             Assert.True(HERO.QuestData.GetQuestDataFromQuestTypeAndQuestCN(10, 10000102).IsUnlock);
+            // Aoba and Urara of team 1 gain relation_personal's 10 points with each other.
+            Assert.Equal(10, HERONetwork.CharInfo.GetDataFromCN(1).GetRelationDataFromCN(7).RelationPT);
+            Assert.Equal(10, HERONetwork.CharInfo.GetDataFromCN(7).GetRelationDataFromCN(1).RelationPT);
         }
 
         [Fact]
