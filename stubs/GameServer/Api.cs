@@ -21,6 +21,7 @@ namespace HeroServer
         private readonly Random m_random = new Random(1);
         // A takeover drops the new account, so numbers are not taken from the player count.
         private int m_lastNumber = 100000;
+        private readonly Dictionary<int, List<User>> m_finalStandings = new Dictionary<int, List<User>>();
 
         private void RegisterApis()
         {
@@ -93,10 +94,9 @@ namespace HeroServer
             m_apis["Follow/search"] = FollowSearch;
             m_apis["Follow/follow"] = c => Follow(c, true);
             m_apis["Follow/unfollow"] = c => Follow(c, false);
-            foreach (string name in new[] { "Ranking/realtime", "Ranking/fixed", "Ranking/history" })
-            {
-                m_apis[name] = Ranking;
-            }
+            m_apis["Ranking/realtime"] = c => Ranking(c, true);
+            m_apis["Ranking/fixed"] = c => Ranking(c, false);
+            m_apis["Ranking/history"] = c => Ranking(c, false);
         }
 
         // Adds the named player sections in the order given.
@@ -938,6 +938,7 @@ namespace HeroServer
             List<JsonData> rewards = new List<JsonData>();
             Team team = u.Teams.FirstOrDefault(t => t.Type == 1 && t.No == u.BattleTeam);
             List<JsonData> equip = team == null ? new List<JsonData>() : J.Items(team.Equip).ToList();
+            JsonData ranking = RankingPoints(u, q, clear, equip);
             if (clear == 1)
             {
                 AddRelations(u, equip);
@@ -963,7 +964,7 @@ namespace HeroServer
             u.BattleType = 0;
             u.BattleCn = 0;
             c.Add("r_quest_result", J.Arr(new[] { J.Obj("quest_type", type, "quest_cn", cn, "result", clear, "quest_reward", J.Arr(rewards),
-                "ex_battle_ranking", null, "acall_answer", null) }));
+                "ex_battle_ranking", ranking, "acall_answer", null) }));
             c.Add("r_quest_list", QuestList(u));
             GrantSections(c);
         }
@@ -983,6 +984,31 @@ namespace HeroServer
                     r[0] = m_data.Rows("m_relation", "relation").Where(x => J.Int(x, "need_relation_pt") <= r[1]).Select(x => J.Int(x, "rank")).DefaultIfEmpty(1).Max();
                 }
             }
+        }
+
+        // An EX battle of a running ranking (ranking_cn) adds its ranking_pt when cleared, raised by the bonus_rate of each
+        // ex_battle_energy card of the quest in the team; the answer is the result screen's ex_battle_ranking.
+        private JsonData RankingPoints(User u, JsonData q, int clear, List<JsonData> equip)
+        {
+            int rankingCn = J.Int(q, "ranking_cn");
+            if (rankingCn == 0)
+            {
+                return null;
+            }
+            HashSet<int> cards = new HashSet<int>(equip.SelectMany(e => e.Keys.Where(k => k.Contains("energy_id")).Select(k => J.Int(e, k)))
+                .Select(id => u.Energies.FirstOrDefault(x => x.Id == id)).Where(x => x != null).Select(x => x.Cn));
+            int bonus = 100 + m_data.Rows("m_ex_battle", "ex_battle_energy").Where(x => J.Int(x, "quest_cn") == J.Int(q, "quest_cn") &&
+                cards.Contains(J.Int(x, "energy_cn"))).Sum(x => J.Int(x, "bonus_rate"));
+            int pt = clear == 1 && !RankingEnded(rankingCn) ? J.Int(q, "ranking_pt") * bonus / 100 : 0;
+            u.RankingPts[rankingCn] = u.RankingPt(rankingCn) + pt;
+            return J.Obj("total_energy_bonus", bonus, "total_ranking_pt", pt);
+        }
+
+        private bool RankingEnded(int rankingCn)
+        {
+            JsonData r = m_data.Find("m_ranking", "ranking", "ranking_cn", rankingCn);
+            DateTime end;
+            return r != null && DateTime.TryParse(J.Str(r, "end_time"), out end) && end < DateTime.Now;
         }
 
         // Status 0: not achieved, 1: achieved, 2: received. Progress comes from the player's counters.
@@ -1056,21 +1082,37 @@ namespace HeroServer
             c.Add("r_follow_list", FollowList(u));
         }
 
-        // Every player on this server, ordered by rank and exp. ranking_rate is the top percentage times 10000.
-        private void Ranking(Call c)
+        // Every player on this server, ordered by the points of the requested ranking_cn. ranking_rate is the top percentage
+        // times 10000. Fixed and history answer the standings kept when the ranking's period ended; before that none, which
+        // the ranking screen shows as still being counted.
+        private void Ranking(Call c, bool live)
         {
-            List<User> order = m_users.OrderByDescending(x => x.Rank).ThenByDescending(x => x.Exp).ThenBy(x => x.Number).ToList();
+            int cn = J.Int(c.P, "ranking_cn");
+            List<User> order = m_users.OrderByDescending(x => x.RankingPt(cn)).ThenBy(x => x.Number).ToList();
+            if (!live && m_finalStandings.ContainsKey(cn))
+            {
+                order = m_finalStandings[cn];
+            }
+            else if (!live && RankingEnded(cn))
+            {
+                m_finalStandings[cn] = order;
+            }
+            else if (!live)
+            {
+                order = new List<User>();
+            }
             Func<User, JsonData> entry = x =>
             {
                 int rank = order.IndexOf(x) + 1;
                 Model leader = x.LeaderModel();
                 int status = J.Int(x.FollowEntry(c.U), "status");
                 return J.Obj("ranking", rank, "ranking_rate", (int)(rank * 1000000L / order.Count), "name", x.Name, "user_id", x.UserId,
-                    "follow_status", x == c.U ? 0 : status, "ranking_pt", (long)x.Exp, "model_cn", leader == null ? 0 : leader.Cn);
+                    "follow_status", x == c.U ? 0 : status, "ranking_pt", x.RankingPt(cn), "model_cn", leader == null ? 0 : leader.Cn);
             };
             int self = order.IndexOf(c.U);
-            c.Add("r_ranking", J.Obj("ranking_count", order.Count, "ranking_self", entry(c.U), "ranking_up_class", entry(order[Math.Max(0, self - 1)]),
-                "ranking_around", J.Arr(order.Skip(Math.Max(0, self - 5)).Take(11).Select(entry)),
+            c.Add("r_ranking", J.Obj("ranking_count", order.Count, "ranking_self", self < 0 ? null : entry(c.U),
+                "ranking_up_class", self < 0 ? null : entry(order[Math.Max(0, self - 1)]),
+                "ranking_around", J.Arr(self < 0 ? new JsonData[0] : order.Skip(Math.Max(0, self - 5)).Take(11).Select(entry)),
                 "ranking_top", J.Arr(order.Take(10).Select(entry))));
         }
 

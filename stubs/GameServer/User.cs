@@ -75,6 +75,7 @@ namespace HeroServer
         public readonly Dictionary<int, int> Counters = new Dictionary<int, int>();
         public readonly Dictionary<string, string> Follows = new Dictionary<string, string>();
         public int BattleType, BattleCn, BattleRetry, BattleTeam;
+        public readonly Dictionary<int, long> RankingPts = new Dictionary<int, long>();
         private int m_nextId = 1;
 
         public int NextId()
@@ -108,6 +109,12 @@ namespace HeroServer
                 Quests[key] = q;
             }
             return q;
+        }
+
+        public long RankingPt(int rankingCn)
+        {
+            long n;
+            return RankingPts.TryGetValue(rankingCn, out n) ? n : 0;
         }
 
         public int ItemCount(int cn)

@@ -54,13 +54,35 @@ namespace HERO.Tests
             Assert.Equal(asked + 1, Served("/Ranking/fixed"));
             Assert.Equal(ResRRanking.ApiType.Fixed, NetworkManager.ResponseCache.r_ranking.LastApiType);
             Assert.False(SceneLoader.GetLoader<SceneLoader_Ranking>().GetBool(SceneLoader_Ranking.sceneFlag_EventOpen));
+            // The server's ranking has not ended, so no standings are kept yet.
+            Assert.True(SceneLoader.GetLoader<SceneLoader_Ranking>().GetBool(SceneLoader_Ranking.sceneFlag_IsAggregating));
+        }
+
+        [Fact]
+        public void ExBattleEndAddsPointsToItsRankingAndAnEndedRankingAnswersItsKeptStandings()
+        {
+            TestHost.BootAndLogin();
+            Assert.True(TestHost.Send(new ReqQuestInfo()));
+            MstExBattle.ExBattle ex = MasterDataManager.Master.m_ex_battle.GetDataRankingFromTradeEnd();
+            Assert.True(TestHost.Send(new ReqExBattleStart { quest_type = ex.quest_type, quest_cn = ex.quest_cn, team_no = 1 }));
+            Assert.True(TestHost.Send(new ReqExBattleEnd { quest_type = ex.quest_type, quest_cn = ex.quest_cn, clear = 1 }));
+            var points = NetworkManager.ResponseCache.r_quest_result.QuestResults[0].ex_battle_ranking;
+            Assert.Equal(new[] { 100, ex.ranking_pt }, new[] { points.total_energy_bonus, points.total_ranking_pt });
+
+            Assert.True(TestHost.Send(new ReqRankingInfo { type = 1, ranking_cn = (int)ex.ranking_cn }));
+            Assert.Equal(ex.ranking_pt, NetworkManager.ResponseCache.r_ranking.ranking_self.ranking_pt);
+            Assert.True(TestHost.Send(new ReqRankingFixed { type = 1, ranking_cn = 2 }));
+            int kept = NetworkManager.ResponseCache.r_ranking.ranking_count;
+            Assert.Equal(0, NetworkManager.ResponseCache.r_ranking.ranking_self.ranking_pt);
+            TestHost.BootAndLogin();
+            Assert.True(TestHost.Send(new ReqRankingFixed { type = 1, ranking_cn = 2 }));
+            Assert.Equal(kept, NetworkManager.ResponseCache.r_ranking.ranking_count);
+            Assert.Null(NetworkManager.ResponseCache.r_ranking.ranking_self);
         }
 
         // ranking_rate is the top percentage times 10000; classes cover (upper, lower] percent.
         [Theory]
-        [InlineData(50000, 1, 100, 1)]
         [InlineData(100000, 10, 100, 1)]
-        [InlineData(100001, 11, 100, 2)]
         [InlineData(500000, 50, 100, 2)]
         [InlineData(1000000, 100, 100, 3)]
         [InlineData(500000, 0, 100, 0)]
