@@ -495,10 +495,15 @@ namespace HeroServer
             }
         }
 
-        private static void AddPresent(User u, int type, int cn, int num, string message, string reason)
+        // A present expires the days after its arrival that present_limit_days sets for its reason; without one it has
+        // the far date that the present box shows as no limit.
+        private void AddPresent(User u, int type, int cn, int num, string message, string reason)
         {
+            DateTime now = DateTime.Now;
+            int days = J.Int(J.Get(m_data.Settings, "present_limit_days"), reason ?? string.Empty);
             u.Presents.Add(new Present { Id = u.NextId(), Type = type, Cn = cn, Num = num, Message = message ?? string.Empty,
-                Reason = reason, Time = User.Time(DateTime.Now), Level = type == 50 ? (int?)1 : null, SkillLv = type == 50 ? (int?)1 : null });
+                Reason = reason, Time = User.Time(now), Limit = days > 0 ? User.Time(now.AddDays(days)) : "2099-12-31 23:59:59",
+                Level = type == 50 ? (int?)1 : null, SkillLv = type == 50 ? (int?)1 : null });
         }
 
         private void GrantSections(Call c)

@@ -48,7 +48,7 @@ namespace HeroServer
     {
         public int Id, Type, Cn, Num;
         public int? Level, SkillLv;
-        public string Message, Reason, Time;
+        public string Message, Reason, Time, Limit;
     }
 
     public class User
@@ -219,7 +219,7 @@ namespace HeroServer
 
         public JsonData DPresent()
         {
-            return J.Arr(Presents.Select(p => J.Obj("present_id", p.Id, "message", p.Message, "receive_time", p.Time, "limit_time", "2099-12-31 23:59:59",
+            return J.Arr(Presents.Select(p => J.Obj("present_id", p.Id, "message", p.Message, "receive_time", p.Time, "limit_time", p.Limit,
                 "content_type", p.Type, "content_cn", p.Cn, "num", p.Num, "reason", p.Reason, "delete_time", null,
                 "level", p.Level, "skill_lv", p.SkillLv)));
         }

@@ -25,6 +25,9 @@ namespace HERO.Tests
             Assert.Equal(had + present.num, HERONetwork.ItemInfo.GetCountFromCN(present.content_cn));
             Assert.Equal(3, NetworkManager.RecentResponseCache.r_present_receive.PresentReceives.Single().status);
             Assert.DoesNotContain(NetworkManager.ResponseCache.d_present.Presents, p => p.present_id == present.present_id);
+            // A login bonus present expires 30 days after it came, so the box's expiry rule can apply to it.
+            var bonus = PresentScene.sInstance.PresentList.First(p => p.reason == "ログインボーナス");
+            Assert.Equal(System.DateTime.Parse(bonus.receive_time).AddDays(30), System.DateTime.Parse(bonus.limit_time));
         }
     }
 }
