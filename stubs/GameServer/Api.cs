@@ -763,9 +763,20 @@ namespace HeroServer
                     throw Short(J.Str(m_data.Item(J.Int(i, "item_cn")), "name") ?? "アイテム");
                 }
             }
+            // The skill-up (skill_up_item set) takes the skill-up items (type 3) of the skill level's pow_item_price_cn, as SkillUpItem counts them.
+            JsonData mst = m_data.Energy(target.Cn);
+            int skillCn = J.Int(m_data.Find("m_energy", "energy_group", "energy_group_cn", J.Int(mst, "energy_group_cn")), "skill_cn");
+            JsonData skillLevel = m_data.Rows("m_skill", "skill_level").FirstOrDefault(r => J.Int(r, "skill_cn") == skillCn && J.Int(r, "level") == target.SkillLv && J.Int(r, "seq_no") == 1);
+            List<JsonData> skillItems = J.Int(c.P, "skill_up_item") == 0 ? new List<JsonData>() : m_data.Rows("m_price").Where(p => J.Int(p, "price_cn") ==
+                J.Int(skillLevel, "pow_item_price_cn") && J.Int(p, "content_type") == 30 && J.Int(m_data.Item(J.Int(p, "content_cn")), "type") == 3).ToList();
+            JsonData lacking = skillItems.FirstOrDefault(p => u.ItemCount(J.Int(p, "content_cn")) < J.Int(p, "num"));
+            if (lacking != null)
+            {
+                throw Short(J.Str(m_data.Item(J.Int(lacking, "content_cn")), "name"));
+            }
             // One price per material: each card and each item piece.
             Pay(u, m_data.Price(J.Int(m_data.EnergyLevel(rarity, target.Level), "pow_price_cn")), Math.Max(1, ids.Count + items.Sum(i => J.Int(i, "num"))));
-            JsonData mst = m_data.Energy(target.Cn);
+            skillItems.ForEach(p => Pay(u, p));
             int exp = 0;
             foreach (Energy e in TakeMaterials(c, ids, target.Id))
             {

@@ -6,7 +6,7 @@ namespace HERO.Tests
 {
     public class EnergyTests
     {
-        const int Coin = 1;
+        const int Coin = 1, Book = 12;
 
         static EnergyData Card(int cn, int skip = 0)
         {
@@ -19,20 +19,22 @@ namespace HERO.Tests
             TestHost.BootAndLogin();
             TestHost.LoadAssets();
             EnergyData card = Card(1001), same = Card(1001, 1), other = Card(2001);
-            int coins = HERONetwork.ItemInfo.GetCountFromCN(Coin);
+            int coins = HERONetwork.ItemInfo.GetCountFromCN(Coin), books = HERONetwork.ItemInfo.GetCountFromCN(Book);
 
-            // As EnergyPowerUp sends it: the same card (attr 1: 5 exp x 1.5 = 8, and skill +1) and another one (15 exp).
+            // As EnergyPowerUp sends it: the same card (attr 1: 5 exp x 1.5 = 8, and skill +1), another one (15 exp)
+            // and the skill-up item (skill +1 for the one book that the skill level's pow_item_price_cn names, as SkillUpItem counts it).
             Assert.True(TestHost.Send(new ReqEnergyPowerUp
             {
                 base_energy_id = card.EnergyID,
                 material_energy_list = new[] { same, other }.Select(e => new ReqEnergyPowerUp.MaterialEnergyList { energy_id = e.EnergyID }).ToArray(),
-                material_item_list = new ReqEnergyPowerUp.MaterialItemList[0],
+                material_item_list = new ReqEnergyPowerUp.MaterialItemList[0], skill_up_item = 1,
             }));
 
             Assert.Equal(new[] { card }, HERONetwork.EnergyInfo.EnergyList);
             Assert.Equal(23, (int)card.Exp);
             Assert.Equal(2, (int)card.Level);
-            Assert.Equal(2, (int)card.SkillLevel);
+            Assert.Equal(3, (int)card.SkillLevel);
+            Assert.Equal(books - 1, HERONetwork.ItemInfo.GetCountFromCN(Book));
             Assert.Equal(30, (int)card.HP); // (50 - 10) * (1/4)^0.5 + 10 on the tank curve
             Assert.Equal(coins - 2 * 100, HERONetwork.ItemInfo.GetCountFromCN(Coin));
 
