@@ -644,7 +644,8 @@ namespace HeroServer
                     u.RaidNow += value;
                     break;
             }
-            Sections(c, "d_user", "d_item");
+            // ItemUseBase takes the used count off itself, so the item counts are not sent.
+            Sections(c, "d_user");
         }
 
         #endregion

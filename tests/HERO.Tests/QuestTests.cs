@@ -104,6 +104,34 @@ namespace HERO.Tests
             Assert.False(TestHost.Send(new ReqAcallAnswer { help_info_id = call.help_info_id }));
         }
 
+        class StaminaItemUse : ItemUseBase
+        {
+            public void Use(ItemData item)
+            {
+                Init(1);
+                StartCoroutine(IERecovery(item, "used"));
+            }
+        }
+
+        [Fact]
+        public void UsingAStaminaItemTakesOneOffTheCountAndRecoversStamina()
+        {
+            TestHost.BootAndLogin();
+            TestHost.LoadAssets();
+            ItemData potion = HERONetwork.ItemInfo.GetDataFromCN((int)ItemData.Kind.AP_Level1);
+            int had = potion.Count;
+            Assert.True(Host.Run(30f, () => !TapBlockManager.IsEnabled));
+
+            new GameObject("ItemUse").AddComponent<StaminaItemUse>().Use(potion);
+            // IERecovery blocks taps until the request is over and the count set.
+            Assert.True(Host.Run(30f, () => !TapBlockManager.IsEnabled));
+
+            Assert.Equal(had - 1, potion.Count);
+            Assert.Equal(60, HERONetwork.UserData.StaminaNow);
+            TestHost.LoadAssets();
+            Assert.Equal(had - 1, HERONetwork.ItemInfo.GetCountFromCN(potion.ItemCN));
+        }
+
         // quest_no, quest_cn and clear_cnt of each main quest; the next one is the first uncleared after the last cleared.
         [Theory]
         [InlineData(new[] { 1, 101, 0, 2, 102, 0, 3, 103, 0 }, 101)]
