@@ -106,7 +106,7 @@ namespace HeroServer
             int model = J.Int(c.P, "send_model_id");
             if (u.Models.All(m => m.Id != model) || m_agents.Any(kv => kv.Key.StartsWith(u.UserId + ":", StringComparison.Ordinal) && kv.Value.Status == 1 && kv.Value.ModelId == model))
             {
-                throw new Warning("wrn_qst_008", "このキャラクターは派遣できません。");
+                throw new Warning("wrn_com_001", "このキャラクターは派遣できません。");
             }
             int num = J.Int(m_data.Price(J.Int(r[2], "price_cn")), "num");
             int stamina = u.StaminaNow(m_data);

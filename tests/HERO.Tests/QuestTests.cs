@@ -68,6 +68,10 @@ namespace HERO.Tests
             Assert.True(TestHost.Send(new ReqQuestAgentStart { quest_type = agent.quest_type, quest_cn = agent.quest_cn, send_model_id = model }));
             Assert.Equal(1, QuestData.GetRuntimeFreeAgentQuestDataCount());
             Assert.Equal(50 - agent.PriceNum, HERONetwork.UserData.StaminaNow);
+            // The same model cannot go out twice; the refusal is a plain message, not a reboot.
+            var again = new ReqQuestAgentStart { quest_type = 21, quest_cn = QuestData.GetUnexecutedFreeAgentQuestDataList()[0].quest_cn, send_model_id = model };
+            Assert.False(TestHost.SendTappingOk(again));
+            Assert.False(again.GetResultData().IsReboot);
 
             System.Threading.Thread.Sleep(agent.SendTime * 1000 + 500);
             Assert.True(TestHost.Send(new ReqQuestInfo()));
