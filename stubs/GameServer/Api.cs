@@ -66,6 +66,7 @@ namespace HeroServer
             m_apis["Gasha/draw"] = GashaDraw;
             m_apis["Shop/info"] = c => c.Add("r_shop_list", ShopList(c.U));
             m_apis["Shop/buy"] = ShopBuy;
+            // The birthday comes encrypted with the client's key (BirthDayPopUpManager), so adult is not read from it.
             m_apis["Shop/purchaseCheck"] = c => c.Add("r_purchase_check", J.Obj("birthday_regist", c.U.Birthday == null ? 0 : 1,
                 "buy_enable", 1, "purchase_enable", 1, "adult", 1, "hold_enable", c.U.Paid < 9999 ? 1 : 0));
             // The receipt comes encrypted with the client's key, so nothing is granted from it.
