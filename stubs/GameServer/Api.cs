@@ -20,6 +20,9 @@ namespace HeroServer
         private readonly Dictionary<string, User> m_sessions = new Dictionary<string, User>();
         private readonly Dictionary<string, string> m_createCodes = new Dictionary<string, string>();
         private readonly Random m_random = new Random(1);
+        // A takeover drops the new account, so numbers are not taken from the player count.
+        private int m_lastNumber = 100000;
+        private readonly Dictionary<int, List<User>> m_finalStandings = new Dictionary<int, List<User>>();
 
         private void RegisterApis()
         {
@@ -39,8 +42,8 @@ namespace HeroServer
             m_apis["User/birthday"] = c => { c.U.Birthday = J.Str(c.P, "birthday"); c.Add("d_user", c.U.DUser()); };
             m_apis["User/passwd"] = c => c.U.TransferPass = J.Str(c.P, "user_passwd");
             m_apis["User/transfer"] = Transfer;
-            m_apis["takeover/GetTakeoverTargetID"] = c => { throw new Warning("war_tak_003", "引継ぎ対象が見つかりません。"); };
-            m_apis["takeover/StartTakeover"] = c => c.Add("r_takeover", J.Obj("result", -1));
+            m_apis["takeover/GetTakeoverTargetID"] = GetTakeoverTarget;
+            m_apis["takeover/StartTakeover"] = StartTakeover;
             m_apis["Tutorial/info"] = c => c.Add("d_tutorial", c.U.DTutorial());
             m_apis["Tutorial/save"] = TutorialSave;
             m_apis["Home/Info"] = Home;
@@ -64,6 +67,7 @@ namespace HeroServer
             m_apis["Gasha/draw"] = GashaDraw;
             m_apis["Shop/info"] = c => c.Add("r_shop_list", ShopList(c.U));
             m_apis["Shop/buy"] = ShopBuy;
+            // The birthday comes encrypted with the client's key (BirthDayPopUpManager), so adult is not read from it.
             m_apis["Shop/purchaseCheck"] = c => c.Add("r_purchase_check", J.Obj("birthday_regist", c.U.Birthday == null ? 0 : 1,
                 "buy_enable", 1, "purchase_enable", 1, "adult", 1, "hold_enable", c.U.Paid < 9999 ? 1 : 0));
             // The receipt comes encrypted with the client's key, so nothing is granted from it.
@@ -92,10 +96,9 @@ namespace HeroServer
             m_apis["Follow/search"] = FollowSearch;
             m_apis["Follow/follow"] = c => Follow(c, true);
             m_apis["Follow/unfollow"] = c => Follow(c, false);
-            foreach (string name in new[] { "Ranking/realtime", "Ranking/fixed", "Ranking/history" })
-            {
-                m_apis[name] = Ranking;
-            }
+            m_apis["Ranking/realtime"] = c => Ranking(c, true);
+            m_apis["Ranking/fixed"] = c => Ranking(c, false);
+            m_apis["Ranking/history"] = c => Ranking(c, false);
         }
 
         // Adds the named player sections in the order given.
@@ -253,7 +256,7 @@ namespace HeroServer
         {
             string id = J.Str(c.P, "user_id");
             string pass = J.Str(c.P, "user_passwd");
-            User u = m_users.FirstOrDefault(x => x.UserId == id && x.TransferPass != null && x.TransferPass == pass);
+            User u = TakeoverTarget(id, pass);
             if (u == null)
             {
                 throw new Warning("wrn_usr_002", "ユーザーIDまたは引継ぎコードが違います。");
@@ -262,11 +265,44 @@ namespace HeroServer
             c.Add("r_login", J.Obj("login_id", u.LoginId, "login_passwd", u.Password));
         }
 
+        // The old user by id and transfer code, as User/transfer checks them; the code is the client's encrypted one.
+        private User TakeoverTarget(string id, string pass)
+        {
+            return m_users.FirstOrDefault(x => x.UserId == id && x.TransferPass != null && x.TransferPass == pass);
+        }
+
+        // The code goes back as the client sent it: TitleScene decrypts it and encrypts it again for StartTakeover.
+        private void GetTakeoverTarget(Call c)
+        {
+            User u = TakeoverTarget(J.Str(c.P, "take_over_code"), J.Str(c.P, "take_over_password"));
+            if (u == null)
+            {
+                throw new Warning("war_tak_003", "引継ぎ対象が見つかりません。");
+            }
+            c.Add("r_takeover_target", J.Obj("result", 0, "user_id_old", u.UserId, "login_password_old", u.TransferPass));
+        }
+
+        // Moves the old user onto the new account's login: 1 done, -1 no such old user, -2 no such new account.
+        private void StartTakeover(Call c)
+        {
+            User old = TakeoverTarget(J.Str(c.P, "user_id_old"), J.Str(c.P, "login_password_old"));
+            User target = m_users.FirstOrDefault(x => x.LoginId == J.Str(c.P, "user_id_new") && x.Password == J.Str(c.P, "login_password_new"));
+            int result = old == null ? -1 : target == null ? -2 : 1;
+            if (result == 1 && target != old)
+            {
+                m_users.Remove(target);
+                old.LoginId = target.LoginId;
+                old.Password = target.Password;
+                old.TransferPass = J.Int(c.P, "code_reset") != 0 ? null : old.TransferPass;
+            }
+            c.Add("r_takeover", J.Obj("result", result));
+        }
+
         private User NewUser(string loginId, string password)
         {
             JsonData start = m_data.Settings["start"];
             User u = new User();
-            u.Number = 100001 + m_users.Count;
+            u.Number = ++m_lastNumber;
             u.UserId = u.Number.ToString();
             u.LoginId = loginId ?? "hero_" + u.Number + "-" + NewCode();
             u.Password = password ?? NewCode();
@@ -334,11 +370,22 @@ namespace HeroServer
         private void Home(Call c)
         {
             User u = c.U;
+            // quest_free counts the dispatches that can be sent (status 0) and the finished ones (status 2).
+            List<int> agents = AgentQuests(u, AgentType).Select(q => J.Int(q["quest_free_info"], "status")).ToList();
             c.Add("r_home", J.Obj("v_money", u.Free + u.Paid, "g_money", u.ItemCount(1), "present_num", u.Presents.Count(p => p.Type != 100),
                 "mission_clear_num", J.Items(MissionList(u)).Count(m => J.Int(m, "status") == 1),
-                "quest_free", J.Obj("sending", 0, "finished", 0), "ticker", m_data.Settings["ticker"]));
-            c.Add("r_banner", J.Arr());
+                "quest_free", J.Obj("sending", agents.Count(s => s == 0), "finished", agents.Count(s => s == 2)), "ticker", m_data.Settings["ticker"]));
+            // The client shows the banners as sent, so only those in their period go; the notice's page lies under the assets.
+            c.Add("r_banner", J.Arr(J.Items(m_data.Settings["banner"]).Where(b => InPeriod(b, DateTime.Now))));
+            JsonData info = m_data.Settings["info"];
+            c.Add("r_info", J.Obj("info_cn", J.Int(info, "info_cn"), "last_modified_time", J.Str(info, "last_modified_time"), "url", AssetsUrl + J.Str(info, "path")));
             Sections(c, "d_user", "d_vmoney");
+        }
+
+        private static bool InPeriod(JsonData row, DateTime now)
+        {
+            DateTime t;
+            return !(DateTime.TryParse(J.Str(row, "start_time"), out t) && t > now) && !(DateTime.TryParse(J.Str(row, "end_time"), out t) && t < now);
         }
 
         private void AssetsInfo(Call c)
@@ -456,10 +503,15 @@ namespace HeroServer
             }
         }
 
-        private static void AddPresent(User u, int type, int cn, int num, string message, string reason)
+        // A present expires the days after its arrival that present_limit_days sets for its reason; without one it has
+        // the far date that the present box shows as no limit.
+        private void AddPresent(User u, int type, int cn, int num, string message, string reason)
         {
+            DateTime now = DateTime.Now;
+            int days = J.Int(J.Get(m_data.Settings, "present_limit_days"), reason ?? string.Empty);
             u.Presents.Add(new Present { Id = u.NextId(), Type = type, Cn = cn, Num = num, Message = message ?? string.Empty,
-                Reason = reason, Time = User.Time(DateTime.Now), Level = type == 50 ? (int?)1 : null, SkillLv = type == 50 ? (int?)1 : null });
+                Reason = reason, Time = User.Time(now), Limit = days > 0 ? User.Time(now.AddDays(days)) : "2099-12-31 23:59:59",
+                Level = type == 50 ? (int?)1 : null, SkillLv = type == 50 ? (int?)1 : null });
         }
 
         private void GrantSections(Call c)
@@ -600,7 +652,8 @@ namespace HeroServer
                     u.RaidNow += value;
                     break;
             }
-            Sections(c, "d_user", "d_item");
+            // ItemUseBase takes the used count off itself, so the item counts are not sent.
+            Sections(c, "d_user");
         }
 
         #endregion
@@ -719,9 +772,20 @@ namespace HeroServer
                     throw Short(J.Str(m_data.Item(J.Int(i, "item_cn")), "name") ?? "アイテム");
                 }
             }
+            // The skill-up (skill_up_item set) takes the skill-up items (type 3) of the skill level's pow_item_price_cn, as SkillUpItem counts them.
+            JsonData mst = m_data.Energy(target.Cn);
+            int skillCn = J.Int(m_data.Find("m_energy", "energy_group", "energy_group_cn", J.Int(mst, "energy_group_cn")), "skill_cn");
+            JsonData skillLevel = m_data.Rows("m_skill", "skill_level").FirstOrDefault(r => J.Int(r, "skill_cn") == skillCn && J.Int(r, "level") == target.SkillLv && J.Int(r, "seq_no") == 1);
+            List<JsonData> skillItems = J.Int(c.P, "skill_up_item") == 0 ? new List<JsonData>() : m_data.Rows("m_price").Where(p => J.Int(p, "price_cn") ==
+                J.Int(skillLevel, "pow_item_price_cn") && J.Int(p, "content_type") == 30 && J.Int(m_data.Item(J.Int(p, "content_cn")), "type") == 3).ToList();
+            JsonData lacking = skillItems.FirstOrDefault(p => u.ItemCount(J.Int(p, "content_cn")) < J.Int(p, "num"));
+            if (lacking != null)
+            {
+                throw Short(J.Str(m_data.Item(J.Int(lacking, "content_cn")), "name"));
+            }
             // One price per material: each card and each item piece.
             Pay(u, m_data.Price(J.Int(m_data.EnergyLevel(rarity, target.Level), "pow_price_cn")), Math.Max(1, ids.Count + items.Sum(i => J.Int(i, "num"))));
-            JsonData mst = m_data.Energy(target.Cn);
+            skillItems.ForEach(p => Pay(u, p));
             int exp = 0;
             foreach (Energy e in TakeMaterials(c, ids, target.Id))
             {
@@ -817,7 +881,7 @@ namespace HeroServer
                 int[] state = u.Quest(type, cn);
                 return J.Obj("quest_type", type, "quest_cn", cn, "quest_no", J.Int(q, "quest_no"), "is_unlock", IsUnlocked(u, q) ? 1 : 0,
                     "execute_cnt", state[0], "clear_cnt", state[1], "quest_free_info", null);
-            }).Concat(AgentQuests(u)));
+            }).Concat(AgentQuests(u, AgentType)).Concat(AgentQuests(u, FreeType)));
         }
 
         private static bool IsUnlocked(User u, JsonData q)
@@ -869,6 +933,7 @@ namespace HeroServer
             u.BattleType = type;
             u.BattleCn = J.Int(q, "quest_cn");
             u.BattleRetry = 0;
+            u.BattleTeam = J.Int(c.P, "team_no");
             c.Add("r_retry", J.Obj("now_count", 0, "rest_count", J.Int(q, "retry_cnt", -1)));
             Sections(c, "d_user", "d_item");
         }
@@ -886,7 +951,7 @@ namespace HeroServer
             Sections(c, "d_vmoney");
         }
 
-        // A cleared quest gives its exp, coins and one draw from each of its reward lots.
+        // A cleared quest gives its exp, coins, one draw from each of its reward lots and relation points in the team used.
         // campaign_rate multiplies num on the client: 1 when no campaign runs.
         private void QuestEnd(Call c)
         {
@@ -896,8 +961,12 @@ namespace HeroServer
             int cn = J.Int(q, "quest_cn");
             int clear = J.Int(c.P, "clear") != 0 ? 1 : 0;
             List<JsonData> rewards = new List<JsonData>();
+            Team team = u.Teams.FirstOrDefault(t => t.Type == 1 && t.No == u.BattleTeam);
+            List<JsonData> equip = team == null ? new List<JsonData>() : J.Items(team.Equip).ToList();
+            JsonData ranking = RankingPoints(u, q, clear, equip);
             if (clear == 1)
             {
+                AddRelations(u, equip);
                 u.Quest(type, cn)[1]++;
                 u.AddCount(2);
                 AddExp(u, J.Int(q, "exp_user"));
@@ -920,9 +989,51 @@ namespace HeroServer
             u.BattleType = 0;
             u.BattleCn = 0;
             c.Add("r_quest_result", J.Arr(new[] { J.Obj("quest_type", type, "quest_cn", cn, "result", clear, "quest_reward", J.Arr(rewards),
-                "ex_battle_ranking", null, "acall_answer", null) }));
+                "ex_battle_ranking", ranking, "acall_answer", null) }));
             c.Add("r_quest_list", QuestList(u));
             GrantSections(c);
+        }
+
+        // Each two characters of the team add the relation_personal points of their rank to each other, ranked up by m_relation.
+        private void AddRelations(User u, List<JsonData> equip)
+        {
+            List<Char> chars = equip.Select(e => u.Models.FirstOrDefault(m => m.Id == J.Int(e, "model_id"))).Where(m => m != null)
+                .Select(m => u.Chars.FirstOrDefault(x => x.Cn == J.Int(m_data.Model(m.Cn), "char_cn"))).Where(x => x != null).Distinct().ToList();
+            foreach (Char from in chars)
+            {
+                foreach (Char to in chars.Where(x => x != from))
+                {
+                    int[] r = from.Relation(to.Cn);
+                    r[1] += J.Int(m_data.Rows("m_relation", "relation_personal").FirstOrDefault(p => J.Int(p, "from_char_cn") == from.Cn &&
+                        J.Int(p, "to_char_cn") == to.Cn && J.Int(p, "rank") == r[0]), "add_relation_pt");
+                    r[0] = m_data.Rows("m_relation", "relation").Where(x => J.Int(x, "need_relation_pt") <= r[1]).Select(x => J.Int(x, "rank")).DefaultIfEmpty(1).Max();
+                }
+            }
+        }
+
+        // An EX battle of a running ranking (ranking_cn) adds its ranking_pt when cleared, raised by the bonus_rate of each
+        // ex_battle_energy card of the quest in the team; the answer is the result screen's ex_battle_ranking.
+        private JsonData RankingPoints(User u, JsonData q, int clear, List<JsonData> equip)
+        {
+            int rankingCn = J.Int(q, "ranking_cn");
+            if (rankingCn == 0)
+            {
+                return null;
+            }
+            HashSet<int> cards = new HashSet<int>(equip.SelectMany(e => e.Keys.Where(k => k.Contains("energy_id")).Select(k => J.Int(e, k)))
+                .Select(id => u.Energies.FirstOrDefault(x => x.Id == id)).Where(x => x != null).Select(x => x.Cn));
+            int bonus = 100 + m_data.Rows("m_ex_battle", "ex_battle_energy").Where(x => J.Int(x, "quest_cn") == J.Int(q, "quest_cn") &&
+                cards.Contains(J.Int(x, "energy_cn"))).Sum(x => J.Int(x, "bonus_rate"));
+            int pt = clear == 1 && !RankingEnded(rankingCn) ? J.Int(q, "ranking_pt") * bonus / 100 : 0;
+            u.RankingPts[rankingCn] = u.RankingPt(rankingCn) + pt;
+            return J.Obj("total_energy_bonus", bonus, "total_ranking_pt", pt);
+        }
+
+        private bool RankingEnded(int rankingCn)
+        {
+            JsonData r = m_data.Find("m_ranking", "ranking", "ranking_cn", rankingCn);
+            DateTime end;
+            return r != null && DateTime.TryParse(J.Str(r, "end_time"), out end) && end < DateTime.Now;
         }
 
         // Status 0: not achieved, 1: achieved, 2: received. Progress comes from the player's counters.
@@ -996,21 +1107,37 @@ namespace HeroServer
             c.Add("r_follow_list", FollowList(u));
         }
 
-        // Every player on this server, ordered by rank and exp. ranking_rate is the top percentage times 10000.
-        private void Ranking(Call c)
+        // Every player on this server, ordered by the points of the requested ranking_cn. ranking_rate is the top percentage
+        // times 10000. Fixed and history answer the standings kept when the ranking's period ended; before that none, which
+        // the ranking screen shows as still being counted.
+        private void Ranking(Call c, bool live)
         {
-            List<User> order = m_users.OrderByDescending(x => x.Rank).ThenByDescending(x => x.Exp).ThenBy(x => x.Number).ToList();
+            int cn = J.Int(c.P, "ranking_cn");
+            List<User> order = m_users.OrderByDescending(x => x.RankingPt(cn)).ThenBy(x => x.Number).ToList();
+            if (!live && m_finalStandings.ContainsKey(cn))
+            {
+                order = m_finalStandings[cn];
+            }
+            else if (!live && RankingEnded(cn))
+            {
+                m_finalStandings[cn] = order;
+            }
+            else if (!live)
+            {
+                order = new List<User>();
+            }
             Func<User, JsonData> entry = x =>
             {
                 int rank = order.IndexOf(x) + 1;
                 Model leader = x.LeaderModel();
                 int status = J.Int(x.FollowEntry(c.U), "status");
                 return J.Obj("ranking", rank, "ranking_rate", (int)(rank * 1000000L / order.Count), "name", x.Name, "user_id", x.UserId,
-                    "follow_status", x == c.U ? 0 : status, "ranking_pt", (long)x.Exp, "model_cn", leader == null ? 0 : leader.Cn);
+                    "follow_status", x == c.U ? 0 : status, "ranking_pt", x.RankingPt(cn), "model_cn", leader == null ? 0 : leader.Cn);
             };
             int self = order.IndexOf(c.U);
-            c.Add("r_ranking", J.Obj("ranking_count", order.Count, "ranking_self", entry(c.U), "ranking_up_class", entry(order[Math.Max(0, self - 1)]),
-                "ranking_around", J.Arr(order.Skip(Math.Max(0, self - 5)).Take(11).Select(entry)),
+            c.Add("r_ranking", J.Obj("ranking_count", order.Count, "ranking_self", self < 0 ? null : entry(c.U),
+                "ranking_up_class", self < 0 ? null : entry(order[Math.Max(0, self - 1)]),
+                "ranking_around", J.Arr(self < 0 ? new JsonData[0] : order.Skip(Math.Max(0, self - 5)).Take(11).Select(entry)),
                 "ranking_top", J.Arr(order.Take(10).Select(entry))));
         }
 

@@ -22,6 +22,19 @@ namespace HeroServer
     public class Char
     {
         public int Id, Cn, ActivePt, Level = 1;
+        private readonly Dictionary<int, int[]> m_relations = new Dictionary<int, int[]>();
+
+        // Rank and points of the relation to another character.
+        public int[] Relation(int charCn)
+        {
+            int[] r;
+            if (!m_relations.TryGetValue(charCn, out r))
+            {
+                r = new[] { 1, 0 };
+                m_relations[charCn] = r;
+            }
+            return r;
+        }
     }
 
     public class Team
@@ -35,7 +48,7 @@ namespace HeroServer
     {
         public int Id, Type, Cn, Num;
         public int? Level, SkillLv;
-        public string Message, Reason, Time;
+        public string Message, Reason, Time, Limit;
     }
 
     public class User
@@ -61,7 +74,8 @@ namespace HeroServer
         public readonly HashSet<int> MissionsDone = new HashSet<int>();
         public readonly Dictionary<int, int> Counters = new Dictionary<int, int>();
         public readonly Dictionary<string, string> Follows = new Dictionary<string, string>();
-        public int BattleType, BattleCn, BattleRetry;
+        public int BattleType, BattleCn, BattleRetry, BattleTeam;
+        public readonly Dictionary<int, long> RankingPts = new Dictionary<int, long>();
         private int m_nextId = 1;
 
         public int NextId()
@@ -95,6 +109,12 @@ namespace HeroServer
                 Quests[key] = q;
             }
             return q;
+        }
+
+        public long RankingPt(int rankingCn)
+        {
+            long n;
+            return RankingPts.TryGetValue(rankingCn, out n) ? n : 0;
         }
 
         public int ItemCount(int cn)
@@ -159,7 +179,7 @@ namespace HeroServer
         public JsonData DChar()
         {
             return J.Arr(Chars.Select(c => J.Obj("char_id", c.Id, "char_cn", c.Cn, "active_pt", c.ActivePt, "level", c.Level,
-                "relation", J.Arr(Chars.Where(o => o != c).Select(o => J.Obj("char_cn", o.Cn, "rank", 1, "relation_pt", 0))))));
+                "relation", J.Arr(Chars.Where(o => o != c).Select(o => J.Obj("char_cn", o.Cn, "rank", c.Relation(o.Cn)[0], "relation_pt", c.Relation(o.Cn)[1]))))));
         }
 
         public JsonData DTeam()
@@ -199,7 +219,7 @@ namespace HeroServer
 
         public JsonData DPresent()
         {
-            return J.Arr(Presents.Select(p => J.Obj("present_id", p.Id, "message", p.Message, "receive_time", p.Time, "limit_time", "2099-12-31 23:59:59",
+            return J.Arr(Presents.Select(p => J.Obj("present_id", p.Id, "message", p.Message, "receive_time", p.Time, "limit_time", p.Limit,
                 "content_type", p.Type, "content_cn", p.Cn, "num", p.Num, "reason", p.Reason, "delete_time", null,
                 "level", p.Level, "skill_lv", p.SkillLv)));
         }

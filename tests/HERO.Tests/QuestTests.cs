@@ -27,6 +27,7 @@ namespace HERO.Tests
             Assert.Same(first, QuestData.GetQuestDataNextMainStory());
             Assert.Null(QuestData.GetQuestDataFromQuestTypeAndQuestCN(10, 10000102, null, true));
             Assert.Equal(2, QuestData.GetUnexecutedFreeAgentQuestDataList().Count);
+            Assert.Equal(new[] { 30, 31 }, QuestData.GetWeekQuestDataList().ConvertAll(q => q.quest_type));
             // Rank 1: story quests are open, HELP battles need rank 3.
             Assert.False(QuestData.IsLimitationQuestByRank(MstQuestRank.Type.MainBattle));
             Assert.True(QuestData.IsLimitationQuestByRank(new List<MstQuestRank.Type> { MstQuestRank.Type.MainBattle, MstQuestRank.Type.FreeBattle }));
@@ -47,6 +48,12 @@ namespace HERO.Tests
             Assert.True(TestHost.Send(new ReqQuestBattleRetry()));
             Assert.Equal(1, NetworkManager.ResponseCache.r_retry.now_count);
             Assert.Equal(souls - 1, HERONetwork.UserData.PayMoney);
+
+            // A free battle's enemies and price come from its quest_free_info, which SceneLoader_Stage needs to join it.
+            QuestEx free = QuestData.GetQuestDataListFromQuestType(20)[0];
+            Assert.Equal(1002, free.TeamCN);
+            Assert.True(TestHost.Send(new ReqQuestBattleStart { quest_type = 20, quest_cn = free.quest_cn, team_no = 1 }));
+            Assert.Equal(45 - free.PriceNum, HERONetwork.UserData.StaminaNow);
         }
 
         [Fact]
@@ -61,6 +68,10 @@ namespace HERO.Tests
             Assert.True(TestHost.Send(new ReqQuestAgentStart { quest_type = agent.quest_type, quest_cn = agent.quest_cn, send_model_id = model }));
             Assert.Equal(1, QuestData.GetRuntimeFreeAgentQuestDataCount());
             Assert.Equal(50 - agent.PriceNum, HERONetwork.UserData.StaminaNow);
+            // The same model cannot go out twice; the refusal is a plain message, not a reboot.
+            var again = new ReqQuestAgentStart { quest_type = 21, quest_cn = QuestData.GetUnexecutedFreeAgentQuestDataList()[0].quest_cn, send_model_id = model };
+            Assert.False(TestHost.SendTappingOk(again));
+            Assert.False(again.GetResultData().IsReboot);
 
             System.Threading.Thread.Sleep(agent.SendTime * 1000 + 500);
             Assert.True(TestHost.Send(new ReqQuestInfo()));
@@ -95,6 +106,34 @@ namespace HERO.Tests
             Assert.True(TestHost.Send(new ReqAcallAnswer { help_info_id = call.help_info_id }));
             Assert.Equal(points + call.point, HERONetwork.ItemInfo.GetCountFromCN((int)ItemCategory.AssemblePoint));
             Assert.False(TestHost.Send(new ReqAcallAnswer { help_info_id = call.help_info_id }));
+        }
+
+        class StaminaItemUse : ItemUseBase
+        {
+            public void Use(ItemData item)
+            {
+                Init(1);
+                StartCoroutine(IERecovery(item, "used"));
+            }
+        }
+
+        [Fact]
+        public void UsingAStaminaItemTakesOneOffTheCountAndRecoversStamina()
+        {
+            TestHost.BootAndLogin();
+            TestHost.LoadAssets();
+            ItemData potion = HERONetwork.ItemInfo.GetDataFromCN((int)ItemData.Kind.AP_Level1);
+            int had = potion.Count;
+            Assert.True(Host.Run(30f, () => !TapBlockManager.IsEnabled));
+
+            new GameObject("ItemUse").AddComponent<StaminaItemUse>().Use(potion);
+            // IERecovery blocks taps until the request is over and the count set.
+            Assert.True(Host.Run(30f, () => !TapBlockManager.IsEnabled));
+
+            Assert.Equal(had - 1, potion.Count);
+            Assert.Equal(60, HERONetwork.UserData.StaminaNow);
+            TestHost.LoadAssets();
+            Assert.Equal(had - 1, HERONetwork.ItemInfo.GetCountFromCN(potion.ItemCN));
         }
 
         // quest_no, quest_cn and clear_cnt of each main quest; the next one is the first uncleared after the last cleared.
