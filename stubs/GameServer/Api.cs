@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Security.Cryptography;
 using LitJson;
 
 namespace HeroServer
@@ -67,12 +68,11 @@ namespace HeroServer
             m_apis["Gasha/draw"] = GashaDraw;
             m_apis["Shop/info"] = c => c.Add("r_shop_list", ShopList(c.U));
             m_apis["Shop/buy"] = ShopBuy;
-            // The birthday comes encrypted with the client's key (BirthDayPopUpManager), so adult is not read from it.
             m_apis["Shop/purchaseCheck"] = c => c.Add("r_purchase_check", J.Obj("birthday_regist", c.U.Birthday == null ? 0 : 1,
-                "buy_enable", 1, "purchase_enable", 1, "adult", 1, "hold_enable", c.U.Paid < 9999 ? 1 : 0));
-            // The receipt comes encrypted with the client's key, so nothing is granted from it.
-            m_apis["Shop/purchaseAndroid"] = c => Sections(c, "d_vmoney");
-            m_apis["Shop/purchaseIOS"] = c => Sections(c, "d_vmoney");
+                "buy_enable", 1, "purchase_enable", 1, "adult", Birth(c.U).AddYears(J.Int(m_data.Settings, "adult_age")) <= DateTime.Now ? 1 : 0,
+                "hold_enable", c.U.Paid < 9999 ? 1 : 0));
+            m_apis["Shop/purchaseAndroid"] = Purchase;
+            m_apis["Shop/purchaseIOS"] = Purchase;
             m_apis["Present/info"] = c => c.Add("d_present", c.U.DPresent());
             m_apis["Present/receive"] = PresentReceive;
             m_apis["Mission/info"] = c => c.Add("r_mission_list", MissionList(c.U));
@@ -219,13 +219,12 @@ namespace HeroServer
         }
 
         // Each running login bonus gives the reward of the day in its cycle as a present: at the first login of a day,
-        // the birthday bonus (type 3) at the first login on the stored birthday (yyyy-MM-dd) of a year.
+        // the birthday bonus (type 3) at the first login on the stored birthday of a year.
         private List<JsonData> LoginBonus(Call c, DateTime now, bool daily)
         {
             List<JsonData> list = new List<JsonData>();
-            DateTime birth;
-            bool birthday = c.U.BirthdayYear != now.Year && DateTime.TryParseExact(c.U.Birthday, "yyyy-MM-dd", CultureInfo.InvariantCulture,
-                DateTimeStyles.None, out birth) && birth.Month == now.Month && birth.Day == now.Day;
+            DateTime birth = Birth(c.U);
+            bool birthday = c.U.BirthdayYear != now.Year && c.U.Birthday != null && birth.Month == now.Month && birth.Day == now.Day;
             foreach (JsonData b in m_data.Rows("m_login_bonus", "login_bonus"))
             {
                 DateTime t;
@@ -629,6 +628,45 @@ namespace HeroServer
             u.ShopBuys[cn] = bought + count;
             c.Add("r_shop_list", ShopList(u));
             GrantSections(c);
+        }
+
+        // The birthday as BirthDayPopUpManager sends it: "yyyy-MM-dd", encrypted with the client's key; none yet gives DateTime.MinValue.
+        private DateTime Birth(User u)
+        {
+            return u.Birthday == null ? DateTime.MinValue : DateTime.ParseExact(ClientDecrypt(u.Birthday), "yyyy-MM-dd", CultureInfo.InvariantCulture);
+        }
+
+        // A store purchase: the receipt is the store's purchase JSON, encrypted with the client's key (StoreManager). The shop
+        // entry with its productId gives its goods, souls as paid souls.
+        private void Purchase(Call c)
+        {
+            string product = J.Str(JsonMapper.ToObject(ClientDecrypt(J.Str(c.P, "receipt"))), "productId");
+            JsonData shop = m_data.Rows("m_shop", "shop").FirstOrDefault(x => J.Str(x, "product_id") == product);
+            if (shop == null)
+            {
+                throw new Warning("wrn_com_001", "商品が見つかりません。");
+            }
+            foreach (JsonData goods in m_data.Rows("m_shop", "shop_goods").Where(x => J.Int(x, "shop_cn") == J.Int(shop, "shop_cn")))
+            {
+                if (J.Int(goods, "content_type") == 10)
+                {
+                    c.U.Paid += J.Int(goods, "num");
+                    continue;
+                }
+                Grant(c, J.Int(goods, "content_type"), J.Int(goods, "content_cn"), J.Int(goods, "num"));
+            }
+            GrantSections(c);
+        }
+
+        // The client's AESEncryptUtil scheme (AES-CBC, PKCS7, Base64) with the key and IV in server.json.
+        private string ClientDecrypt(string text)
+        {
+            using (RijndaelManaged aes = new RijndaelManaged { Mode = CipherMode.CBC, Padding = PaddingMode.PKCS7 })
+            using (ICryptoTransform decryptor = aes.CreateDecryptor(s_utf8.GetBytes(J.Str(m_data.Settings, "client_key")), s_utf8.GetBytes(J.Str(m_data.Settings, "client_iv"))))
+            {
+                byte[] data = Convert.FromBase64String(text);
+                return s_utf8.GetString(decryptor.TransformFinalBlock(data, 0, data.Length));
+            }
         }
 
         private void ItemConsume(Call c)

@@ -73,7 +73,7 @@ namespace HERO.Tests
             // A second login on the same day brings no bonus; on the stored birthday it brings the birthday bonus, once.
             Assert.True(TestHost.Send(NetworkUtil.CreateLoginRequestAPI()));
             Assert.Null(NetworkManager.RecentResponseCache.r_login_bonus);
-            Assert.True(TestHost.Send(new ReqUserBirthday { birthday = System.DateTime.Now.ToString("2000-MM-dd") }));
+            Assert.True(TestHost.Send(new ReqUserBirthday { birthday = TestHost.Birthday(System.DateTime.Now.ToString("2000-MM-dd")) }));
             Assert.True(TestHost.Send(NetworkUtil.CreateLoginRequestAPI()));
             manager = new GameObject("LoginBonus").AddComponent<LoginBonusManager>();
             Host.Run(0.1f);

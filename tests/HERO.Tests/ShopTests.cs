@@ -55,6 +55,8 @@ namespace HERO.Tests
 
             Assert.Equal(expected, store.result.text);
             lock (TestHost.Served) { Assert.Equal(approve, TestHost.Served.Contains("/Shop/purchaseAndroid")); }
+            // The shop entry with the bought product id gives its souls as paid souls.
+            Assert.Equal(approve ? 100 : 0, HERONetwork.UserData.PayMoneyPaid);
         }
 
         [Fact]
@@ -64,9 +66,15 @@ namespace HERO.Tests
             Assert.True(TestHost.Send(new ReqShopPurchaseCheck { shop_cn = 4, approach = 1 }));
             Assert.Equal("誕生日が設定されていません。", NetworkManager.RecentResponseCache.r_purchase_check.purchaseChecks.CheckPurchase());
 
-            Assert.True(TestHost.Send(new ReqUserBirthday { birthday = "2000-01-01" }));
+            Assert.True(TestHost.Send(new ReqUserBirthday { birthday = TestHost.Birthday("2000-01-01") }));
             Assert.True(TestHost.Send(new ReqShopPurchaseCheck { shop_cn = 4, approach = 1 }));
             Assert.Equal(string.Empty, NetworkManager.RecentResponseCache.r_purchase_check.purchaseChecks.CheckPurchase());
+            Assert.Equal(1, NetworkManager.RecentResponseCache.r_purchase_check.purchaseChecks.adult);
+
+            // Under the adult age the purchase goes on to the parents' consent.
+            Assert.True(TestHost.Send(new ReqUserBirthday { birthday = TestHost.Birthday(System.DateTime.Now.AddYears(-19).ToString("yyyy-MM-dd")) }));
+            Assert.True(TestHost.Send(new ReqShopPurchaseCheck { shop_cn = 4, approach = 1 }));
+            Assert.Equal(0, NetworkManager.RecentResponseCache.r_purchase_check.purchaseChecks.adult);
         }
     }
 }

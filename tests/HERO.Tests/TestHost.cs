@@ -138,6 +138,12 @@ namespace HERO.Tests
             }
         }
 
+        /// <summary>A birthday (yyyy-MM-dd) as BirthDayPopUpManager sends it: encrypted with the client's AESEncryptUtil.</summary>
+        public static string Birthday(string date)
+        {
+            return (string)typeof(AppCore).Assembly.GetType("AESEncryptUtil").GetMethod("EncryptRJ256").Invoke(null, new object[] { date });
+        }
+
         /// <summary>A clean engine with a fresh data folder.</summary>
         public static string ResetEngine()
         {
