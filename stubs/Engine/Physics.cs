@@ -45,13 +45,14 @@ namespace UnityEngine
                     colliders.AddRange(go.m_components.FindAll(c => c is CapsuleCollider && ((Collider)c).enabled).ConvertAll(c => (CapsuleCollider)c));
                 }
             }
+            List<Rigidbody> bodies = colliders.ConvertAll(c => c.GetComponentInParent<Rigidbody>());
             var contacts = new HashSet<KeyValuePair<Collider, Collider>>();
             for (int i = 0; i < colliders.Count; i++)
             {
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     CapsuleCollider a = colliders[i], b = colliders[j];
-                    Rigidbody ra = a.GetComponentInParent<Rigidbody>(), rb = b.GetComponentInParent<Rigidbody>();
+                    Rigidbody ra = bodies[i], rb = bodies[j];
                     if ((a.isTrigger || b.isTrigger) && (ra != null || rb != null) && ra != rb && Overlap(a, b))
                     {
                         var pair = new KeyValuePair<Collider, Collider>(a, b);
@@ -75,18 +76,17 @@ namespace UnityEngine
 
         static void Send(KeyValuePair<Collider, Collider> pair, string message)
         {
-            foreach (Component c in pair.Key.m_gameObject.m_components.ToArray())
+            Send(pair.Key, pair.Value, message);
+            Send(pair.Value, pair.Key, message);
+        }
+
+        static void Send(Collider self, Collider other, string message)
+        {
+            foreach (Component c in self.m_gameObject.m_components.ToArray())
             {
                 if (c is MonoBehaviour && !c.m_destroyed)
                 {
-                    Messages.Send(c, message, pair.Value);
-                }
-            }
-            foreach (Component c in pair.Value.m_gameObject.m_components.ToArray())
-            {
-                if (c is MonoBehaviour && !c.m_destroyed)
-                {
-                    Messages.Send(c, message, pair.Key);
+                    Messages.Send(c, message, other);
                 }
             }
         }
