@@ -15,13 +15,7 @@ namespace HERO.Tests
         /// <summary>Master data loaded, and a local Photon room with the views the stage layout holds.</summary>
         static void Battlefield()
         {
-            TestHost.BootAndLogin();
-            if (PhotonNetwork.connected)
-            {
-                PhotonNetwork.Disconnect();
-            }
-            PhotonNetwork.offlineMode = true;
-            PhotonNetwork.JoinRandomRoom();
+            TestHost.BootIntoOfflineRoom();
             var views = new GameObject("PhotonViews");
             views.AddComponent<PhotonView>();
             views.AddComponent<PhotonView_Player>();

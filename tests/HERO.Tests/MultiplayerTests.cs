@@ -72,13 +72,7 @@ namespace HERO.Tests
         [Fact]
         public void JoinHandshakeSeatsTheLocalPlayerAsEntered()
         {
-            TestHost.BootAndLogin();
-            if (PhotonNetwork.connected)
-            {
-                PhotonNetwork.Disconnect();
-            }
-            PhotonNetwork.offlineMode = true;
-            PhotonNetwork.JoinRandomRoom();
+            TestHost.BootIntoOfflineRoom();
             PhotonNetwork.player.NickName = "user-1";
             var views = new GameObject("PhotonViews");
             views.AddComponent<PhotonView>();

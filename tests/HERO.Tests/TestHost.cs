@@ -115,6 +115,18 @@ namespace HERO.Tests
             return error == false;
         }
 
+        /// <summary>Boots and logs in, then joins a local (offline) Photon room.</summary>
+        public static void BootIntoOfflineRoom()
+        {
+            BootAndLogin();
+            if (PhotonNetwork.connected)
+            {
+                PhotonNetwork.Disconnect();
+            }
+            PhotonNetwork.offlineMode = true;
+            PhotonNetwork.JoinRandomRoom();
+        }
+
         /// <summary>After login, asks for the owned assets and the teams as TitleScene does.</summary>
         public static void LoadAssets()
         {
