@@ -38,12 +38,18 @@ public class MissionScrollviewManager : UIBase
 
         // 一括受け取り可能なミッションのリストを格納
         List<MissionData> ReceiveList = new List<MissionData>();
-        // Every row under the content is collected, and each is renamed to its index in
+        // Each achieved row under the content is collected, and each is renamed to its index in
         // ReceiveList.
         foreach (MissionItemManager select_missionItem in GetComponentFromName<RectTransform>("@MissionContent").gameObject.GetComponentsInChildren<MissionItemManager>())
         {
+            if (select_missionItem.data.r_mission.status != MissionItemManager.Achieved) continue;
             select_missionItem.GetComponent<RectTransform>().gameObject.name = ReceiveList.Count.ToString();
             ReceiveList.Add(select_missionItem.data);
+        }
+        if (ReceiveList.Count == 0)
+        {
+            MissionScene.sInstance.FilterOn(false);
+            return;
         }
 
         // 最初に追加されるミッションを格納しているリスト
