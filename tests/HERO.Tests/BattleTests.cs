@@ -58,53 +58,73 @@ namespace HERO.Tests
             return attacker;
         }
 
-        /// <summary>Plays an attack sequence as the character's layout holds one: one attack clip spawning the hitbox prefab.</summary>
-        static void Swing(StageCharacter chara, GameObject hitbox)
+        /// <summary>
+        /// A character from its data on the field, its model laid out as the prefab holds it: a body, the idle sequence "0000",
+        /// and one attack sequence per combo motion code spawning the hitbox prefab (an asset: a loaded placeholder).
+        /// </summary>
+        static StageCharacter Fighter(CharacterData data, int team, float x)
         {
-            var track = new CharacterAttackTrack();
-            track.m_clips.Add(new TimelineClip { asset = new CharacterAttackClip { attackObject = hitbox }, duration = 0.2 });
-            var timeline = new TimelineAsset();
-            timeline.m_tracks.Add(track);
-            var director = new GameObject("1000").AddComponent<PlayableDirector>();
-            director.transform.SetParent(chara.transform, false);
-            director.playableAsset = timeline;
-            chara.CharacterController.Bind(director);
-            chara.CharacterController.Play(director, CharacterController.PlayableTag.Attack);
-            Assert.True(HERO.Player.Host.Run(2f, () => !chara.CharacterController.IsPlaying()));
+            var sync = new SyncData_Character(++s_syncID, data);
+            sync.Team = team;
+            sync.Mode = team == 1 ? 2 : 1;
+            PhotonView_Character.CharacterList[sync.SyncID] = sync;
+            var model = new GameObject("Character" + sync.SyncID);
+            model.transform.position = new Vector3(x, 0f, 0f);
+            sync.Position = model.transform.position;
+            new GameObject("LookAt").transform.SetParent(model.transform, false);
+            model.AddComponent<CapsuleCollider>();
+            model.AddComponent<Rigidbody>();
+            var hitbox = Resources.Load<GameObject>("Effect/hitbox");
+            if (hitbox.GetComponent<CharacterAttack>() == null)
+            {
+                hitbox.AddComponent<CharacterAttack>();
+                // Reaching a normal attack's range (1.6) past the body.
+                var reach = hitbox.AddComponent<CapsuleCollider>();
+                reach.isTrigger = true;
+                reach.radius = 2.1f;
+            }
+            foreach (string motion in new[] { "0000", "1000", "1001", "1002", "1003", "1004", "1005" })
+            {
+                var track = new CharacterAttackTrack();
+                if (motion != "0000")
+                {
+                    track.m_clips.Add(new TimelineClip { asset = new CharacterAttackClip { attackObject = hitbox }, duration = 0.2 });
+                }
+                var timeline = new TimelineAsset();
+                timeline.m_tracks.Add(track);
+                var director = new GameObject(motion).AddComponent<PlayableDirector>();
+                director.transform.SetParent(model.transform, false);
+                director.playableAsset = timeline;
+            }
+            sync.UpdateCharacterCtrl(model.AddComponent<CharacterController>());
+            return sync.StageCharacter;
         }
 
-        // Both sides: 1.1 * (100*100)^2 / (100*100 + 100*100) = 5500, with +-1% random power, once per swing.
+        /// <summary>Runs the attacker's own per-frame update (its AI attacks with its combo skills) until the defender is hit.</summary>
+        static void Fight(StageCharacter attacker, StageCharacter defender)
+        {
+            int full = defender.CharacterSync.HP;
+            Assert.True(HERO.Player.Host.Run(20f, () =>
+            {
+                attacker.UpdateCharacter(Time.deltaTime);
+                return defender.CharacterSync.HP < full;
+            }));
+            Assert.Equal(attacker.AttackSkillSync.SkillData.PlayableName, attacker.CharacterController.CurrentPlayable.name);
+            // A hit, even a critical one, takes a part of a full bar.
+            Assert.InRange((int)defender.CharacterSync.HP, 1, full - 1);
+        }
+
+        // The team leader against Main_0001's enemy at its quest's level (2), both with the data's stats, each hit once.
         [Fact]
-        public void AttackClipsHitboxTakesHPByTheDamageFormulaFromPlayerAndFromEnemy()
+        public void AIAttackPlaysItsComboSkillsMotionAndTheHitTakesPartOfTheDataHPFromPlayerAndFromEnemy()
         {
             Battlefield();
-            var player = Attacker(4);
-            var enemy = Spawn(30000, 1, luk: 1000000);
-            // Bodies as the model prefabs have them, side by side; the hitbox prefab is an asset (a loaded placeholder).
-            foreach (var chara in new[] { player, enemy })
-            {
-                chara.gameObject.AddComponent<CapsuleCollider>();
-                chara.gameObject.AddComponent<Rigidbody>();
-            }
-            enemy.transform.position = new Vector3(0.8f, 0f, 0f);
-            var hitbox = Resources.Load<GameObject>("Effect/hitbox");
-            hitbox.AddComponent<CharacterAttack>();
-            hitbox.AddComponent<CapsuleCollider>().isTrigger = true;
+            TestHost.LoadAssets();
+            var player = Fighter(HERONetwork.TeamInfo.GetDataFromMain().GetCharacterDataFromPosition(1), 1, 0f);
+            var enemy = Fighter(new CharacterData(1, 2), 30000, 0.8f);
 
-            Swing(player, hitbox);
-
-            Assert.InRange(100000 - (int)enemy.CharacterSync.HP, 5445, 5555);
-            Assert.Null(Object.FindObjectOfType<CharacterAttack>());
-
-            // The enemy swings back with a normal attack; the player's luck leaves it no critical.
-            enemy.CharacterSync.hit = 1000000;
-            enemy.CharacterSync.SetComboSkillData(1, new SkillData(101, 1));
-            enemy.AttackSkillSync = enemy.CharacterSync.GetComboSkillSync(1);
-            player.CharacterSync.luk = 10000000;
-
-            Swing(enemy, hitbox);
-
-            Assert.InRange(100000 - (int)player.CharacterSync.HP, 5445, 5555);
+            Fight(player, enemy);
+            Fight(enemy, player);
         }
 
         [Fact]

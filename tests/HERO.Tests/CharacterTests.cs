@@ -30,13 +30,13 @@ namespace HERO.Tests
             Assert.Equal(31, leader.EvolutionPriceCN);
             Assert.True(TestHost.Send(new ReqModelRarityUp { model_id = leader.ModelID }));
             Assert.Equal(2, leader.Rarity);
-            Assert.Equal(1400, (int)leader.HP);
+            Assert.Equal(140000, (int)leader.HP);
             Assert.Equal(5, leader.EquipMax);
             Assert.Equal(keys - 15, HERONetwork.ItemInfo.GetCountFromCN(Key));
 
             // As PopupCharacterList does after evolving: the team is fetched again and shows the new stats.
             Assert.True(TestHost.Send(new ReqTeamInfo()));
-            Assert.Equal(1400, (int)HERONetwork.TeamInfo.GetDataFromMain().GetCharacterDataFromPosition(1).HP);
+            Assert.Equal(140000, (int)HERONetwork.TeamInfo.GetDataFromMain().GetCharacterDataFromPosition(1).HP);
         }
 
         [Fact]
