@@ -582,6 +582,11 @@ namespace HeroServer
                 Grant(c, type, content, J.Int(lot, "num"), level, level);
                 results.Add(J.Obj("level", level, "skill_lv", level, "is_new", isNew ? 1 : 0, "content_type", type, "content_cn", content, "num", J.Int(lot, "num")));
             }
+            // The gasha_bonus rows of the gasha's gasha_bonus_cn come with the draw, as GashaBonusPopup shows them.
+            foreach (JsonData b in m_data.Rows("m_gasha", "gasha_bonus").Where(r => J.Int(r, "gasha_bonus_cn") == J.Int(g, "gasha_bonus_cn")))
+            {
+                Grant(c, J.Int(b, "content_type"), J.Int(b, "content_cn"), J.Int(b, "num"));
+            }
             if (J.Int(g, "category") != 0)
             {
                 u.GashaSteps[cn] = step;

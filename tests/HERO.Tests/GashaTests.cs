@@ -19,23 +19,33 @@ namespace HERO.Tests
         }
 
         [Fact]
-        public void GashaScreenLoadsThenATenDrawPaysFreeSoulsAndMarksOnlyTheDrawnEnergiesNew()
+        public void TutorialTicketDrawGivesCardsOnlyThenATenDrawPaysFreeSoulsGivesItsBonusAndMarksOnlyTheDrawnEnergiesNew()
         {
             TestHost.BootAndLogin();
             TestHost.LoadAssets();
+            // A new user holds the tutorial gasha's ticket; its draw gives cards only, which is what ends the tutorial
+            // on the result screen (CreateResultImage.Energy_Init).
+            var tutorial = MasterDataManager.Master.m_gasha.GetDataFromID(99999999);
+            var ticket = MasterDataManager.Master.m_price.GetDataFromCN(tutorial.price_cn);
+            Assert.True(TestHost.Send(new ReqGashaDraw { gasha_id = tutorial.id, approach = ticket.approach }));
+            Assert.Equal(0, HERONetwork.ItemInfo.GetCountFromCN(ticket.content_cn));
+            Assert.All(NetworkManager.RecentResponseCache.r_gasha.GashaResult, r => Assert.Equal(50, r.content_type));
+            HERONetwork.EnergyInfo.EnergyList.ForEach(e => e.IsNew = false); // shown on the result screen's cards
             var owned = HERONetwork.EnergyInfo.EnergyList.Select(e => e.EnergyID).ToList();
 
             SceneLoader_Gasha.Load();
-            // A new user without the tutorial gasha's ticket gets the Gasha2 tutorial, then the screen goes on to its tabs.
+            // Without the ticket the screen plays the Gasha2 tutorial, then goes on to its tabs.
             Assert.True(Host.Run(30f, () => SceneManager.GetActiveScene().name == "Gasha" && GashaScene.sInstance != null && TutorialManager.IsClear(Tutorial.Gasha2)));
             Assert.Equal(0, HERONetwork.GashaInfo.GetDataFromID(2).DrawCount);
 
             var gasha = MasterDataManager.Master.m_gasha.GetDataFromID(2);
             var price = MasterDataManager.Master.m_price.GetDataFromCN(gasha.price_cn);
-            int free = HERONetwork.UserData.PayMoneyFree;
+            var bonus = MasterDataManager.Master.m_gasha.GetDataFromBonusCN((int)gasha.gasha_bonus_cn).Single();
+            int free = HERONetwork.UserData.PayMoneyFree, had = HERONetwork.ItemInfo.GetCountFromCN(bonus.content_cn);
             Assert.True(TestHost.Send(new ReqGashaDraw { gasha_id = gasha.id, approach = price.approach }));
 
             Assert.Equal(free - price.num, HERONetwork.UserData.PayMoneyFree);
+            Assert.Equal(had + bonus.num, HERONetwork.ItemInfo.GetCountFromCN(bonus.content_cn));
             Assert.Equal(1, HERONetwork.GashaInfo.GetDataFromID(2).DrawCount);
             var results = NetworkManager.RecentResponseCache.r_gasha.GashaResult;
             Assert.Equal(gasha.draw, results.Length);
