@@ -819,6 +819,11 @@ namespace HeroServer
             JsonData mst = m_data.Energy(target.Cn);
             int skillCn = J.Int(m_data.Find("m_energy", "energy_group", "energy_group_cn", J.Int(mst, "energy_group_cn")), "skill_cn");
             JsonData skillLevel = m_data.Rows("m_skill", "skill_level").FirstOrDefault(r => J.Int(r, "skill_cn") == skillCn && J.Int(r, "level") == target.SkillLv && J.Int(r, "seq_no") == 1);
+            int skillLvMax = SkillLvMax(target.Cn);
+            if (J.Int(c.P, "skill_up_item") != 0 && target.SkillLv >= skillLvMax)
+            {
+                throw new Warning("wrn_com_001", "これ以上スキルレベルを上げられません。");
+            }
             List<JsonData> skillItems = J.Int(c.P, "skill_up_item") == 0 ? new List<JsonData>() : m_data.Rows("m_price").Where(p => J.Int(p, "price_cn") ==
                 J.Int(skillLevel, "pow_item_price_cn") && J.Int(p, "content_type") == 30 && J.Int(m_data.Item(J.Int(p, "content_cn")), "type") == 3).ToList();
             JsonData lacking = skillItems.FirstOrDefault(p => u.ItemCount(J.Int(p, "content_cn")) < J.Int(p, "num"));
@@ -826,8 +831,12 @@ namespace HeroServer
             {
                 throw Short(J.Str(m_data.Item(J.Int(lacking, "content_cn")), "name"));
             }
-            // One price per material: each card and each item piece.
-            Pay(u, m_data.Price(J.Int(m_data.EnergyLevel(rarity, target.Level), "pow_price_cn")), Math.Max(1, ids.Count + items.Sum(i => J.Int(i, "num"))));
+            // The coins the screen asks for (GetAllCoin): the level price per material (each card and each item piece) and, with
+            // the skill-up item, the coin rows of the skill level's pow_price_cn and pow_item_price_cn (GetNeedSkillCoin).
+            int coins = (ids.Count + items.Sum(i => J.Int(i, "num"))) * J.Int(m_data.Price(J.Int(m_data.EnergyLevel(rarity, target.Level), "pow_price_cn")), "num");
+            coins += J.Int(c.P, "skill_up_item") == 0 ? 0 : m_data.Rows("m_price").Where(p => J.Int(p, "content_type") == 30 && J.Int(p, "content_cn") == 1 &&
+                (J.Int(p, "price_cn") == J.Int(skillLevel, "pow_price_cn") || J.Int(p, "price_cn") == J.Int(skillLevel, "pow_item_price_cn"))).Sum(p => J.Int(p, "num"));
+            Pay(u, J.Obj("content_type", 30, "content_cn", 1, "num", coins));
             skillItems.ForEach(p => Pay(u, p));
             int exp = 0;
             foreach (Energy e in TakeMaterials(c, ids, target.Id))
@@ -853,6 +862,7 @@ namespace HeroServer
             {
                 target.SkillLv++;
             }
+            target.SkillLv = Math.Min(skillLvMax, target.SkillLv);
             u.AddCount(4);
             Sections(c, "d_item", "d_energy");
         }
@@ -875,8 +885,15 @@ namespace HeroServer
         private void EnergySkillUp(Call c)
         {
             Energy target = FindEnergy(c.U, J.Int(c.P, "energy_id"));
-            target.SkillLv += TakeMaterials(c, J.Items(J.Get(c.P, "material_energy_list")).Select(x => J.Int(x, "energy_id")), target.Id).Count;
+            target.SkillLv = Math.Min(SkillLvMax(target.Cn), target.SkillLv + TakeMaterials(c, J.Items(J.Get(c.P, "material_energy_list")).Select(x => J.Int(x, "energy_id")), target.Id).Count);
             Sections(c, "d_energy");
+        }
+
+        // The highest m_skill level of a card's skill.
+        private int SkillLvMax(int energyCn)
+        {
+            int skillCn = J.Int(m_data.Find("m_energy", "energy_group", "energy_group_cn", J.Int(m_data.Energy(energyCn), "energy_group_cn")), "skill_cn");
+            return m_data.Rows("m_skill", "skill_level").Where(r => J.Int(r, "skill_cn") == skillCn).Select(r => J.Int(r, "level")).DefaultIfEmpty(1).Max();
         }
 
         private void EnergyProtect(Call c)

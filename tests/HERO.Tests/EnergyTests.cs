@@ -34,6 +34,13 @@ namespace HERO.Tests
             return screen.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(screen, null);
         }
 
+        // A power-up with the skill-up item only, as EnergyPowerUp sends it.
+        static ReqEnergyPowerUp SkillUpItem(EnergyData card)
+        {
+            return new ReqEnergyPowerUp { base_energy_id = card.EnergyID, skill_up_item = 1,
+                material_energy_list = new ReqEnergyPowerUp.MaterialEnergyList[0], material_item_list = new ReqEnergyPowerUp.MaterialItemList[0] };
+        }
+
         [Fact]
         public void PowerUpConsumesMaterialsAndRaisesLevelExpAndSkill()
         {
@@ -42,8 +49,10 @@ namespace HERO.Tests
             EnergyData card = Card(1001), same = Card(1001, 1), other = Card(2001);
             int coins = HERONetwork.ItemInfo.GetCountFromCN(Coin), chips = HERONetwork.ItemInfo.GetCountFromCN(Chip);
 
-            // As EnergyPowerUp sends it: the same card (attr 1: 5 exp x 1.5 = 8, and skill +1), another one (15 exp)
-            // and the skill-up item (skill +1 for the one skill-up chip that the skill level's pow_item_price_cn names, as SkillUpItem counts it).
+            // The skill-up item alone (skill level 2), then as EnergyPowerUp sends it: the same card (attr 1: 5 exp x 1.5 = 8, and skill +1),
+            // another one (15 exp) and the skill-up item again (skill +1 for the one skill-up chip that the skill level's pow_item_price_cn
+            // names, as SkillUpItem counts it), stopped at the skill's highest level, 3.
+            Assert.True(TestHost.Send(SkillUpItem(card)));
             Assert.True(TestHost.Send(new ReqEnergyPowerUp
             {
                 base_energy_id = card.EnergyID,
@@ -55,9 +64,10 @@ namespace HERO.Tests
             Assert.Equal(23, (int)card.Exp);
             Assert.Equal(2, (int)card.Level);
             Assert.Equal(3, (int)card.SkillLevel);
-            Assert.Equal(chips - 1, HERONetwork.ItemInfo.GetCountFromCN(Chip));
+            Assert.Equal(chips - 2, HERONetwork.ItemInfo.GetCountFromCN(Chip));
             Assert.Equal(30, (int)card.HP); // (50 - 10) * (1/4)^0.5 + 10 on the tank curve
-            Assert.Equal(coins - 2 * 100, HERONetwork.ItemInfo.GetCountFromCN(Coin));
+            // GetAllCoin: 100 a material at level 1, and 100 + 100 of the skill level's two prices for each skill-up.
+            Assert.Equal(coins - 200 - (2 * 100 + 200), HERONetwork.ItemInfo.GetCountFromCN(Coin));
 
             // PopupPowerUpEvent's gauge runs between these fractional levels: from 1.0 to 2 + (23 - 10) / (30 - 10).
             HERO.Net.Master.MstEnergy mst = HERO.Net.Master.MasterDataManager.Master.m_energy;
@@ -123,18 +133,28 @@ namespace HERO.Tests
             TestHost.BootAndLogin();
             TestHost.LoadAssets();
             EnergyData card = Card(1001), same = Card(1001, 1), other = Card(2001);
+            int coins = HERONetwork.ItemInfo.GetCountFromCN(Coin), chips = HERONetwork.ItemInfo.GetCountFromCN(Chip);
 
-            // The power-up screen's confirm with the skill-up item chosen adds the skill level's two coin prices, then sends.
+            // The power-up screen's confirm with the skill-up item chosen adds the skill level's two coin prices, then sends;
+            // the server takes what it showed.
             var screen = Screen<EnergyPowerUp>("m_baseEnergyData", card, "m_coin", new List<int>());
             screen.IsSkillUp = true;
             Assert.Equal(200, (int)Call(screen, "GetAllCoin"));
-            Assert.True(TestHost.Send(new ReqEnergyPowerUp { base_energy_id = card.EnergyID, skill_up_item = 1,
-                material_energy_list = new ReqEnergyPowerUp.MaterialEnergyList[0], material_item_list = new ReqEnergyPowerUp.MaterialItemList[0] }));
+            Assert.True(TestHost.Send(SkillUpItem(card)));
             Assert.Equal(2, (int)card.SkillLevel);
+            Assert.Equal(coins - 200, HERONetwork.ItemInfo.GetCountFromCN(Coin));
 
             Assert.True(TestHost.Send(new ReqEnergySkillUp { energy_id = card.EnergyID, material_energy_list = new[] { new ReqEnergySkillUp.MaterialEnergyList { energy_id = same.EnergyID } } }));
             Assert.Equal(3, (int)card.SkillLevel);
             Assert.Null(HERONetwork.EnergyInfo.GetDataFromID(same.EnergyID));
+
+            // At the skill's highest level the skill-up item is refused and takes nothing.
+            var refused = SkillUpItem(card);
+            Assert.False(TestHost.SendTappingOk(refused));
+            Assert.Equal("wrn_com_001", refused.GetResultData().ErrorCode);
+            Assert.Equal(3, (int)card.SkillLevel);
+            Assert.Equal(coins - 200, HERONetwork.ItemInfo.GetCountFromCN(Coin));
+            Assert.Equal(chips - 1, HERONetwork.ItemInfo.GetCountFromCN(Chip));
 
             Assert.True(TestHost.Send(new ReqEnergyLimitUp { base_energy_id = card.EnergyID, material_energy_id = other.EnergyID }));
             Assert.Equal(new[] { card }, HERONetwork.EnergyInfo.EnergyList);
