@@ -817,9 +817,9 @@ namespace HeroServer
             }
             // The skill-up (skill_up_item set) takes the skill-up items (type 3) of the skill level's pow_item_price_cn, as SkillUpItem counts them.
             JsonData mst = m_data.Energy(target.Cn);
-            int skillCn = J.Int(m_data.Find("m_energy", "energy_group", "energy_group_cn", J.Int(mst, "energy_group_cn")), "skill_cn");
+            int skillCn = J.Int(m_data.EnergyGroup(target.Cn), "skill_cn");
             JsonData skillLevel = m_data.Rows("m_skill", "skill_level").FirstOrDefault(r => J.Int(r, "skill_cn") == skillCn && J.Int(r, "level") == target.SkillLv && J.Int(r, "seq_no") == 1);
-            int skillLvMax = SkillLvMax(target.Cn);
+            int skillLvMax = SkillLvMax(skillCn);
             if (J.Int(c.P, "skill_up_item") != 0 && target.SkillLv >= skillLvMax)
             {
                 throw new Warning("wrn_com_001", "これ以上スキルレベルを上げられません。");
@@ -885,14 +885,13 @@ namespace HeroServer
         private void EnergySkillUp(Call c)
         {
             Energy target = FindEnergy(c.U, J.Int(c.P, "energy_id"));
-            target.SkillLv = Math.Min(SkillLvMax(target.Cn), target.SkillLv + TakeMaterials(c, J.Items(J.Get(c.P, "material_energy_list")).Select(x => J.Int(x, "energy_id")), target.Id).Count);
+            target.SkillLv = Math.Min(SkillLvMax(J.Int(m_data.EnergyGroup(target.Cn), "skill_cn")), target.SkillLv + TakeMaterials(c, J.Items(J.Get(c.P, "material_energy_list")).Select(x => J.Int(x, "energy_id")), target.Id).Count);
             Sections(c, "d_energy");
         }
 
-        // The highest m_skill level of a card's skill.
-        private int SkillLvMax(int energyCn)
+        // The highest m_skill level of a skill.
+        private int SkillLvMax(int skillCn)
         {
-            int skillCn = J.Int(m_data.Find("m_energy", "energy_group", "energy_group_cn", J.Int(m_data.Energy(energyCn), "energy_group_cn")), "skill_cn");
             return m_data.Rows("m_skill", "skill_level").Where(r => J.Int(r, "skill_cn") == skillCn).Select(r => J.Int(r, "level")).DefaultIfEmpty(1).Max();
         }
 
@@ -915,7 +914,7 @@ namespace HeroServer
             // A card sells for the sales rows of its group and of its level row, as the sell screen adds them up.
             foreach (Energy e in TakeMaterials(c, ids, 0))
             {
-                int group = J.Int(m_data.Find("m_energy", "energy_group", "energy_group_cn", J.Int(m_data.Energy(e.Cn), "energy_group_cn")), "sales_cn");
+                int group = J.Int(m_data.EnergyGroup(e.Cn), "sales_cn");
                 int level = J.Int(m_data.EnergyLevel(m_data.EnergyRarity(e.Cn), e.Level), "sales_cn");
                 foreach (int sales in new[] { group, level })
                 {

@@ -81,10 +81,14 @@ namespace HeroServer
             return Find("m_energy", "energy", "energy_cn", cn);
         }
 
+        public JsonData EnergyGroup(int cn)
+        {
+            return Find("m_energy", "energy_group", "energy_group_cn", J.Int(Energy(cn), "energy_group_cn"));
+        }
+
         public int EnergyRarity(int cn)
         {
-            JsonData group = Find("m_energy", "energy_group", "energy_group_cn", J.Int(Energy(cn), "energy_group_cn"));
-            return J.Int(group, "rarity", 1);
+            return J.Int(EnergyGroup(cn), "rarity", 1);
         }
 
         public JsonData EnergyLevel(int rarity, int level)
