@@ -16,12 +16,18 @@ namespace HERO.Tests
         static void Battlefield()
         {
             TestHost.BootIntoOfflineRoom();
+            PhotonViews();
+            PhotonView_Player.PlayerID = 1;
+        }
+
+        static GameObject PhotonViews()
+        {
             var views = new GameObject("PhotonViews");
             views.AddComponent<PhotonView>();
             views.AddComponent<PhotonView_Player>();
             views.AddComponent<PhotonView_Character>();
             views.AddComponent<PhotonView_Room>();
-            PhotonView_Player.PlayerID = 1;
+            return views;
         }
 
         /// <summary>A character on the field, built as the stage builds one from its data (stats from enemy row 1).</summary>
@@ -59,19 +65,18 @@ namespace HERO.Tests
         }
 
         /// <summary>
-        /// A character from its data on the field, its model laid out as the prefab holds it: a body, the idle sequence "0000",
-        /// and one attack sequence per combo motion code spawning the hitbox prefab (an asset: a loaded placeholder).
+        /// A character's model prefab (an asset): a body, the idle sequence "0000", one attack sequence per combo motion
+        /// code spawning the hitbox prefab (an asset: a loaded placeholder), and the down and death sequences.
         /// </summary>
-        static StageCharacter Fighter(CharacterData data, int team, float x)
+        static GameObject Prefab(string path)
         {
-            var sync = new SyncData_Character(++s_syncID, data);
-            sync.Team = team;
-            sync.Mode = team == 1 ? 2 : 1;
-            PhotonView_Character.CharacterList[sync.SyncID] = sync;
-            var model = new GameObject("Character" + sync.SyncID);
-            model.transform.position = new Vector3(x, 0f, 0f);
-            sync.Position = model.transform.position;
+            var model = Resources.Load<GameObject>(path);
+            if (model.GetComponent<CharacterController>() != null)
+            {
+                return model;
+            }
             new GameObject("LookAt").transform.SetParent(model.transform, false);
+            new GameObject("Character", typeof(Animator)).transform.SetParent(model.transform, false);
             model.AddComponent<CapsuleCollider>();
             model.AddComponent<Rigidbody>();
             var hitbox = Resources.Load<GameObject>("Effect/hitbox");
@@ -83,10 +88,10 @@ namespace HERO.Tests
                 reach.isTrigger = true;
                 reach.radius = 2.1f;
             }
-            foreach (string motion in new[] { "0000", "1000", "1001", "1002", "1003", "1004", "1005" })
+            foreach (string motion in new[] { "0000", "1000", "1001", "1002", "1003", "1004", "1005", "2006", "2007", "death" })
             {
                 var track = new CharacterAttackTrack();
-                if (motion != "0000")
+                if (motion[0] == '1')
                 {
                     track.m_clips.Add(new TimelineClip { asset = new CharacterAttackClip { attackObject = hitbox }, duration = 0.2 });
                 }
@@ -96,7 +101,20 @@ namespace HERO.Tests
                 director.transform.SetParent(model.transform, false);
                 director.playableAsset = timeline;
             }
-            sync.UpdateCharacterCtrl(model.AddComponent<CharacterController>());
+            model.AddComponent<CharacterController>();
+            return model;
+        }
+
+        /// <summary>A character from its data on the field, its model instantiated from its prefab.</summary>
+        static StageCharacter Fighter(CharacterData data, int team, float x)
+        {
+            var sync = new SyncData_Character(++s_syncID, data);
+            sync.Team = team;
+            sync.Mode = team == 1 ? 2 : 1;
+            PhotonView_Character.CharacterList[sync.SyncID] = sync;
+            sync.Position = new Vector3(x, 0f, 0f);
+            var model = (GameObject)Object.Instantiate(Prefab(data.ModelAssetPath), sync.Position, Quaternion.identity);
+            sync.UpdateCharacterCtrl(model.GetComponent<CharacterController>());
             return sync.StageCharacter;
         }
 
@@ -125,6 +143,54 @@ namespace HERO.Tests
 
             Fight(player, enemy);
             Fight(enemy, player);
+        }
+
+        // As the title starts it for a new user: the stage's script, enemy team and the three heroes all come from the data.
+        [Fact]
+        public void BattleTutorialsHeroesFromTheDataClearItsWavesAndTheStageEndsTheTutorial()
+        {
+            TestHost.BootAndLogin();
+            AssetBundleManager.LoadRequestAll();
+            Assert.True(HERO.Player.Host.Run(60f, () => AssetBundleManager.IsDownload));
+            // Each downloaded character bundle holds its model prefab.
+            EngineLoop.AssetProvider = (path, type) => path.StartsWith("assets/character_") ? Prefab(path.Substring(7)) : null;
+            // The Stage scene's layout: the Photon views, the stage's managers and the field with each wave's points.
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (scene.name != "Stage") { return; }
+                PhotonViews().AddComponent<PhotonView_Stage>();
+                new GameObject("StageManager").AddComponent<StageManager>();
+                new GameObject("StageTimeScaleManager").AddComponent<StageTimeScaleManager>();
+                var field = new GameObject("Field").AddComponent<FieldManager>();
+                for (int wave = 1; wave <= 2; wave++)
+                {
+                    var points = new GameObject("Wave" + wave).AddComponent<FieldWave>();
+                    points.transform.SetParent(field.transform, false);
+                    for (int i = 1; i <= 3; i++)
+                    {
+                        foreach (string side in new[] { "Player", "Enemy" })
+                        {
+                            var point = new GameObject(side + i).AddComponent<FieldPoint>();
+                            point.transform.SetParent(points.transform, false);
+                            point.transform.position = new Vector3(side == "Player" ? 0f : 3f, 0f, 2f * i);
+                        }
+                    }
+                }
+            };
+
+            bool ended = false;
+            TutorialManager.Play(Tutorial.Battle, () => ended = true);
+
+            Assert.True(HERO.Player.Host.Run(300f, () => StageManager.IsClear));
+            for (int i = 1; i <= 3; i++)
+            {
+                var hero = PhotonView_Character.GetCharacterDataFromTeamPosition(i);
+                Assert.NotEmpty(hero.Name);
+                Assert.True(hero.HPMax > 1);
+                Assert.NotNull(hero.GetComboSkillSync(1));
+            }
+            Assert.True(HERO.Player.Host.Run(30f, () => TutorialManager.GetFlag("StageFinish")));
+            Assert.True(HERO.Player.Host.Run(30f, () => ended));
         }
 
         [Fact]
