@@ -195,7 +195,7 @@ public class GashaPageManager : GashaPageBase {
 		}
 
 		var gachaData = HERONetwork.GashaInfo.GetDataFromID(data.id);
-		if (gachaData == null) return;
+		if (gachaData == null || btn == null) return;
 
 		var timesLimited = btn.gameObject.FindObjectFromName<RectTransform>("TimesLimited");
 		timesLimited.gameObject.SetActive(true);
