@@ -35,6 +35,9 @@ public class AssembleOptionPopup : UIBase
 		GetComponentFromName<Toggle>("@Xcrisis").isOn = false;
 
 		Init();
+		GetComponentFromName<RectTransform>("@ReceptionPage").gameObject.SetActive(false);
+		GetComponentFromName<RectTransform>("@TransmissionPage").gameObject.SetActive(true);
+		GetComponentFromName<RectTransform>("@XcrisisPage").gameObject.SetActive(false);
 	}
 
 	/// <summary>
@@ -52,6 +55,9 @@ public class AssembleOptionPopup : UIBase
 		GetComponentFromName<Toggle>("@Xcrisis").isOn = true;
 
 		Init();
+		GetComponentFromName<RectTransform>("@ReceptionPage").gameObject.SetActive(false);
+		GetComponentFromName<RectTransform>("@TransmissionPage").gameObject.SetActive(false);
+		GetComponentFromName<RectTransform>("@XcrisisPage").gameObject.SetActive(true);
 	}
 
 	/// <summary>
