@@ -504,6 +504,12 @@ public class AssetBundleManager : MonoBehaviour
 			Debug.LogError(string.Format("[AssetNotFound] {0}", path));
 		}
 #endif
+		if (assetBundle == null) {
+			if (didLoad != null) {
+				didLoad(null, true);
+			}
+			return;
+		}
 		Object o = assetBundle.LoadAsset<Object>(assetBundle.GetAllAssetNames()[0]);
 		//コールバック
 		if (didLoad != null) {
@@ -657,6 +663,12 @@ public class AssetBundleManager : MonoBehaviour
 		{//ファイル取得
 			string scenePath = string.Format("{0}.unity", path);
 			LoadData data = m_loadList.Find(i => i.Path == scenePath);
+			if (data == null) {
+				if (didEnd != null) {
+					didEnd(true);
+				}
+				yield break;
+			}
 
 			//未ロードならば追加でロード
 			if ( data.IsNone ) {
