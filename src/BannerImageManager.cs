@@ -77,7 +77,11 @@ public class BannerImageManager : UIBase
                 selectGasha = GetGashaDataFromStepNO(1);
         }
 
-        // selectGasha is null here if no matching step exists.
+        // selectGasha is null here if no matching step exists; like a missing step record, the
+        // banner is then left unset with no click action.
+        if (selectGasha == null)
+            return;
+
         LoadGashaBanner(selectGasha.banner);
         SetLimitTime(selectGasha);
 
