@@ -51,7 +51,7 @@ public class BeforePurchasePopUp : PopupYN
 		if (data.shop_goods[0].content_type != 50)
 		{
 			GetComponentFromName<Text>("@ItemNumText").text = string.Format("{0:#,0}", data.shop_goods[0].num)
-			+ MasterDataManager.Master.m_item.GetDataFromCN(data.shop_goods[0].content_cn).unit;
+			+ (itemMaster != null ? itemMaster.unit : "");
 		}
 		else
 		{
@@ -61,7 +61,7 @@ public class BeforePurchasePopUp : PopupYN
 		;
 
 		string str = GetComponentFromName<Text>("@AfterText").text;
-		str = string.Format(str, "購入", itemMaster.name, "0095FFFF", HERONetwork.ItemInfo.GetCountFromCN(data.shop_goods[0].content_cn) + data.shop_goods[0].num, itemMaster.unit);
+		str = string.Format(str, "購入", itemMaster != null ? itemMaster.name : "", "0095FFFF", HERONetwork.ItemInfo.GetCountFromCN(data.shop_goods[0].content_cn) + data.shop_goods[0].num, itemMaster != null ? itemMaster.unit : "");
 		GetComponentFromName<Text>("@AfterText").text = str;
 
 		GetComponentFromName<Button>("@YesButton").onClick.AddListener(DidTapYes);
