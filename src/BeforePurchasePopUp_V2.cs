@@ -62,7 +62,7 @@ public class BeforePurchasePopUp_V2 : PopupYN
             }
 
             var costTextObj = GetComponentFromName<Text>("@CostText", false);
-            if(costTextObj != null)
+            if(costTextObj != null && priceMasterData != null)
             {
                 costTextObj.text = priceMasterData.Name;
             }
