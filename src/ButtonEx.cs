@@ -114,7 +114,7 @@ public class ButtonEx : MonoBehaviour {
 		// Actions run in the order they were added. An action added twice runs twice.
 		if (m_actions.ContainsKey(m_currentActionIndex))
 		{
-			foreach (Action action in m_actions[m_currentActionIndex])
+			foreach (Action action in m_actions[m_currentActionIndex].ToArray())
 			{
 				if (action != null)
 				{
