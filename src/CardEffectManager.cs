@@ -58,6 +58,13 @@ public class CardEffectManager : UIBase
 					if (item.name == "effect_" + energyData.EnergyID.ToString())
 					{
 						m_instance.m_refCount.Remove(energyData.EnergyID);
+						RenderTexture texture;
+						if (m_instance.m_textures.TryGetValue(energyData.EnergyID, out texture) && texture != null)
+						{
+							item.GetComponent<Camera>().targetTexture = null;
+							texture.Release();
+							UnityEngine.Object.Destroy(texture);
+						}
 						m_instance.m_textures.Remove(energyData.EnergyID);
 						UnityEngine.Object.Destroy(item.gameObject);
 					}
