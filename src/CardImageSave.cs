@@ -279,6 +279,13 @@ public class CardImageSave : UIBase
         yield return new WaitForEndOfFrame();
 
         // 2. レンダリングターゲットにカメラが撮した映像を映し出す。
+        if (m_texture != null)
+        {
+            renderTextureCamera.targetTexture = null;
+            RenderTexture.active = null;
+            m_texture.Release();
+            Destroy(m_texture);
+        }
         m_texture = new RenderTexture(640, 1136, 24, RenderTextureFormat.ARGB32);
         // The texture gets the card name so each capture can be told apart.
         m_texture.name = card_name;
