@@ -314,8 +314,8 @@ public class CharacterList : UIBase
 					{
 						var lastModelData = new ModelData(m.model_cn, modelData.RarityMax - 1);
 						var lastCostData = MasterDataManager.Master.m_price.GetDataFromPriceCN(lastModelData.EvolutionPriceCN);
-						var lastItemData = HERONetwork.ItemInfo.GetDataFromCN(lastCostData.content_cn);
-						AppUtil.FindObjectFromName<Text>(obj, "@Medal").text = lastItemData.Count.ToString();
+						var lastItemData = lastCostData != null ? HERONetwork.ItemInfo.GetDataFromCN(lastCostData.content_cn) : null;
+						AppUtil.FindObjectFromName<Text>(obj, "@Medal").text = (lastItemData != null ? lastItemData.Count : 0).ToString();
 						AppUtil.FindObjectFromName<Text>(obj, "@Medal").color = Color.white;
 					}
 					AppUtil.FindObjectFromName<ButtonEx>(obj, "@DetailBtn").AddOnClickAction(() =>
