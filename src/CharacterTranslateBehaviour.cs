@@ -31,6 +31,7 @@ public class CharacterTranslateBehaviour : PlayableBehaviour
 
 	public override void OnBehaviourPlay(Playable playable, FrameData info)
 	{
+		m_lastVector = Vector3.zero;
 		if (characterController == null)
 		{
 			return;
