@@ -131,38 +131,6 @@ public class CinemaPlayer : UIBase
 		// テキストからコマンドラインに変換
 		ConvertText2CommandLine( text );
 
-		// This preload pass scans every line, including blocks that may never run, so every image
-		// or video a command could use is in the cache before playback starts. The cache key is
-		// the raw field text, and GetAsset later looks up the register-resolved text. The two
-		// match only when that field is not a register name.
-		foreach( string commandLine in m_commandList )
-		{
-			if( commandLine.IndexOf( "■背景変更" ) != -1 )
-			{
-				// コマンドに分解
-				string[] command = GetCommandFromText( commandLine );
-				yield return StartCoroutine( LoadAsset( command[1], string.Format( "Cinema/{0}.png", GetRegisterString( command[1] ) ) ) );
-			}
-			else if( commandLine.IndexOf( "■ムービー再生" ) != -1 )
-			{
-				// コマンドに分解
-				string[] command = GetCommandFromText( commandLine );
-				yield return StartCoroutine( LoadAsset( command[1], string.Format( "Cinema/{0}.mp4", GetRegisterString( command[1] ) ) ) );
-			}
-			else if( commandLine.IndexOf( "■スクリーン生成" ) != -1 )
-			{
-				// コマンドに分解
-				string[] command = GetCommandFromText( commandLine );
-				yield return StartCoroutine( LoadAsset( command[1], string.Format( "Cinema/{0}.png", GetRegisterString( command[1] ) ) ) );
-			}
-			else if( commandLine.IndexOf( "■キャラクター生成" ) != -1 )
-			{
-				// コマンドに分解
-				string[] command = GetCommandFromText( commandLine );
-				yield return StartCoroutine( LoadAsset( command[2], string.Format( "Cinema/{0}.png", GetRegisterString( command[2] ) ) ) );
-			}
-		}
-
 		// メイン行取得
 		int line = GetLineStartCommand( "●メイン" );
 
@@ -184,6 +152,37 @@ public class CinemaPlayer : UIBase
 				// example, with names a,b and values {1}, only a gets 1.
 				if( ( idx - 1 ) >= m_list.Length ) { break; }
 				m_registerList[command[idx]] = m_list[idx - 1];
+			}
+		}
+
+		// This preload pass scans every line, including blocks that may never run, so every image
+		// or video a command could use is in the cache before playback starts. The cache key is
+		// the register-resolved field text, which is what GetAsset later looks up.
+		foreach( string commandLine in m_commandList )
+		{
+			if( commandLine.IndexOf( "■背景変更" ) != -1 )
+			{
+				// コマンドに分解
+				string[] command = GetCommandFromText( commandLine );
+				yield return StartCoroutine( LoadAsset( GetRegisterString( command[1] ), string.Format( "Cinema/{0}.png", GetRegisterString( command[1] ) ) ) );
+			}
+			else if( commandLine.IndexOf( "■ムービー再生" ) != -1 )
+			{
+				// コマンドに分解
+				string[] command = GetCommandFromText( commandLine );
+				yield return StartCoroutine( LoadAsset( GetRegisterString( command[1] ), string.Format( "Cinema/{0}.mp4", GetRegisterString( command[1] ) ) ) );
+			}
+			else if( commandLine.IndexOf( "■スクリーン生成" ) != -1 )
+			{
+				// コマンドに分解
+				string[] command = GetCommandFromText( commandLine );
+				yield return StartCoroutine( LoadAsset( GetRegisterString( command[1] ), string.Format( "Cinema/{0}.png", GetRegisterString( command[1] ) ) ) );
+			}
+			else if( commandLine.IndexOf( "■キャラクター生成" ) != -1 )
+			{
+				// コマンドに分解
+				string[] command = GetCommandFromText( commandLine );
+				yield return StartCoroutine( LoadAsset( GetRegisterString( command[2] ), string.Format( "Cinema/{0}.png", GetRegisterString( command[2] ) ) ) );
 			}
 		}
 
@@ -218,6 +217,9 @@ public class CinemaPlayer : UIBase
 	/// </summary>
 	private IEnumerator PlayCommand( int line )
 	{
+		// 開始行を保持
+		int startLine = line;
+
 		// 行の数だけループ
 		while( line < m_commandList.Count )
 		{
@@ -593,8 +595,8 @@ public class CinemaPlayer : UIBase
 				// ビデオプレイヤーにレンダーテクスチャをセットする
 				videoPlayer.targetTexture = renderTexture;
 
-				// ビデオプレイヤーに再生url指定
-				videoPlayer.url = "https://cdn.example/AssetBundles/Video/Sample.mp4";
+				// ビデオプレイヤーに再生クリップ指定
+				videoPlayer.clip = GetAsset( videoName ) as VideoClip;
 
 				// オーディオソースを作成
 				AudioSource audioSource = obj.AddComponent<AudioSource>();
@@ -1093,7 +1095,7 @@ public class CinemaPlayer : UIBase
 		}
 
 		// 終了フラグを立てる
-		m_bFinish = true;
+		if( startLine == GetLineStartCommand( "●メイン" ) ) { m_bFinish = true; }
 	}
 
 	/// <summary>
