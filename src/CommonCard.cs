@@ -31,6 +31,10 @@ public class CommonCard : UIBase, IPointerDownHandler, IPointerUpHandler, IEvent
 
 	private int m_downloadCount;
 
+	private UnityAction m_longPressAction;
+
+	private bool m_tapListenerAdded;
+
 	public EnergyData EnergyData
 	{
 		get
@@ -89,11 +93,16 @@ public class CommonCard : UIBase, IPointerDownHandler, IPointerUpHandler, IEvent
 		LoadTexture(data.CardAssetPath, (int)data.Rarity);
 		LoadFrameTexture(data);
 		UpdateRarity((int)data.Rarity, (int)data.RarityMax);
-		// Listeners build up, so calling Init again on the same card adds more long press popups.
-		onLongPress.AddListener(delegate
+		// The long press listener from earlier data is replaced, so one press opens one popup.
+		if (m_longPressAction != null)
+		{
+			onLongPress.RemoveListener(m_longPressAction);
+		}
+		m_longPressAction = delegate
 		{
 			DidLongTap(data);
-		});
+		};
+		onLongPress.AddListener(m_longPressAction);
 		this.GetComponentFromName<RawImage>("@3DCardBG").gameObject.SetActive(false);
 		// Background art is used only for rarity 2 to 4; 5 and up use the rendered effect instead.
 		if ((int)data.Rarity > 1 && (int)data.Rarity < 5)
@@ -150,14 +159,18 @@ public class CommonCard : UIBase, IPointerDownHandler, IPointerUpHandler, IEvent
 			return;
 		}
 		m_didTapIcon = didTapIcon;
-		this.GetComponentFromName<Button>(base.name).onClick.AddListener(delegate
+		if (!m_tapListenerAdded)
 		{
-			UnityEngine.Debug.Log("***CardTap");
-			if (m_didTapIcon != null)
+			m_tapListenerAdded = true;
+			this.GetComponentFromName<Button>(base.name).onClick.AddListener(delegate
 			{
-				m_didTapIcon(this);
-			}
-		});
+				UnityEngine.Debug.Log("***CardTap");
+				if (m_didTapIcon != null)
+				{
+					m_didTapIcon(this);
+				}
+			});
+		}
 		this.GetComponentFromName<Button>(base.name).interactable = true;
 	}
 
