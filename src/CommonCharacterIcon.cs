@@ -165,8 +165,9 @@ public class CommonCharacterIcon : EventBonusViewBase
 		{
 			if (m_onTap != null)
 			{
-				// Each call with a callback adds one more listener, so repeated calls call the
-				// current callback once per call made.
+				// Each call with a callback replaces the earlier listener, so a tap calls the
+				// current callback once.
+				button.onClick.RemoveAllListeners();
 				button.onClick.AddListener(() =>
 				{
 					m_onTap(this);
