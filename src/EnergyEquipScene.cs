@@ -250,6 +250,7 @@ public class EnergyEquipScene : UIBase
 
 			if (error)
 			{
+				isLoaded = true;
 				return;
 			}
 
@@ -273,8 +274,8 @@ public class EnergyEquipScene : UIBase
 			spawner.localPosition -= offset;
 
 			// When the model has the "0023" playable, isLoaded is set only if it actually starts.
-			// Otherwise the loader wait below never finishes. On a load error the wait also never
-			// finishes.
+			// Otherwise the loader wait below never finishes. On a load error isLoaded is set as
+			// well, so the wait finishes.
 			var maidanabasi = m_characterController.GetPlayable("0023");
 			if (maidanabasi == null)
 			{
