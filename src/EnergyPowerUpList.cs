@@ -95,8 +95,9 @@ public class EnergyPowerUpList : UIBase
 
         m_onSelectCallback = onSelectCallback;
         SetFilterButton();
-        // The filter handler is added without RemoveAllOnClickAction, unlike the sort and back
-        // buttons, so each InitList call adds another handler.
+        // The filter handler is cleared with RemoveAllOnClickAction, like the sort and back
+        // buttons, so each InitList call leaves a single handler.
+        GetComponentFromName<ButtonEx>("@Filter").RemoveAllOnClickAction();
         GetComponentFromName<ButtonEx>("@Filter").AddOnClickAction(() =>
         {
             SEManager.Play("se101");
