@@ -53,7 +53,7 @@ public class EnergyPowerUpListItemSet : OneP.InfinityScrollView.InfinityBaseItem
         }
 
         var item = EnergyPowerUpList.GetEnergyDataFromIndex(index);
-        var icon = commonIconTargetList[no].GetComponentInChildren<CommonIcon>();
+        var icon = commonIconTargetList[no].GetComponentInChildren<CommonIcon>(true);
 
         // データがなければ非表示
         commonIconTargetList[no].gameObject.SetActive(true);
