@@ -572,10 +572,9 @@ public class EnergySelectPopup : UIBase
                 {
                     if (b.SkillData.Kind == MstType.SKILL_KIND.ULTIMATE)
                     {
-                        // When the kinds are equal and both are ULTIMATE, this returns -1 if b is
-                        // an ultimate and 1 if it is not. It does not look at a, so two ultimates
-                        // do not compare as equal.
-                        result = b.SkillData.IsUltimate == true ? -1 : 1;
+                        // When the kinds are equal and both are ULTIMATE, an ultimate ranks above
+                        // a non-ultimate, and two with the same flag compare as equal here.
+                        result = (a.SkillData.IsUltimate == true ? 1 : 0) - (b.SkillData.IsUltimate == true ? 1 : 0);
                     }
                 }
             }
