@@ -136,9 +136,8 @@ public class EnergySkillPopup : UIBase
             // reports its own card.
             skillListGameObject.GetComponent<Button>().onClick.AddListener(() =>
             {
-                // The callback receives m_skillPosition minus one, not the slot number as passed
-                // into Init.
-                m_doneAction(m_skillPosition - 1, energy.EnergyID);
+                // The callback receives the slot number as passed into Init.
+                m_doneAction(m_skillPosition, energy.EnergyID);
                 // Destroys the whole popup, so only one pick is possible.
                 Destroy(gameObject);
             });
