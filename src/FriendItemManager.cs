@@ -180,7 +180,13 @@ public class FriendItemManager : UIBase
                 }
 
                 //フォロー処理
-                yield return StartCoroutine(DoFollow(Data));
+                IEnumerator follow = DoFollow(Data);
+                yield return StartCoroutine(follow);
+                if (!(follow.Current is bool) || !(bool)follow.Current)
+                {
+                    FriendScene.sInstance.GetComponentFromName<RectTransform>("@FriendFilter").gameObject.SetActive(false);
+                    break;
+                }
 
                 ChangeStatusImage((int)HERO.UserStatus.MUTUAL);
                 CreateFriendItem.sInstance.SetNewFollow(Data);
@@ -262,6 +268,12 @@ public class FriendItemManager : UIBase
         while (HERO.Net.NetworkManager.IsExec)
         {
             yield return null;
+        }
+        if (isError)
+        {
+            FriendScene.sInstance.GetComponentFromName<RectTransform>("@FriendFilter").gameObject.SetActive(false);
+            yield return false;
+            yield break;
         }
         //Followリストから削除
         if (status == 1)
