@@ -45,6 +45,7 @@ public class FriendPopUpManager : UIBase
                 if (HERO.Net.NetworkManager.ResponseCache.r_follow_list.FollowListes[0].login_time == null)
                 {
                     PopupManager.Create<PopupOK>("PopupOK").Init("無効なユーザーです。");
+                    GetComponentFromName<RectTransform>("anim").gameObject.SetActive(true);
                     return;
                 }
                 var ChooseFollowInstance = InstantiatePrefab(GetComponentFromName<Transform>("@ChooseFollowPos").gameObject, "@ChooseFollow");

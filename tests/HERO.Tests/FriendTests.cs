@@ -2,7 +2,9 @@ using System;
 using HERO.Net;
 using HERO.Player;
 using LitJson;
+using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace HERO.Tests
@@ -40,6 +42,32 @@ namespace HERO.Tests
 
             Assert.True(TestHost.Send(new ReqFollowUnFollow { user_id = otherId }));
             Assert.Equal(FriendScene.Follower, Status(otherId));
+        }
+
+        [Fact]
+        public void SearchForAnUnknownIdSaysItIsInvalidAndShowsTheSearchFormAgain()
+        {
+            TestHost.BootAndLogin();
+            // The search popup's layout: the form ("anim") with the typed id and the search button.
+            var popup = new GameObject("FriendPopUp", typeof(RectTransform));
+            var form = new GameObject("anim", typeof(RectTransform));
+            form.transform.SetParent(popup.transform);
+            var input = new GameObject("@InputText", typeof(RectTransform), typeof(Text));
+            input.transform.SetParent(form.transform);
+            input.GetComponent<Text>().text = "0";
+            var search = new GameObject("@SearchStartButton", typeof(RectTransform), typeof(Button), typeof(ButtonEx));
+            search.transform.SetParent(form.transform);
+            popup.AddComponent<FriendPopUpManager>();
+            // The OK popup's layout: its text and OK button.
+            var ok = (GameObject)Resources.Load("Popup/PopupOK");
+            new GameObject("@Text", typeof(RectTransform), typeof(Text)).transform.SetParent(ok.transform, false);
+            new GameObject("@OkButton", typeof(RectTransform), typeof(Button)).transform.SetParent(ok.transform, false);
+            Host.Run(0.1f);
+
+            search.GetComponent<Button>().onClick.Invoke();
+
+            Assert.True(Host.Run(30f, () => UnityEngine.Object.FindObjectOfType<PopupOK>() != null && !NetworkManager.IsExec));
+            Assert.True(form.activeSelf);
         }
     }
 }
