@@ -532,6 +532,7 @@ namespace HERO
             this.ModelAvo            = this.ModelData.Avo;
             this.ModelLuk            = this.ModelData.Luk;
 
+            this.SkillCharacter = null;
             if (this.ModelData.CharacterSkillCN != 0)
             {
                 this.SkillCharacter = new SkillData(this.ModelData.CharacterSkillCN, 1);
@@ -697,6 +698,7 @@ namespace HERO
 
             foreach(KeyValuePair<int, EnergyData> kvp in EnergyList) {
                 var energy = kvp.Value;
+                if (energy == null) continue;
                 List<EventBonusData> el = eventBonusList.FindAll(x => x.EnergyCN == energy.EnergyCN && (x.Level == 0 || x.Level == (int)energy.SkillLevel));
                 // A bonus matching several energies is added once per match, so duplicates are
                 // possible in the result.
