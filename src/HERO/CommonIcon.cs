@@ -147,11 +147,11 @@ public class CommonIcon : HERO.EventBonusViewBase, UnityEngine.EventSystems.IPoi
         }
         else if (contentType == 50)
         {
-            this.Init(new HERO.EnergyData(contentCn, 1, 1));
+            this.Init(new HERO.EnergyData(contentCn, 1, 1), didTapIcon);
         }
         else if (contentType == 40)
         {
-            this.Init(new HERO.ModelData(contentCn, 1));
+            this.Init(new HERO.ModelData(contentCn, 1), didTapIcon);
         }
         else
         {
