@@ -138,7 +138,7 @@ namespace HERO.Net.Master
                 {
                     Type type = p.PropertyType;
 
-                    if (p.PropertyType.IsArray)
+                    if (p.PropertyType.IsArray && value != null)
                     {
                         Array array = p.GetValue(obj, null) as Array;
                         for (int i = 0; i < array.Length; i++)
