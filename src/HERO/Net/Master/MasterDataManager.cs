@@ -341,7 +341,9 @@ namespace HERO.Net.Master
                              // this ID is not loaded.
                              thread = new Thread(ThreadProc_LoadToCacheFromFile);
                              thread.Start(new object[] { ID, onFinishDelegate });
+                             return;
                          }
+                         isError = true;
                      }
                      else
                      {
@@ -349,8 +351,8 @@ namespace HERO.Net.Master
                      }
                  }
 
-                 // The callback runs here on the main thread. After a thread is started, the
-                 // thread procedure also calls it with its own result.
+                 // The callback runs here on the main thread when no thread was started.
+                 // Otherwise the thread procedure calls it with its own result.
                  if (onFinishDelegate != null)
                      onFinishDelegate(isError);
 
