@@ -42,8 +42,14 @@ namespace HERO.Net.Master
                     if (p.PropertyType.IsArray)
                     {
                         Array array = p.GetValue(this, null) as Array;
-                        for (int i = 0; i < array.Length; i++)
+                        for (int i = 0; array != null && i < array.Length; i++)
                         {
+                            if (array.GetValue(i) == null)
+                            {
+                                errStr += string.Format("  data[{0}] : null\n", i);
+                                isError = true;
+                                continue;
+                            }
                             var list2 = array.GetValue(i).GetType().GetProperties();
                             foreach (var p2 in list2)
                             {
