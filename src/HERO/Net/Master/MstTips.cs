@@ -96,8 +96,8 @@ namespace HERO.Net.Master
                     }
                 }
                 list.Remove(removeData);
-                // Stops once every tip is used, so fewer than num may come back.
-                if(list.Count <= 0)
+                // Stops once every tip with weight is used, so fewer than num may come back.
+                if(list.Count <= 0 || weightSum <= 0)
                 {
                     break;
                 }
