@@ -412,7 +412,7 @@ namespace HERO.Net
             if (networkRequest != null)
             {
                 // 起動中のRequestは中止させない
-                for (int i = requestList.Count - 1; 1 < i; i--)
+                for (int i = requestList.Count - 1; 0 < i; i--)
                 {
                     requestList.RemoveAt(i);
                 }
