@@ -63,8 +63,15 @@ namespace HERO.Net
                 {
                     if (isCache)
                     {
-                        NetworkManager.RecentResponseCache.Apply(dataName, res.Value);
-                        NetworkManager.ResponseCache.Apply(dataName, res.Value);
+                        if (res.Value.IsMaster())
+                        {
+                            Net.Master.MasterDataManager.Master.Apply(dataName, res.Value);
+                        }
+                        else
+                        {
+                            NetworkManager.RecentResponseCache.Apply(dataName, res.Value);
+                            NetworkManager.ResponseCache.Apply(dataName, res.Value);
+                        }
                     }
 
                     res.Value.ApplyToLocal();
