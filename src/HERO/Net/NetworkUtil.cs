@@ -84,11 +84,12 @@ namespace HERO.Net
 			else if(json[offset] == '{')
 				return GetSandwichedString(json, offset, '{', '}', true);
 
-			// Any other value is read from at most 32 characters after the colon. The first run of
-			// digits, dots, x or hex letters is returned.
+			// Any other value is read from at most 32 characters after the colon. A true or false
+			// literal, or the first run of an optional minus sign and digits, dots, x or hex letters,
+			// is returned.
 			string value = new string(json, offset, Math.Min(32, json.Length - offset));
 
-			Regex numberPattern = new Regex(@"[0-9xX\.a-fA-F]+");
+			Regex numberPattern = new Regex(@"true|false|-?[0-9xX\.a-fA-F]+");
 			Match match = numberPattern.Match(value);
 
 			if(!match.Success)
