@@ -24,12 +24,12 @@ namespace HERO.Net
 		public override void ApplyToLocal()
 		{
 			Debug.Log("*******ApplyToLocal");
-            if (login_id != string.Empty)
+            if (!string.IsNullOrEmpty(login_id))
             {
                 HERONetwork.UserAccount.ApplyGUID(login_id);
             }
 
-			if (login_passwd != string.Empty)
+			if (!string.IsNullOrEmpty(login_passwd))
 			{
 		        HERONetwork.UserAccount.ApplyPassWord(login_passwd);
 			}
