@@ -15,7 +15,7 @@ namespace HERO.Net
 
         public override ResponseBase Parse(JsonReader json)
         {
-            return JsonMapper.ToObject<ResponseBase>(json);
+            return JsonMapper.ToObject<ResRTransfer>(json);
         }
 	}
 }
