@@ -367,12 +367,16 @@ namespace HERO
             Kind = this.m_mstSkillData.kind;
             SpKind = this.m_mstSkillData.sp_kind;
             Range = this.m_mstSkillData.range;  
-            // When the skill row exists but the level row does not, this line throws a null
-            // reference.
-            IconPath = this.m_mstSkillLevelData.icon_path;
-            EffectPath = this.m_mstSkillLevelData.effect_path;
             MotionPath = this.m_mstSkillData.motion_path;
             PlayableName = this.m_mstSkillData.motion_path;
+            // When the skill row exists but the level row does not, the level-based values keep
+            // their defaults.
+            if (this.m_mstSkillLevelData == null)
+            {
+                return;
+            }
+            IconPath = this.m_mstSkillLevelData.icon_path;
+            EffectPath = this.m_mstSkillLevelData.effect_path;
             AttackPower = this.m_mstSkillLevelData.power;
             ActivateType = this.m_mstSkillLevelData.activate_type;
             ActivateValue = this.m_mstSkillLevelData.activate_value;
