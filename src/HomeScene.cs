@@ -713,6 +713,8 @@ public class HomeScene : UIBase
 
 	IEnumerator IEChangeBannerL()
 	{
+		this.GetComponentFromName<Button>("@BtnL").interactable = false;
+		this.GetComponentFromName<Button>("@BtnR").interactable = false;
 		SEManager.Play("se105");
 
 		// Steps the index and the lit dot before the new image loads.
@@ -728,6 +730,8 @@ public class HomeScene : UIBase
 
 	IEnumerator IEChangeBannerR()
 	{
+		this.GetComponentFromName<Button>("@BtnL").interactable = false;
+		this.GetComponentFromName<Button>("@BtnR").interactable = false;
 		SEManager.Play("se105");
 
 		m_currentBanner = GetBanner(1);
