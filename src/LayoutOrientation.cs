@@ -69,8 +69,8 @@ public class LayoutOrientation : MonoBehaviour
             rect.sizeDelta = new Vector2( -Left - Right, -Bottom - Top );
 
             // ポジション
-            rect.anchoredPosition = new Vector2( ( Left - Right ) * 0.5f,
-                                                 ( Bottom - Top ) * 0.5f );
+            rect.anchoredPosition = new Vector2( Left - ( Left + Right ) * pivot.x,
+                                                 Bottom - ( Bottom + Top ) * pivot.y );
             rect.pivot = pivot;
 
             // 基準
