@@ -68,7 +68,11 @@ public class LocalSaveData
     public T GetPrimitive<T>(string key) where T  : new()
     {
         if (Data.ContainsKey(key))
-            return (T)Data[key];
+        {
+            if (Data[key] is T)
+                return (T)Data[key];
+            return (T)Convert.ChangeType(Data[key], typeof(T));
+        }
 
         return new T();
     }
