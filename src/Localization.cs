@@ -90,11 +90,11 @@ public class Localization : MonoBehaviour
  
     void Awake()
     {
-        // On a duplicate, the existing instance's object is destroyed and this new one is not
+        // On a duplicate, this new object is destroyed and the existing instance stays
         // registered.
         if(m_instance != null)
         {
-            Destroy(m_instance.gameObject);
+            Destroy(gameObject);
             return;
         }
         m_instance = this;
