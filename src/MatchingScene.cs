@@ -84,6 +84,10 @@ public class MatchingScene : UIBase
 
     void OnDisconnectedFromPhoton()
     {
+        if (m_state == State.DisConnectStart || m_state == State.DisConnectWait)
+        {
+            return;
+        }
         if (m_loader.GetBool("IsCreateRoom"))
         {
             SceneLoadError("部屋を作成出来ませんでした。");
@@ -354,7 +358,7 @@ public class MatchingScene : UIBase
 
                 PhotonNetwork.autoJoinLobby = true;
                 PhotonNetwork.player.NickName = HERONetwork.UserData.UserId;
-                PhotonNetwork.isMessageQueueRunning = false;
+                PhotonNetwork.isMessageQueueRunning = true;
 
                 m_state = State.ConnectStart;
             }

@@ -36,6 +36,17 @@ namespace HERO.Tests
         }
 
         [Fact]
+        public void MatchingAfterASoloStageLeavesItsOfflineRoomAndGoesOnline()
+        {
+            // A solo stage leaves Photon in its offline room, which counts as connected.
+            TestHost.BootIntoOfflineRoom();
+
+            SceneLoader_Matching.Load(100, 10010001, 1, true);
+
+            Assert.True(HERO.Player.Host.Run(30f, () => PhotonNetwork.inRoom && !PhotonNetwork.offlineMode));
+        }
+
+        [Fact]
         public void CharacterSyncSendsOnlyChangedKeysAndTheCopyFollows()
         {
             TestHost.BootAndLogin();
