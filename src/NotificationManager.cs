@@ -204,7 +204,9 @@ public class NotificationManager : MonoBehaviour
 
             // 通知しない時刻に入っているかチェック
             DateTime startTimeWithoutDate = new DateTime(1, 1, 1, startTime.Hour, startTime.Minute, startTime.Second);
-            if (notPushStartTime <= startTimeWithoutDate && startTimeWithoutDate <= notPushEndTime)
+            if (notPushStartTime <= notPushEndTime
+                ? (notPushStartTime <= startTimeWithoutDate && startTimeWithoutDate <= notPushEndTime)
+                : (notPushStartTime <= startTimeWithoutDate || startTimeWithoutDate <= notPushEndTime))
                 continue;
 
             // Key is year, month, day and hour, such as 2024010509, so calls in the same hour fall
