@@ -139,9 +139,11 @@ public class PassiveIcon
         {
             if (obj_animation.IsPlaying(ANIM_ICON_FLASHING))
             {
-                // Restores the normal speed and rewinds the flash instead of stopping it.
+                // Restores the normal speed, rewinds the flash to its first frame and stops it.
                 obj_animation[ANIM_ICON_FLASHING].speed = animSpeed;
                 obj_animation[ANIM_ICON_FLASHING].time = 0;
+                obj_animation.Sample();
+                obj_animation.Stop(ANIM_ICON_FLASHING);
             }
         }
     }

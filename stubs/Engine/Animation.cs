@@ -110,6 +110,10 @@ namespace UnityEngine
             }
         }
 
+        public void Sample()
+        {
+        }
+
         public bool IsPlaying(string name)
         {
             AnimationState state = m_states.Find(s => s.name == name);
