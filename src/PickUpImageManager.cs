@@ -523,6 +523,10 @@ public class PickUpImageManager : UIBase
             return;
         }
 
+        if(GetListPage() >= ListCount){
+            return;
+        }
+
         SEManager.Play("se101");
 
         if(PicUpItem == null && 0 < PicUpEnergy.Count){
@@ -573,6 +577,8 @@ public class PickUpImageManager : UIBase
             if (error)
             {
                 Debug.LogError(path);
+                tmpTexture = null;
+                LoadEnd = true;
                 return;
             }
             Debug.Log(path);
