@@ -159,10 +159,10 @@ public class PopupAutoSelectTeam : UIBase
         foreach (EnergyData data2 in this.GetEnergyList(this.activeAttr))
         {
             bool flag = false;
-            for (int j = 0; j < this.m_characters.Count; j++)
+            for (int j = 0; (j < this.m_characters.Count) && !flag; j++)
             {
-                // One item can be added to several characters in this loop, because the flag only
-                // records that at least one took it.
+                // The loop stops once a character takes the item, so each item goes to at most
+                // one character.
                 if (data2.SkillData.IsValidSkill(this.m_characters[j].ModelData))
                 {
                     switch (data2.SkillData.Kind)
