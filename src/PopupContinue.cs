@@ -143,6 +143,7 @@ public class PopupContinue : UIBase
 		// On error the popup stays open and neither the Yes callback nor Destroy runs.
 		if (isError)
 		{
+			GetComponentFromName<Button >("@NoButton").enabled = true;
 			yield break;
 		}
 
@@ -178,6 +179,7 @@ public class PopupContinue : UIBase
 		m_isUpdate = true;
 		if (isError)
 		{
+			GetComponentFromName<Button >("@NoButton").enabled = true;
 			yield break;
 		}
 		
