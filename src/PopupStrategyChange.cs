@@ -20,8 +20,8 @@ public class PopupStrategyChange : UIBase
     private Dictionary<int, UIBase> m_characterUIList;
 
     /// <summary>
-    /// Runs the No callback and destroys the popup. OnDisable also calls it, so the No callback can
-    /// run again after Yes or No has already destroyed the popup.
+    /// Runs the No callback and destroys the popup. OnDisable also calls it; the No callback is
+    /// cleared once it has run or Yes was chosen, so it runs at most once.
     /// </summary>
     public static void Close()
     {
@@ -30,6 +30,7 @@ public class PopupStrategyChange : UIBase
         if (m_instance.m_didTapNo != null)
         {
             m_instance.m_didTapNo();
+            m_instance.m_didTapNo = null;
         }
 
         Destroy(m_instance.gameObject);
@@ -115,6 +116,7 @@ public class PopupStrategyChange : UIBase
             LocalSaveDataManager.ConfigData.SetStrategy(i, (int)characterData.Tactics);
         }
 
+        m_didTapNo = null;
         Destroy(gameObject);
     }
 
@@ -127,6 +129,7 @@ public class PopupStrategyChange : UIBase
 
         SEManager.Play("se102");
 
+        m_didTapNo = null;
         Destroy(gameObject);
     }
 
