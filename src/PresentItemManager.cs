@@ -277,7 +277,11 @@ public class PresentItemManager : UIBase
                                 }
                             });
             }
-            else Debug.LogError("present_id : " + this.Data.present_id.ToString() + "  うまくいきませんでした");
+            else
+            {
+                Debug.LogError("present_id : " + this.Data.present_id.ToString() + "  うまくいきませんでした");
+                PresentScene.sInstance.GetComponentFromName<PresentScrollviewManager>("@PrersentScrollview").FilterSwitch(false);
+            }
         });
 
         // The handler above must be attached before connecting so the response is not missed.
