@@ -374,8 +374,12 @@ public class Relation : UIBase
         for (int i = 0; i < m_charData.RelationList.Count; i++)
         {
             // Only slots whose CharCN appears in the new relation list are updated; a missing
-            // match yields null and would throw on the next line.
+            // match yields null and is skipped.
             var relation = m_relations.Find(j => j.CharCN == m_charData.RelationList[i].CharCN);
+            if (relation == null)
+            {
+                continue;
+            }
             int num = Mathf.Max(m_charData.RelationList[i].Rank - 1, 0);
             relation.SetRelationRank(rankTexture[num]);
             relation.SetLineColor(lineColor[num]);
