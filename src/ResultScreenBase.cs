@@ -595,7 +595,10 @@ public class ResultScreenBase : UIBase
 			audio.Stop();
 		}
 
-		addMoneyText.text = string.Format("+{0:#,0}", addHeroCoin);
+		if (addMoneyText != null)
+		{
+			addMoneyText.text = string.Format("+{0:#,0}", addHeroCoin);
+		}
 
 
 		float startTime = Time.time;
