@@ -59,10 +59,11 @@ public class SceneEventManager : MonoBehaviour
 		}
 	}
     /// <summary>
-    /// A destroyed duplicate never subscribed, so these removals are then harmless no-ops.
+    /// A destroyed duplicate never subscribed, so only the shared instance removes the handlers.
     /// </summary>
     void OnDestroy()
     {
+        if (SharedInstance != this) { return; }
         SceneManager.sceneLoaded -= OnSceneLoaded;
         SceneManager.sceneUnloaded -= OnSceneUnloaded;
 		SceneManager.activeSceneChanged -= OnActiveSceneChanged;
