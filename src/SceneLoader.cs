@@ -163,7 +163,7 @@ public class SceneLoader : MonoBehaviour
         }
         m_loadingList[name] = true;
 
-        m_option = option;
+        m_option = option ?? new Dictionary<string, System.Object>();
 
         StartCoroutine(IELoad());
     }
