@@ -13,6 +13,11 @@ public class SceneLoader_RoomList : SceneLoader
     private bool m_isJoinedLobby;
 
     /// <summary>
+    /// ロビーに入る前に接続が失敗したかどうか
+    /// </summary>
+    private bool m_isConnectFailed;
+
+    /// <summary>
     /// acallHelp is accepted but not stored.
     /// </summary>
     public static void Load(int questType, int questCN, int teamNo, int acallHelp = 0)
@@ -33,8 +38,8 @@ public class SceneLoader_RoomList : SceneLoader
         PhotonNetwork.offlineMode = false;
         PhotonNetwork.autoJoinLobby = true;
         PhotonNetwork.ConnectUsingSettings(ClientDefine.ClientVersion.ToString());
-        // Waits for the lobby callback; if the connection never reaches the lobby this loop does
-        // not end.
+        // Waits for the lobby callback; on a connection failure the error popup's OK ends this
+        // load through OnLoadError, which stops IEInit and destroys the loader.
         while (!m_isJoinedLobby)
         {
             yield return null;
@@ -56,6 +61,26 @@ public class SceneLoader_RoomList : SceneLoader
     private void OnJoinedRoom()
     {
         m_isJoinedRoom = true;
+    }
+
+    private void OnFailedToConnectToPhoton(DisconnectCause cause)
+    {
+        OnLobbyConnectFailed();
+    }
+
+    private void OnConnectionFail(DisconnectCause cause)
+    {
+        OnLobbyConnectFailed();
+    }
+
+    private void OnLobbyConnectFailed()
+    {
+        if (m_isJoinedLobby || m_isConnectFailed)
+        {
+            return;
+        }
+        m_isConnectFailed = true;
+        SceneLoadError("接続出来ませんでした");
     }
 
     /// <summary>
