@@ -135,7 +135,7 @@ public class ScrollMenu : UIBase
 			item.name = itemBase.name + i;//名前が必要な場合
 			//ひとまず配置してしまう
 			item.anchoredPosition = new Vector2 (item.anchoredPosition.x, -(item.sizeDelta.y * i));
-			item.GetComponentInChildren<Text>().text = titles[i];
+			item.GetComponentInChildren<Text>().text = titles[i % titles.Length];
 			//デリゲートを登録する
 			item.GetComponent<Button>().onClick.AddListener(
 				()=>{
