@@ -97,8 +97,8 @@ public class SkillUpItem : UIBase
             return 0;
         }
         MstPrice.Price price = priceData.Find(i => i.content_cn == m_itemcn);
-        // Find gives null when no price matches this item, and reading num then throws.
-        return price.num;
+        // Find gives null when no price matches this item, which is treated as no cost.
+        return price != null ? price.num : 0;
     }
 
     /// <summary>
