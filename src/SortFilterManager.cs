@@ -529,14 +529,14 @@ public class SortFilterManager : UIBase{
     }
 
     /// <summary>
-    /// Orders by ModelID; the direction flips when a's GetTime sorts after b's.
+    /// Orders by GetTime text, then by ModelID when the times are equal.
     /// </summary>
     public static int CompareModelsByDefault(HERO.ModelData a, HERO.ModelData b) {
         int ret = string.Compare(a.GetTime, b.GetTime);
 
-        if (ret > 0)
+        if (ret != 0)
         {
-            return b.ModelID - a.ModelID;
+            return ret;
         }
 
         return a.ModelID - b.ModelID;
