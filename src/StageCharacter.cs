@@ -3981,7 +3981,7 @@ public class StageCharacter : MonoBehaviour
         for (int i = 0; i < set.Length; ++i)
         {
             var item = set[i];
-            if (item != m_targetCharacterSync)
+            if (item != TargetCharacterSync)
             {
                 continue;
             }
