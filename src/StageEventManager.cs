@@ -188,7 +188,9 @@ public class StageEventManager : UIBase
         PlayableDirector stand = characterSync.CharacterController.GetPlayable("0000");
         if (stand == null)
         {
-            // Leaving here keeps m_bPlaying true and the "PL" flag raised.
+            // Leaving here clears m_bPlaying and the "PL" flag.
+            PhotonView_Player.OwnerPlayerData.SetSyncFlag(syncKey, false);
+            m_bPlaying = false;
             yield break;
         }
         characterSync.CharacterController.Bind(stand);//ステージスタート画面の影響で一時的にマスター側から再バインドされているので
@@ -237,6 +239,12 @@ public class StageEventManager : UIBase
 
         if (playable == null)
         {
+            PhotonView_Player.OwnerPlayerData.SetSyncFlag(syncKey, false);
+            yield return PhotonView_Player.WaitForSyncFlag(syncKey);
+            pauser.Resume();
+            StageTimeScaleManager.EventTimeScale = 1f;
+            StageUIManager.IsEnabled = true;
+            m_bPlaying = false;
             yield break;
         }
 
@@ -629,6 +637,10 @@ public class StageEventManager : UIBase
                     continue;
                 }
                 if (c.Team == characterSync.Team)
+                {
+                    continue;
+                }
+                if (c.StageCharacter == null)
                 {
                     continue;
                 }
