@@ -112,9 +112,8 @@ public class StageMultiPlayerStatus : UIBase
         targetObj.gameObject.SetActive(false);
         AssetBundleManager.GetAssetAsync(path, (UnityEngine.Object asset, bool error) =>
         {
-            // When the load fails, asset.ToString() here throws if asset is null, before the error
-            // check is reached.
-            Debug.Log(string.Format("CommonCharacterIcon.LoadCharacterIcon : {0} load assetBundle. [{1}][{2}], [{3}]", (!error ? "Success" : "Failed"), path, asset.ToString(), this.ToString()));
+            // When the load fails, asset may be null, so it is logged as "null" in that case.
+            Debug.Log(string.Format("CommonCharacterIcon.LoadCharacterIcon : {0} load assetBundle. [{1}][{2}], [{3}]", (!error ? "Success" : "Failed"), path, (asset != null ? asset.ToString() : "null"), this.ToString()));
 
             //	表示されず帰ってきた時のケア.
             if (this == null)
