@@ -175,9 +175,9 @@ public class StagePlayerStatusButton : UIBase
 				}
 				enableCount++;
 			}
-			// Example: 12 icons give 12/5 = 2, so pages 0..2; paging below uses 4 icons a page, so
-			// the two sizes are not the same.
-			m_passiveIconPageMax = enableCount / 5;
+			// Example: 12 icons give (12-1)/4 = 2, so pages 0..2; paging below uses 4 icons a page,
+			// the same size as here.
+			m_passiveIconPageMax = (enableCount - 1) / 4;
 
 			m_passiveIconPageTime = m_passiveIconPageTime + Time.deltaTime;
 			// Moves to the next page every 3 seconds and wraps to page 0 after the last.
