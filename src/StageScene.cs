@@ -768,7 +768,7 @@ public class StageScene : UIBase
 			if (stageCharacter != null)
 			{
 				SyncData_Character target = stageCharacter.TargetCharacterSync;
-				if (target != null)
+				if (target != null && target.CharacterController != null)
 				{
 					list.Add(new CinemachineTargetGroup.Target()
 					{
