@@ -41,6 +41,11 @@ public class SyncData_PassiveSkill : PhotonSyncData
 			EffectPath	= effect_path;
 		}
 
+		if( motion_path != null )
+		{
+			MotionPath	= motion_path;
+		}
+
 		InitAbnormalValue( ActivateType, EffectType );
 	}
 
