@@ -768,6 +768,12 @@ public class TitleScene : UIBase
 			yield return null;
 		}
 
+		if (isError)
+		{
+			yield return false;
+			yield break;
+		}
+
 		// マスター更新IDリスト
 		if ( Network.NetworkManager.ResponseCache == null || Network.NetworkManager.ResponseCache.r_master_changed == null)
 		{
