@@ -239,15 +239,20 @@ public class TownQuestExBattle : TownQuestBase
         this.m_selectCharaData = this.m_teamGameObjList[this.m_selectDeckIndex].GetComponent<CommonDeckChoice>().GetSelectCharacter();
 
         // 行動コスト
-        if (m_selectQuestData.QuestData.PriceNum > HERONetwork.UserData.StaminaNow)
+        HERO.Net.Master.MstPrice.Price price = m_selectQuestData.QuestData.Price;
+        bool isTicket = price != null && price.content_type == 21;
+        if (isTicket ? m_selectQuestData.QuestData.PriceNum > HERONetwork.UserData.ExbattleNow : m_selectQuestData.QuestData.PriceNum > HERONetwork.UserData.StaminaNow)
         {
-            // The check compares PriceNum against stamina even when the displayed cost is tickets.
+            // The check compares PriceNum against tickets for content type 21, otherwise against stamina.
             SEManager.Play("se101");
-            PopupManager.Create<PopupStaminaItems>("PopupStaminaItems", null).Init(
-                HERONetwork.UserData.StaminaNow,
-                HERONetwork.UserData.StaminaMax,
-                m_selectQuestData.QuestData.PriceNum,
-                1);
+            if (!isTicket)
+            {
+                PopupManager.Create<PopupStaminaItems>("PopupStaminaItems", null).Init(
+                    HERONetwork.UserData.StaminaNow,
+                    HERONetwork.UserData.StaminaMax,
+                    m_selectQuestData.QuestData.PriceNum,
+                    1);
+            }
         }
         else
         {
@@ -262,8 +267,8 @@ public class TownQuestExBattle : TownQuestBase
     }
 
     /// <summary>
-    /// Runs every frame and rewrites the point label with stamina, replacing the ticket count set
-    /// for content type 21.
+    /// Runs every frame and rewrites the point label with the ticket count for content type 21,
+    /// otherwise with stamina.
     /// </summary>
     protected override void Update()
     {
@@ -271,7 +276,15 @@ public class TownQuestExBattle : TownQuestBase
         var filter = AppUtil.FindObjectFromName<Transform>(this.gameObject, "DeckChoice", "ExPoint_set", true);
         if (filter != null)
         {
-            AppUtil.FindObjectFromName<Text>(filter.gameObject, "@PointNumber", true).text = string.Format("{0}/{1}", HERONetwork.UserData.StaminaNow.ToString(), HERONetwork.UserData.StaminaMax.ToString());
+            HERO.Net.Master.MstPrice.Price price = m_selectQuestData != null ? m_selectQuestData.QuestData.Price : null;
+            if (price != null && price.content_type == 21)
+            {
+                AppUtil.FindObjectFromName<Text>(filter.gameObject, "@PointNumber", true).text = string.Format("{0}/{1}", HERONetwork.UserData.ExbattleNow.ToString(), "10");
+            }
+            else
+            {
+                AppUtil.FindObjectFromName<Text>(filter.gameObject, "@PointNumber", true).text = string.Format("{0}/{1}", HERONetwork.UserData.StaminaNow.ToString(), HERONetwork.UserData.StaminaMax.ToString());
+            }
         }
     }
 
