@@ -101,8 +101,8 @@ public class TransferPopupManager : UIBase
         // Shows the plain code from the input field, read again here after the request ends.
         GetComponentFromName<Text>("@_Passward").text  = GetComponentFromName<Text>("@InputText").text;
 
-        // The complete popup opens after the request whether or not it failed; isError is not
-        // checked first.
+        // The complete popup opens only when the request did not fail.
+        if (isError) yield break;
         GetComponentFromName<RectTransform>("@CompletePopup").gameObject.SetActive(true);
 
         GetComponentFromName<Button>("@OkButton").onClick.RemoveAllListeners();
