@@ -129,10 +129,9 @@ public class TutorialManager : MonoBehaviour {
     }
 
     void Awake() {
-        // On a duplicate, the existing instance's object is destroyed, not this one, and
-        // m_instance keeps pointing at the destroyed component.
+        // On a duplicate, this new object is destroyed and the existing instance is kept.
         if (m_instance != null) {
-            Destroy(m_instance.gameObject);
+            Destroy(gameObject);
             return;
         }
         m_instance = this;
