@@ -193,10 +193,13 @@ public class TutorialScene : UIBase {
         }
 		
         // 現在のページに対応したチュートリアル情報をUIに反映する
-        var tips = m_tutorialList[m_pageNow];
+        TutorialTips tips;
+        if (!m_tutorialList.TryGetValue(m_pageNow, out tips)) {
+            tips = new TutorialTips(null, string.Empty);
+        }
         GetComponentFromName<Text>("@TutorialText").text = tips.TutorialText;
-        // A page whose texture failed to load has no key in the dictionary, so the lookup just
-        // above throws for that page.
+        // A page whose texture failed to load has no key in the dictionary, so it is shown
+        // with no text and no texture.
         GetComponentFromName<RawImage>("@TutorialImage").texture = tips.TutorialTexture;
 
         // 現在のページを記入
