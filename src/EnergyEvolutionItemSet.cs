@@ -50,7 +50,7 @@ public class EnergyEvolutionItemSet : InfinityBaseItem
     // partly empty.
     HERO.EnergyData energyData = m_parentEnergyEvolutionList.GetEnergyDataFromIndex(index);
 
-    CommonIcon icon = commonIconTargetList[no].GetComponentInChildren<CommonIcon>();
+    CommonIcon icon = commonIconTargetList[no].GetComponentInChildren<CommonIcon>(true);
     commonIconTargetList[no].gameObject.SetActive(true);
     if (energyData != null)
     {

@@ -39,7 +39,7 @@ public class EnergyListItemBase : InfinityBaseItem
 
 	private void ReloadIcon(int no, int index) {
 		HERO.EnergyData energyData  = 		EnergyList.GetEnergyDataFromIndex(index);
-		CommonIcon commonIcon = m_commonIconList[no].GetComponentInChildren<CommonIcon>();
+		CommonIcon commonIcon = m_commonIconList[no].GetComponentInChildren<CommonIcon>(true);
 
 		// The slot is shown again first, because a reused row may have hidden it for an earlier,
 		// shorter page.

@@ -60,7 +60,7 @@ public class EnergyPowerUpItemSet : OneP.InfinityScrollView.InfinityBaseItem
             }
         }
         var item = m_parentEnergyPowerUp.GetEnergyDataFromIndex(index);
-        var icon = commonIconTargetList[no].GetComponentInChildren<CommonIcon>();
+        var icon = commonIconTargetList[no].GetComponentInChildren<CommonIcon>(true);
 
 
         // データがなければ非表示

@@ -62,7 +62,7 @@ public class EnergySelectPopupItemBase : InfinityBaseItem
         // the slot for it.
         HERO.EnergyData energyData = EnergySelectPopup.GetEnergyDataFromIndex(index);
 
-        var commonIcon = this.m_commonIconList[no].GetComponentInChildren<CommonIcon>();
+        var commonIcon = this.m_commonIconList[no].GetComponentInChildren<CommonIcon>(true);
 
         HERO.CharacterData selectCharacterData = EnergySelectPopup.GetSelectCharacterData();
 

@@ -47,7 +47,7 @@ public class EnergySellItem : InfinityBaseItem
 			}
 		}
 		EnergyData energyData = m_parentEnergySell.GetEnergyDataFromIndex(index);
-		CommonIcon icon = m_commonIconList[no].GetComponentInChildren<CommonIcon>();
+		CommonIcon icon = m_commonIconList[no].GetComponentInChildren<CommonIcon>(true);
 		m_commonIconList[no].gameObject.SetActive(true);
 
 		// Slots past the end of the list are hidden.

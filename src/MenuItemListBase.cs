@@ -25,7 +25,7 @@ public class MenuItemListBase : InfinityBaseItem
     }
     private void ReloadIcon(int index)
     {
-        var icon = commomIcon_In.GetComponentInChildren<CommonIcon>();
+        var icon = commomIcon_In.GetComponentInChildren<CommonIcon>(true);
         ItemData itemdata = ItemData.GetItemDataFromIndex(index);
         // The icon is shown first, then hidden again for an empty index, so recycled cells never
         // keep a stale item.
