@@ -387,8 +387,8 @@ public class PopupCharacterList : UIBase
 					{
 						HERO.ModelData evoedneed_model = new HERO.ModelData(m_modelData.ModelCN, m_modelData.RarityMax - 1);
 						HERO.Net.Master.MstPrice.Price priceData = HERO.Net.Master.MasterDataManager.Master.m_price.GetDataFromPriceCN(evoedneed_model.EvolutionPriceCN);
-						HERO.ItemData itemData = HERO.Net.HERONetwork.ItemInfo.GetDataFromCN(priceData.content_cn);
-						GetComponentFromName<Text>("@MedalNum", true).text = itemData.Count.ToString();
+						HERO.ItemData itemData = priceData != null ? HERO.Net.HERONetwork.ItemInfo.GetDataFromCN(priceData.content_cn) : null;
+						GetComponentFromName<Text>("@MedalNum", true).text = (itemData != null ? itemData.Count : 0).ToString();
 					}else if (m_medal >= m_needMedal)
 					{
 						GetComponentFromName<Text>("@Message", true).text += "\n<color=\"red\">さらに進化しますか?</color>";
