@@ -92,8 +92,7 @@ public class PopupCharacterEvolutionEvent : UIBase
 			}
 			if (error)
 			{
-				// On a load error bWait is never cleared, so LoadCharacter and the event sequence
-				// wait forever.
+				bWait = false;
 				return;
 			}
 
