@@ -68,11 +68,10 @@ public class CommonCard : UIBase, IPointerDownHandler, IPointerUpHandler, IEvent
 
 	public void Init(int contentType, int itemCN, Action<CommonCard> didTapIcon = null)
 	{
-		// Content type 50 is shown as an energy card of rarity 1 and level 1, and didTapIcon is
-		// not passed on for it.
+		// Content type 50 is shown as an energy card of rarity 1 and level 1.
 		if (contentType == 50)
 		{
-			Init(new EnergyData(itemCN, 1, 1));
+			Init(new EnergyData(itemCN, 1, 1), didTapIcon);
 			return;
 		}
 		Init(didTapIcon);
