@@ -40,7 +40,7 @@ namespace HERO.Net
 			// The whole profile is handed over before the user ID is recorded separately.
 			HERONetwork.UpdateFrom(this);
 
-            if (user_id != string.Empty)
+            if (!string.IsNullOrEmpty(user_id))
             {
                 HERONetwork.UserAccount.ApplyUserID(user_id);
             }
