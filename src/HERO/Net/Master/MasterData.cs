@@ -143,6 +143,12 @@ namespace HERO.Net.Master
                         Array array = p.GetValue(obj, null) as Array;
                         for (int i = 0; i < array.Length; i++)
                         {
+                            if (array.GetValue(i) == null)
+                            {
+                                errStr += string.Format("  data[{0}] : null\n", i);
+                                isError = true;
+                                continue;
+                            }
                             var list2 = array.GetValue(i).GetType().GetProperties();
                             foreach (var p2 in list2)
                             {
