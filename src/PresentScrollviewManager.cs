@@ -348,7 +348,11 @@ public class PresentScrollviewManager : UIBase
                 }
 
             }
-            else Debug.LogError("うまくいきませんでした");
+            else
+            {
+                Debug.LogError("うまくいきませんでした");
+                FilterSwitch(false);
+            }
         });
 
         NetworkManager.ConnectBy(r);
