@@ -1160,10 +1160,10 @@ public class EnergyPowerUp : UIBase
     private int GetNeedSkillCoin(int level)
     {
         SkillLevel skillLevel = MasterDataManager.Master.m_skill.GetLevelDataFromCN(m_baseEnergyData.SkillCN, level, 1);
-        // Both price rows are dereferenced without a null check, so a missing price row throws.
+        // A missing coin row counts as no cost.
         Price priceHero = MasterDataManager.Master.m_price.GetDataFromPriceCNAndContentCN(skillLevel.pow_price_cn, 1);
         Price priceItem = MasterDataManager.Master.m_price.GetDataFromPriceCNAndContentCN(skillLevel.pow_item_price_cn, 1);
-        return priceHero.num + priceItem.num;
+        return (priceHero != null ? priceHero.num : 0) + (priceItem != null ? priceItem.num : 0);
     }
 
     /// <summary>
