@@ -47,7 +47,7 @@ public class RankingPoint : UIBase
 				// 非同期に画像を取得.
 				AssetBundleManager.GetAssetAsync(modelData.IconAssetPath, (UnityEngine.Object asset, bool error) =>
 				{
-					Debug.Log(string.Format("RankingPoint.SetRankingPtInfo : {0} load assetBundle. [{1}][{2}], [{3}]\n{4}", error ? "Failed" : "Success", modelData.IconAssetPath, asset.ToString(), this.ToString(), AppUtil.GetFullPathInHierarchy(iconImage.transform)));
+					Debug.Log(string.Format("RankingPoint.SetRankingPtInfo : {0} load assetBundle. [{1}][{2}], [{3}]\n{4}", error ? "Failed" : "Success", modelData.IconAssetPath, (asset != null ? asset.ToString() : "null"), this.ToString(), AppUtil.GetFullPathInHierarchy(iconImage.transform)));
 
 					// Unity's overloaded null check catches a component that was destroyed before
 					// the load finished.
