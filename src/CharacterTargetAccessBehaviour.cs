@@ -53,6 +53,11 @@ public class CharacterTargetAccessBehaviour : PlayableBehaviour
 			return;
 		}
 
+		if (m_stageCharacter.TargetCharacterSync.CharacterController == null)
+		{
+			return;
+		}
+
 		// The target is flattened onto the character's local horizontal plane so the move has no
 		// vertical part.
 		var targetLocalPosition = m_stageCharacter.transform.worldToLocalMatrix.MultiplyPoint(m_stageCharacter.TargetCharacterSync.Position);
