@@ -2409,7 +2409,7 @@ public class StageCharacter : MonoBehaviour
         }
 
         // The displayed number includes a reduction from effect but leaves out an increase. The
-        // increase travels separately as damageL, the last argument of Send_Damage.
+        // increase travels separately as damageL, Send_Damage's damage bonus.
         int damageS = (damageL < 0) ? damage + damageL : damage;
 
         if (isWeak)
@@ -2549,9 +2549,9 @@ public class StageCharacter : MonoBehaviour
     /// <param name="numberValue"></param>
     /// <param name="numberType"></param>
     /// <param name="bCritical"></param>
-    public void Send_Damage(int numberValue, int numberType, int damageEffect, bool bCritical, int attr = 0, int attrRelated = 0, int damageBonus = 0)
+    public void Send_Damage(int numberValue, int numberType, int damageEffect, bool bCritical, int damageBonus = 0, int attr = 0, int attrRelated = 0)
     {
-        PhotonView_Character.Send_Damage((int)CharacterSync.SyncID, numberValue, numberType, damageEffect, bCritical, attr, attrRelated, damageBonus);
+        PhotonView_Character.Send_Damage((int)CharacterSync.SyncID, numberValue, numberType, damageEffect, bCritical, damageBonus, attr, attrRelated);
     }
 
     /// <summary>
