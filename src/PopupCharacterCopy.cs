@@ -301,9 +301,9 @@ public class PopupCharacterCopy : UIBase
 	{
 		// The loop returns the first rarity whose equip_max covers the socket, so it relies on the
 		// list's order; it returns 0 when no rarity covers it.
-		List<HERO.Net.Master.MstModel.ModelRarity> hoge = HERO.Net.Master.MasterDataManager.Master.m_model.GetAllRarityDataFromCN(characterData.ModelData.ModelCN);
+		List<HERO.Net.Master.MstModel.ModelRarity> modelRarities = HERO.Net.Master.MasterDataManager.Master.m_model.GetAllRarityDataFromCN(characterData.ModelData.ModelCN);
 
-		foreach(HERO.Net.Master.MstModel.ModelRarity modelRarity in hoge)
+		foreach(HERO.Net.Master.MstModel.ModelRarity modelRarity in modelRarities)
 		{
 			if(modelRarity.equip_max >= equip_no)
 			{
