@@ -897,10 +897,9 @@ public class HomeScene : UIBase
 
 	IEnumerator IEMoveBanner(GameObject org, GameObject next, Boolean isReverse=false)
 	{
-		// Both arrows stay disabled until the slide ends, so m_bannerPrefab and the index cannot
-		// change while a slide is running.
-		this.GetComponentFromName<Button>("@BtnL").interactable = false;
-		this.GetComponentFromName<Button>("@BtnR").interactable = false;
+		// Both arrows, disabled by IEChangeBannerL/R before the next image loads, stay disabled
+		// until the slide ends, so m_bannerPrefab and the index cannot change while a slide is
+		// running.
 
 		if (isReverse)
 		{
