@@ -239,9 +239,8 @@ public class TownQuestExBattle : TownQuestBase
         this.m_selectCharaData = this.m_teamGameObjList[this.m_selectDeckIndex].GetComponent<CommonDeckChoice>().GetSelectCharacter();
 
         // 行動コスト
-        HERO.Net.Master.MstPrice.Price price = m_selectQuestData.QuestData.Price;
-        bool isTicket = price != null && price.content_type == 21;
-        if (isTicket ? m_selectQuestData.QuestData.PriceNum > HERONetwork.UserData.ExbattleNow : m_selectQuestData.QuestData.PriceNum > HERONetwork.UserData.StaminaNow)
+        bool isTicket = IsTicketPrice();
+        if (m_selectQuestData.QuestData.PriceNum > (isTicket ? HERONetwork.UserData.ExbattleNow : HERONetwork.UserData.StaminaNow))
         {
             // The check compares PriceNum against tickets for content type 21, otherwise against stamina.
             SEManager.Play("se101");
@@ -267,6 +266,15 @@ public class TownQuestExBattle : TownQuestBase
     }
 
     /// <summary>
+    /// Whether the selected quest's price is paid in tickets (content type 21).
+    /// </summary>
+    bool IsTicketPrice()
+    {
+        HERO.Net.Master.MstPrice.Price price = m_selectQuestData != null ? m_selectQuestData.QuestData.Price : null;
+        return price != null && price.content_type == 21;
+    }
+
+    /// <summary>
     /// Runs every frame and rewrites the point label with the ticket count for content type 21,
     /// otherwise with stamina.
     /// </summary>
@@ -276,8 +284,7 @@ public class TownQuestExBattle : TownQuestBase
         var filter = AppUtil.FindObjectFromName<Transform>(this.gameObject, "DeckChoice", "ExPoint_set", true);
         if (filter != null)
         {
-            HERO.Net.Master.MstPrice.Price price = m_selectQuestData != null ? m_selectQuestData.QuestData.Price : null;
-            if (price != null && price.content_type == 21)
+            if (IsTicketPrice())
             {
                 AppUtil.FindObjectFromName<Text>(filter.gameObject, "@PointNumber", true).text = string.Format("{0}/{1}", HERONetwork.UserData.ExbattleNow.ToString(), "10");
             }
