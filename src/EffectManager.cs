@@ -17,12 +17,9 @@ public class EffectManager : MonoBehaviour
 	{
 		// Last instance to wake wins; the static Play overloads all go through this reference.
 		instance = this;
-	}
-
-	private void Start()
-	{
+		// The cache is ready in Awake, so another object's Start can play an effect.
 		InitPreset();
-    }
+	}
 
 	public static GameObject Play(string name, GameObject node)
 	{
@@ -96,7 +93,6 @@ public class EffectManager : MonoBehaviour
 
 	private void InitPreset()
 	{
-		// The cache is created in Start, so Play before Start throws on the null dictionary.
 		m_cacheList = new Dictionary<string, GameObject>();
 		
 		foreach(GameObject obj in PresetList)

@@ -154,8 +154,6 @@ public class PopupManager : UIBase
 	/// </summary>
 	private void InitPreset()
 	{
-		// The cache is filled in Start, so a Create by path during another object's Awake finds it
-		// null and throws.
 		m_cacheList = new Dictionary<string, GameObject>();
 
 		foreach (GameObject prefab in PresetList) {
@@ -177,15 +175,7 @@ public class PopupManager : UIBase
 			return;
 		}
 		instance = this;
-	}
-
-	//＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝＝
-
-	/// <summary>
-	/// Start this instance.
-	/// </summary>
-	private void Start()
-	{
+		// The cache is ready in Awake, so a Create by path from another object's Start finds it.
 		InitPreset();
 	}
 }

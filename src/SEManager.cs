@@ -27,11 +27,8 @@ public class SEManager : MonoBehaviour
     void Awake()
 	{
 		SharedInstance = this;
-	}
 
-	void Start()
-	{
-		//!登録
+		//!登録 (in Awake, so that a sound played from another object's Start finds the list)
 		m_seList = new Dictionary<string, AudioClip>();
 
         // Presets are keyed by clip name. Clips with the same name overwrite each other, and a

@@ -135,11 +135,8 @@ public class VOManager : MonoBehaviour
 	void Awake()
 	{
 		SharedInstance = this;
-	}
 
-	void Start()
-	{
-		//!登録
+		//!登録 (in Awake, so that a voice played from another object's Start finds the list)
 		m_voList = new Dictionary<string, AudioClip>();
 
         foreach(var a in this.PresetList)

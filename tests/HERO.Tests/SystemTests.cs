@@ -56,6 +56,40 @@ namespace HERO.Tests
             Assert.NotNull(PopupManager.Create<PopupOK>("PopupOK"));
         }
 
+        class PlaysInStart : MonoBehaviour
+        {
+            public GameObject Effect;
+            public AudioSource Voice, Sound;
+
+            void Start()
+            {
+                Effect = EffectManager.Play("hit", null);
+                Voice = VOManager.Play("v");
+                Sound = SEManager.Play("se");
+            }
+        }
+
+        [Fact]
+        public void ManagersServeTheirPresetsToAnotherObjectsStartInTheSameFrame()
+        {
+            BootToTitle();
+            // As a scene holds them: every object wakes before the first Start, which here is the player's.
+            var scene = new GameObject("Scene");
+            scene.SetActive(false);
+            PlaysInStart player = scene.AddComponent<PlaysInStart>();
+            var voice = new AudioClip { name = "Sound/VO/v.wav" };
+            var sound = new AudioClip { name = "se" };
+            scene.AddComponent<EffectManager>().PresetList = new[] { new GameObject("hit") };
+            scene.AddComponent<VOManager>().PresetList = new[] { voice };
+            scene.AddComponent<SEManager>().PresetList = new[] { sound };
+            scene.SetActive(true);
+            Host.Run(0.1f);
+
+            Assert.StartsWith("hit", player.Effect.name);
+            Assert.Same(voice, player.Voice.clip);
+            Assert.Same(sound, player.Sound.clip);
+        }
+
         [Fact]
         public void FullSwitchToABundledSceneUnloadsThePreviousOne()
         {
