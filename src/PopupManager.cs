@@ -141,8 +141,9 @@ public class PopupManager : UIBase
 		GameObject asset = null;
 
 		// Popups that are not presets are loaded from Resources/Popup/<name>; a missing asset
-		// makes Instantiate throw instead of returning null.
-		asset = Instantiate(Resources.Load(string.Format("Popup/{0}", name)) as GameObject);
+		// gives null.
+		GameObject prefab = Resources.Load(string.Format("Popup/{0}", name)) as GameObject;
+		if (prefab != null) asset = Instantiate(prefab);
 
 		return asset;
 	}
