@@ -93,9 +93,8 @@ namespace HERO
                 RelationList.Add(new RelationData(r));
             }
 
-            // Only the character master is refreshed; the active master field is never assigned in
-            // the shown code, so EquipMax returns 0.
             m_mstCharData = HERO.Net.Master.MasterDataManager.Master.m_char.GetDataFromCharCN(CharCN);
+            m_mstActiveData = HERO.Net.Master.MasterDataManager.Master.m_active.GetDataFromLevel(Level);
         }
     }
 

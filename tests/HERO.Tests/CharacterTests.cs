@@ -23,6 +23,8 @@ namespace HERO.Tests
             ModelData mineta = HERONetwork.ModelInfo.GetDataFromCN(10);
             Assert.Equal(1, mineta.Rarity);
             Assert.Equal(10, HERONetwork.CharInfo.GetDataFromCN(10).CharCN);
+            // A new character is at active level 1, with m_active's three symbol slots.
+            Assert.Equal(3, HERONetwork.CharInfo.GetDataFromCN(10).EquipMax);
             Assert.Equal(keys - 10, HERONetwork.ItemInfo.GetCountFromCN(Key));
 
             // The leader from rarity 1 to 2 costs 5 keys (rar_price_cn 31); stats and card slots follow the rarity row.
