@@ -84,10 +84,9 @@ public class ListItemBtnDifficult : UIBase
 
         // 推奨総合力
         Text textEnemyLv = GetComponentFromName<Text>("@TextEnemyLv");
-        if (textEnemyLv != null)
+        // A quest with no EnemyBoss leaves the label as it is.
+        if (textEnemyLv != null && m_bossCharacterData != null)
         {
-            // Requires m_bossCharacterData, which is null when the quest has no EnemyBoss; this
-            // line reads it without a check.
             if (questData.IsMulti)
             {
                 textEnemyLv.text = string.Format("推奨総合力：<color=#FFDE00FF>{0}</color>", m_bossCharacterData.TotalPowerMulti);

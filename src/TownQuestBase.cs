@@ -70,7 +70,8 @@ public class TownQuestBase : UIBase
 		// These fields read m_selectQuestData rather than questItem, so a difficulty tap updates
 		// only the image and boss power unless m_selectQuestData is also changed.
 		GetComponentFromName<Text>("@Stamina").text = m_selectQuestData.QuestData.PriceNum.ToString();
-		GetComponentFromName<Text>("@EnemyLv" ).text = questItem.BossCharacterData.TotalPower.ToString();
+		if (questItem.BossCharacterData != null)
+			GetComponentFromName<Text>("@EnemyLv" ).text = questItem.BossCharacterData.TotalPower.ToString();
 		GetComponentFromName<Text>("@StoryNumTxt" ).text = m_selectQuestData.QuestData.quest_no.ToString();
 		GetComponentFromName<Text>("@PointNumber").text = m_selectQuestData.QuestData.TimeLimitStr;
 		GetComponentFromName<Text>("@StoryText").text = m_selectQuestData.QuestData.Name;
@@ -152,7 +153,7 @@ public class TownQuestBase : UIBase
 	/// <summary> TotalPower表示を変える </summary>
 	protected virtual void SetTotalPowerAnimation()
 	{
-		if(m_selectQuestData == null)
+		if(m_selectQuestData == null || m_selectQuestData.BossCharacterData == null)
 			return;
 
 		// The animation is played only when the team level is strictly above the boss's total

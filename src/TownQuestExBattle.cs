@@ -148,8 +148,11 @@ public class TownQuestExBattle : TownQuestBase
         var txtBossLv = AppUtil.FindObjectFromName<Text>(this.gameObject, "BOSS_set", "@EnemyLv", true);
         // Boss power depends on the chosen difficulty, so the label hidden in CreateQuestList is
         // filled and shown here.
-        txtBossLv.text = m_selectQuestData.BossCharacterData.TotalPower.ToString();
-        txtBossLv.gameObject.SetActive(true);
+        if (m_selectQuestData.BossCharacterData != null)
+        {
+            txtBossLv.text = m_selectQuestData.BossCharacterData.TotalPower.ToString();
+            txtBossLv.gameObject.SetActive(true);
+        }
         // ダンジョン名
         AppUtil.FindObjectFromName<Text>(filter2, "@PlaceName", true).text =
             m_selectQuestData.QuestData.LocationName;

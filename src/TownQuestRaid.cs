@@ -98,8 +98,11 @@ public class TownQuestRaid : TownQuestBase
         GameObject tile_GameObj = GetComponentFromName<RectTransform>("DifficultChoice").gameObject;
 
         Text text_enemyLv = AppUtil.FindObjectFromName<Text>(gameObject, "BOSS_set", "@EnemyLv");
-        text_enemyLv.text = m_selectQuestData.BossCharacterData.TotalPowerMulti.ToString();
-        text_enemyLv.gameObject.SetActive(true);
+        if (m_selectQuestData.BossCharacterData != null)
+        {
+            text_enemyLv.text = m_selectQuestData.BossCharacterData.TotalPowerMulti.ToString();
+            text_enemyLv.gameObject.SetActive(true);
+        }
 
         // 切り替え
         tile_GameObj.SetActive(false);

@@ -59,8 +59,11 @@ public class TownQuestWeek : TownQuestBase
         GameObject tile_GameObj = GetComponentFromName<RectTransform>("DifficultChoice").gameObject;
 
         Text text_enemyLv = AppUtil.FindObjectFromName<Text>(gameObject, "BOSS_set", "@EnemyLv");
-        text_enemyLv.text = questItem.BossCharacterData.TotalPower.ToString();
-        text_enemyLv.gameObject.SetActive(true);
+        if (questItem.BossCharacterData != null)
+        {
+            text_enemyLv.text = questItem.BossCharacterData.TotalPower.ToString();
+            text_enemyLv.gameObject.SetActive(true);
+        }
 
         // 切り替え
         tile_GameObj.SetActive(false);

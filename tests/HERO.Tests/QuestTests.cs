@@ -31,6 +31,18 @@ namespace HERO.Tests
             // Rank 1: story quests are open, HELP battles need rank 3.
             Assert.False(QuestData.IsLimitationQuestByRank(MstQuestRank.Type.MainBattle));
             Assert.True(QuestData.IsLimitationQuestByRank(new List<MstQuestRank.Type> { MstQuestRank.Type.MainBattle, MstQuestRank.Type.FreeBattle }));
+
+            // A quest with no enemy boss, such as a dispatch, still gets a difficulty item that answers a tap.
+            QuestEx bossless = QuestData.GetUnexecutedFreeAgentQuestDataList()[0];
+            Assert.Null(bossless.EnemyBoss);
+            var item = new GameObject("listitemBtnDifficult").AddComponent<ListItemBtnDifficult>();
+            new GameObject("@TextEnemyLv").AddComponent<UnityEngine.UI.Text>().transform.SetParent(item.transform, false);
+            var bg = new GameObject("@ImageBg").AddComponent<UnityEngine.UI.Button>();
+            bg.transform.SetParent(item.transform, false);
+            ListItemBtnDifficult tapped = null;
+            item.Init(bossless, i => tapped = i);
+            bg.onClick.Invoke();
+            Assert.Same(item, tapped);
         }
 
         [Fact]
