@@ -65,10 +65,9 @@ public class TownQuestBase : UIBase
 	/// <summary> クエスト詳細を設定する </summary>
 	protected virtual void SetQuestDetail(ListItemBtnDifficult questItem)
 	{	
+		m_selectQuestData = questItem;
 		LoadImage(questItem.QuestData); //クエスト画像設定
 
-		// These fields read m_selectQuestData rather than questItem, so a difficulty tap updates
-		// only the image and boss power unless m_selectQuestData is also changed.
 		GetComponentFromName<Text>("@Stamina").text = m_selectQuestData.QuestData.PriceNum.ToString();
 		if (questItem.BossCharacterData != null)
 			GetComponentFromName<Text>("@EnemyLv" ).text = questItem.BossCharacterData.TotalPower.ToString();
