@@ -126,6 +126,9 @@ public class PresentScrollviewManager : UIBase
         // When the removal emptied the current page (no rows filled), step back one page.
         if(1 < PresentScene.sInstance.PageNo && old == count ) 
         {
+            // The left button counts back from the end of the current page, which for the emptied
+            // page is its full end, not its start.
+            PresentScene.sInstance.CreateEndListCount = old + 10;
             ChangeLeftPageButton_OnClick();
         }
         else{
