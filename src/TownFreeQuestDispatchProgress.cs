@@ -80,8 +80,8 @@ public class TownFreeQuestDispatchProgress : UIBase
 		// 派遣中表記
 		//----------------
 		Text agentText = transform.Find("Chara_set/name/@name").GetComponent<Text>();
-		// modelData is dereferenced here even though the block above allowed it to be null.
-		agentText.text = string.Format("{0}<size=16> を派遣中</size> ", modelData.Name);
+		// A model no longer in the player's list leaves the name out.
+		agentText.text = string.Format("{0}<size=16> を派遣中</size> ", modelData != null ? modelData.Name : string.Empty);
 
 		//----------------
 		// 残り時間
