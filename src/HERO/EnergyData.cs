@@ -412,13 +412,13 @@ namespace HERO
     }
 
     /// <summary>
-    /// Starts an asynchronous load. The returned object is the placeholder created here, and the
-    /// assignment inside the callback changes only the captured local variable.
+    /// Loads the texture synchronously, so the callback has set it before it is returned; on an
+    /// error the placeholder created here is returned.
     /// </summary>
     public UnityEngine.Texture GetTexture(string path)
     {
       var texture = new UnityEngine.Texture();
-      AssetBundleManager.GetAssetAsync(
+      AssetBundleManager.GetAssetSync(
         path,
         (asset, error) =>
         {
