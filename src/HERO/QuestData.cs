@@ -401,6 +401,12 @@ namespace HERO
 		/// </summary>
 		public static List<HERO.Net.ResRQuestList.QuestEx> GetUnexecutedFreeAgentQuestDataList()
 		{
+			if (HERO.Net.NetworkManager.ResponseCache == null)
+				return null;
+			if (HERO.Net.NetworkManager.ResponseCache.r_quest_list == null)
+				return null;
+			if (HERO.Net.NetworkManager.ResponseCache.r_quest_list.questList == null)
+				return null;
 			return HERO.Net.NetworkManager.ResponseCache.r_quest_list.questList.FindAll(x =>
 			{
 				if (x.quest_type != 21)
@@ -565,7 +571,7 @@ namespace HERO
 		/// <param name="typeList">Type list.</param>
 		public static bool IsLimitationQuestByRank(System.Collections.Generic.List<HERO.Net.Master.MstQuestRank.Type> typeList)
 		{
-			if (HERO.Net.Master.MasterDataManager.Master.m_quest_rank == null)
+			if (HERO.Net.Master.MasterDataManager.Master == null || HERO.Net.Master.MasterDataManager.Master.m_quest_rank == null)
 				return false;
 			// An empty or null list is never limited.
 			if (typeList == null || typeList.Any() == false)
@@ -593,7 +599,7 @@ namespace HERO
 		public static int GetLimitationReleaseRank(HERO.Net.Master.MstQuestRank.Type type)
 		{
 			// With 0 returned, only a rank below 0 could count as limited.
-			if (HERO.Net.Master.MasterDataManager.Master.m_quest_rank == null)
+			if (HERO.Net.Master.MasterDataManager.Master == null || HERO.Net.Master.MasterDataManager.Master.m_quest_rank == null)
 				return 0;
 			return HERO.Net.Master.MasterDataManager.Master.m_quest_rank.GetUnlockRankFromType(type);
 		}
@@ -605,7 +611,7 @@ namespace HERO
 		/// <param name="typeList">Type list.</param>
 		public static System.Collections.Generic.Dictionary<HERO.Net.Master.MstQuestRank.Type, int> GetLimitationReleaseRank(System.Collections.Generic.List<HERO.Net.Master.MstQuestRank.Type> typeList)
 		{
-			if (HERO.Net.Master.MasterDataManager.Master.m_quest_rank == null)
+			if (HERO.Net.Master.MasterDataManager.Master == null || HERO.Net.Master.MasterDataManager.Master.m_quest_rank == null)
 				return new System.Collections.Generic.Dictionary<HERO.Net.Master.MstQuestRank.Type, int>();
 			return HERO.Net.Master.MasterDataManager.Master.m_quest_rank.GetUnlockRankFromType(typeList);
 		}
